@@ -1,0 +1,23 @@
+using System;
+using MooXna.MooNet;
+
+namespace MooXna.MooNet
+{
+    /// <summary>
+    /// Hooked to an unhandled-exception event, this only stores the exception text for display; it
+    /// does not stop the process from terminating.
+    /// </summary>
+    public static class MooError
+    {
+        public static void blastError(object sender, UnhandledExceptionEventArgs e)
+        {
+            Exception currentException = (Exception)e.ExceptionObject;
+            Program.debugMessage = "FATAL ERROR: " + currentException.ToString();
+        }
+
+        public static void blastLine(string value)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Collections;
+
+namespace MooXna
+{
+    static class Program
+    {
+        static ArrayList debugList = new ArrayList();
+
+        /// <summary>
+        /// Reading joins the last ten stored messages, each prefixed by a newline; an empty list
+        /// gives an empty string.
+        /// </summary>
+        public static string debugMessage
+        {
+            get
+            {
+                string temp = "";
+
+                lock (debugList)
+                {
+                    foreach (string kv in debugList)
+                    {
+                        temp += "\n" + kv;
+                    }
+                }
+                return temp;
+            }
+            // Setting either stores the message (keeping only the newest ten) or writes it to the
+            // console, then always forwards it to the error blaster.
+            set
+            {
+                // We're not going to print these all depending on setting
+                if (MooSettings.boolConsoleOut)
+                {
+                    lock (debugList)
+                    {
+                        debugList.Add(value);
+                        while (debugList.Count > 10) debugList.RemoveAt(0);
+                    }
+                }
+                else
+                    Console.WriteLine(value);
+
+                try
+                {
+                    MooXna.MooNet.MooError.blastLine(value);
+                }
+                catch (Exception e)
+                {
+                    // If blasting fails, this recursive set blasts again; a blaster that always
+                    // throws would recurse without end.
+                    debugMessage = "Error on blasting debug message:\n" + e.ToString();
+                }
+            }
+        }
+
+        public static string ConsoleLine
+        {
+            set
+            {
+                Console.WriteLine(value);
+            }
+        }
+
+        public static bool boolChangingPlayers = false;
+        public static bool boolLockNetworkObject = true;
+
+        public static object lockPlayers = new object(); // Locking a player or looping the list and changing stuff.
+        /// <summary>
+        /// Guards every MooLock's state; shared by all locks, so holding it long stalls every lock
+        /// attempt.
+        /// </summary>
+        public static object lockLocker = new object(); // Locking a lock object, which is important to prevent multi-lock trying.
+        public static object lockReadPackets = new object(); // Reading Packets
+        public static object lockDisplay = new object(); // Locking a texture after "Draw Begin" and until "Draw End" - Must be called in the order listed.
+        public static object lockShadowDict = new object(); // Locking the Shadow Pixel list
+        public static object lockWritePackets = new object(); // Locking a packet to be written and sent out
+        public static object lockNetworkObject = new object(); // Locking the Network Object (Disable in normal usage)
+        public static object lockCachePacket = new object(); // Locking the cache packets
+
+
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main()
+        {
+            debugMessage = "Initialized Application";
+
+            AppDomain currentDomain = AppDomain.CurrentDomain;
+            // Hooked before the game is created so crashes during construction or Run are reported
+            // too.
+            currentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+
+
+            using (Main game = new Main())
+            {
+                game.Run();
+            }
+        }
+
+        static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        {
+            MooXna.MooNet.MooError.blastError(sender, e);
+        }
+    }
+}
