@@ -186,13 +186,10 @@ namespace MooXna
               
                     theSpriteBatch.End();
 
-                    theSpriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Matrix.Identity);
+                    theSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null, null, Matrix.Identity);
 
                     
                     
-                    theSpriteBatch.GraphicsDevice.SamplerStates[0].MagFilter = Microsoft.Xna.Framework.Graphics.TextureFilter.Point;
-                    theSpriteBatch.GraphicsDevice.SamplerStates[0].MinFilter = Microsoft.Xna.Framework.Graphics.TextureFilter.Point;
-                    theSpriteBatch.GraphicsDevice.SamplerStates[0].MipFilter = Microsoft.Xna.Framework.Graphics.TextureFilter.Point;
 
                 
             }
@@ -255,7 +252,7 @@ namespace MooXna
             if (Main.tempZoomIndex > 1)
             {
                 theSpriteBatch.End();
-                theSpriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend);
+                theSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             }
            

@@ -18,6 +18,8 @@ namespace MooXna
     public class Main : Microsoft.Xna.Framework.Game
     {
         public enum MooGameState { initializing, pressStart, gameMenu, inGame, inGamePaused, inGameDecided, inGameConnecting, inLobby, exiting };
+        public enum TerrainClassType { ClassWall = 1, ClassSpawn = 2 };
+        public enum VibrationPattern { Low, Medium, High };
         public class MooTime
         {
             static TimeSpan threadTimeChange = new TimeSpan(0);
@@ -57,10 +59,8 @@ namespace MooXna
 
                 gameTimeChange = CurrentTime.Subtract(PreviousTime);
                 gameTimeTotal = CurrentTime.Subtract(StartTime);                
-                // The same span is passed as real time and as game time. Callers that read
-                // ElapsedRealTime and ElapsedGameTime therefore get identical values from this
-                // path.
-                return new GameTime(gameTimeTotal, gameTimeChange, gameTimeTotal, gameTimeChange);
+                // The clamped span is passed as the elapsed game time.
+                return new GameTime(gameTimeTotal, gameTimeChange);
             }
         }
         public static Rectangle viewTileSafeArea = new Rectangle();
@@ -630,11 +630,9 @@ namespace MooXna
                 }
             }
         }
-        protected override void LoadGraphicsContent(bool loadAllContent)
+        protected override void LoadContent()
         {
-            // Everything is loaded only on a full load. boolContentLoaded becomes true only after
-            // the console content is also loaded.
-            if (loadAllContent)
+            // boolContentLoaded becomes true only after the console content is also loaded.
             {
                 fontSmall = graphicsContentManager.Load<SpriteFont>(@"Fonts/Miramonte22 Bold");
                 fontSmallBold = graphicsContentManager.Load<SpriteFont>(@"Fonts/Miramonte24 Bold");
@@ -655,42 +653,42 @@ namespace MooXna
                 textureHealthTop = graphicsContentManager.Load<Texture2D>(@"Graphics/hud_health_over");
                 textureHealthBottom = graphicsContentManager.Load<Texture2D>(@"Graphics/hud_health_base");
                 
-                // The arrays are sized by NumPlayerModels, and each ModelTypes value is an index
+                // The arrays are sized by NumPlayerModels, and each PlayerModels value is an index
                 // into them. A new model needs both a body and an arm texture here.
-                texturePlayer[(int)MooSettings.ModelTypes.Dip] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_moo");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Dip] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_moo_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Tod] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_mrdtoid");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Tod] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_mrdtoid_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Worky] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_workmeng");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Worky] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_workmeng_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Cheetos] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_cheapy");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Cheetos] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_cheapy_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.CTZ] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_CTZ");
-                texturePlayerArm[(int)MooSettings.ModelTypes.CTZ] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_CTZ_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Dyson] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dyson");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Dyson] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dyson_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Topher] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Topher");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Topher] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Topher_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Chad] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Chad");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Chad] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Chad_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Colette] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Colette");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Colette] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Colette_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Jim] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_jim");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Jim] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_jim_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Anthony] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Anthony");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Anthony] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Anthony_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Dino] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dino");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Dino] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dino_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Hippie] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_hippie");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Hippie] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_hippie_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Lemon] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_lemon");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Lemon] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_lemon_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Wombat] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_wombat");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Wombat] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_wombat_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Marques] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_marques");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Marques] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_marques_arm");
-                texturePlayer[(int)MooSettings.ModelTypes.Anna] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_anna");
-                texturePlayerArm[(int)MooSettings.ModelTypes.Anna] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_anna_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Agent_MOO] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_moo");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Agent_MOO] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_moo_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.MR_DESTRUCTOID] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_mrdtoid");
+                texturePlayerArm[(int)MooSettings.PlayerModels.MR_DESTRUCTOID] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_mrdtoid_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Workmeng] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_workmeng");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Workmeng] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_workmeng_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Cheapy] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_cheapy");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Cheapy] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_cheapy_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.CTZ] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_CTZ");
+                texturePlayerArm[(int)MooSettings.PlayerModels.CTZ] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_CTZ_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Dyson] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dyson");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Dyson] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dyson_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Topher] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Topher");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Topher] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Topher_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Chad] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Chad");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Chad] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Chad_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Colette] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Colette");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Colette] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Colette_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Jimmles] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_jim");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Jimmles] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_jim_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Reverend_Anthony] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Anthony");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Reverend_Anthony] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Anthony_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Gentleman_Dinosaur] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dino");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Gentleman_Dinosaur] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_Dino_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Hippie] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_hippie");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Hippie] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_hippie_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Electro_Lemon] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_lemon");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Electro_Lemon] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_lemon_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Wombat] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_wombat");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Wombat] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_wombat_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Guitar_Atomik] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_marques");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Guitar_Atomik] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_marques_arm");
+                texturePlayer[(int)MooSettings.PlayerModels.Anna] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_anna");
+                texturePlayerArm[(int)MooSettings.PlayerModels.Anna] = graphicsContentManager.Load<Texture2D>(@"Graphics/player_anna_arm");
 
                 textureWeaponHeld = graphicsContentManager.Load<Texture2D>(@"Graphics/weapons_Held");
                 textureWeapons = graphicsContentManager.Load<Texture2D>(@"Graphics/weapons");
@@ -900,7 +898,7 @@ namespace MooXna
                 // getGametime caps the step at 50 ms, so the component equals the whole step on
                 // that path. The 10000 cap keeps the counter bounded while it idles; every
                 // debounce check only compares against 50..300.
-                elapsedKeystrokeMS += gameTime.ElapsedRealTime.Milliseconds;
+                elapsedKeystrokeMS += gameTime.ElapsedGameTime.Milliseconds;
             }
             if (!MooConsoleSettings.InputLockedBySystem())
             {
@@ -928,7 +926,7 @@ namespace MooXna
                 }
             }
 
-            MooMenu.UpdateTextColor(gameTime.ElapsedRealTime.TotalSeconds);
+            MooMenu.UpdateTextColor(gameTime.ElapsedGameTime.TotalSeconds);
         }
         protected override void Draw(GameTime gameTime)
         {
@@ -937,7 +935,7 @@ namespace MooXna
             {
                 // This is frame time, not logic time. The intro timeline therefore advances even
                 // when logic is paused.
-                elapsedPressStart += (float)gameTime.ElapsedRealTime.TotalSeconds;
+                elapsedPressStart += (float)gameTime.ElapsedGameTime.TotalSeconds;
                 viewTileSafeArea = MooConsoleSettings.getTileSafe(graphicsSpriteBatch);
                 // The multipliers scale the UI by width plus height. Example: 1280x720 gives 2000,
                 // so DisplayMultiplier is 2000/1120 ≈ 1.79 and DisplayMultiplierReverse is
@@ -964,7 +962,7 @@ namespace MooXna
 
                 // All drawing in this frame goes into one batch. Every branch below must only add
                 // to it, not Begin or End it.
-                graphicsSpriteBatch.Begin(SpriteBlendMode.AlphaBlend); // starting the batch need to be done here per XNA docs
+                graphicsSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied); // starting the batch need to be done here per XNA docs
                 if (theGame != null && ( currentGameState == MooGameState.inGame || currentGameState == MooGameState.inGamePaused || currentGameState == MooGameState.inGameDecided))
                 {
                         theGame.Draw(gameTime, graphicsSpriteBatch, graphicsDeviceManager);
@@ -1177,7 +1175,7 @@ namespace MooXna
             /// and the normal menu update is skipped. showQuit turns the confirm button into an
             /// exit.
             /// </summary>
-            public static void popError(string theString, bool showBuy, bool showQuit)
+            public static void popError(string theString, bool showBuy = false, bool showQuit = false)
             {
                 Main.errorBuy = showBuy;
                 Main.errorQuit = showQuit;
@@ -1417,11 +1415,11 @@ namespace MooXna
                         case "options_workcolor":
                             if (tempProfile.MenuLeft())
                             {
-                                // Opacity moves in steps of 5 within 0..255. The range is clamped
-                                // before the byte cast so that it cannot wrap.
+                                // Opacity moves in steps of 5 within 0..255, clamped so that it
+                                // cannot wrap.
                                 int color = MooSettings.VeilColor.A - 5;
                                 if (color < 0) color = 0;
-                                MooSettings.VeilColor = new Color(255, 255, 255, (byte)color);
+                                MooSettings.VeilColor = new Color(255, 255, 255, color);
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
@@ -1429,7 +1427,7 @@ namespace MooXna
                             {
                                 int color = MooSettings.VeilColor.A + 5;
                                 if (color > 255) color = 255;
-                                MooSettings.VeilColor = new Color(255, 255, 255, (byte)color);
+                                MooSettings.VeilColor = new Color(255, 255, 255, color);
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
@@ -2229,7 +2227,7 @@ namespace MooXna
                         SpriteFont tempFont = Main.fontSmall;
                         // The text scrolls up at 100 unscaled units per second. It restarts below
                         // the screen once its last line passes the top.
-                        creditsYposition -= 100 * (float)gameTime.ElapsedRealTime.TotalSeconds;
+                        creditsYposition -= 100 * (float)gameTime.ElapsedGameTime.TotalSeconds;
                         if (creditsYposition + tempFont.MeasureString(creditsContent).Y <= 0)
                         {
                             creditsYposition = Main.graphicsDeviceManager.PreferredBackBufferHeight / MooSettings.DisplayMultiplierReverse;

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MooXna.Packets;
+using static MooXna.Packets;
 
 namespace MooXna
 {
@@ -24,6 +24,10 @@ namespace MooXna
             Invulnerable = 7,
             TakingFakeDamage = 8,
             OnFire = 9,
+            FadeIn = Invisible,
+            Stillborn = Invisible,
+            OutOfBounds = Invisible,
+            Alive = Invisible,
         };
         public enum ActionStates{stopped = 0,moving = 1,jumping=2,falling=3,ducking=4}
         
@@ -215,7 +219,7 @@ namespace MooXna
         /// <summary>
         /// With equal masses this returns v1, which is body 2's outgoing velocity in the same swap.
         /// </summary>
-        public double collisionB(double v1, double m1, double v2, double m2)
+        public static double collisionB(double v1, double m1, double v2, double m2)
         {
             return (v1 * ((2 * m1) / (m1 + m2))) - (v2 * ((m1 - m2) / (m1 + m2)));
         }

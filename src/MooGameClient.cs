@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using Microsoft.Xna.Framework;
 using System.Threading;
 using MooXna.MooNet;
-using MooXna.Packets;
 
 namespace MooXna
 {
@@ -55,8 +54,7 @@ namespace MooXna
                 Program.debugMessage = "Conn refused: " + ex.ToString();
                 Main.currentGameState = Main.MooGameState.gameMenu;
 
-                // theThread may still be null here. killThread catches the resulting exception
-                // from Abort.
+                // theThread may still be null here; killThread skips it.
                 killThread("Refused");
             }
 		}
@@ -117,14 +115,7 @@ namespace MooXna
 			// settings and logs.
 			if (reason == "Intentional" || reason == "Force" || reason == "Refused" || reason == "Ended")
 		    {
-                try
-                {
-                    theThread.Abort();
-                }
-                catch (Exception ex)
-                {
-                    ex.ToString();
-                }
+                stopThreads();
                 try
                 {
                     theMooSession.Shutdown(reason);
@@ -147,7 +138,7 @@ namespace MooXna
 			timeStart = System.DateTime.Now;
 			timeEnd = System.DateTime.Now;
 			
-            while ((Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby) && connected != false)
+            while ((Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby) && connected != false && !boolStopping)
             {
                 timeCurrent = System.DateTime.Now;
                 // Unlike the server loop, heartbeat exceptions are not caught here and will end
@@ -178,7 +169,7 @@ namespace MooXna
         {
             for (int i = 0; i < 4; i++)
             {
-                if (MooSettings.MooProfiles[i].MooControlIndex != MooSettings.MooControl.None && MooSettings.MooProfiles[i].localPlayerID == -1)
+                if (MooSettings.MooProfiles[i].MooControlIndex != MooSettings.ControllerOptions.None && MooSettings.MooProfiles[i].localPlayerID == -1)
                 {
                     // Handshakes go on the unreliable channel, so one can be lost and is then
                     // resent only when this method runs again.

@@ -275,7 +275,7 @@ namespace MooXna
                                             // profile.gPad is read as a copy of the stored state,
                                             // so checking it here cannot change the profile.
                                             tempstate = profile.gPad;
-                                            if (Main.MooMenu.keyboardWaitingState == Main.MooMenu.KeyboardWaitingStates.nothing)
+                                            if (Main.MooMenu.keyboardWaitingState == Main.MooMenu.KeyboardWaitingStates.none)
                                             {
                                                 // Escape only removes keyboard profiles. Select or B
                                                 // removes any joined profile, so with several

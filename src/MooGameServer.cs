@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using Microsoft.Xna.Framework;
 using System.Threading;
 using MooXna.MooNet;
-using MooXna.Packets;
 namespace MooXna
 {
     /// <summary>
@@ -29,7 +28,7 @@ namespace MooXna
             // dense player id, so slots 0 and 2 active give ids 0 and 1.
             for (int index = 0; index < 4; index++)
             {
-                if (MooSettings.MooProfiles[index].MooControlIndex != MooSettings.MooControl.None)
+                if (MooSettings.MooProfiles[index].MooControlIndex != MooSettings.ControllerOptions.None)
                 {
                     // playerIndex++ is evaluated inside the argument list, after the dictionary
                     // key has already been read. The key and the player id therefore match, and
@@ -82,12 +81,9 @@ namespace MooXna
 		public override void killThread(string reason)
 		{
 			Program.debugMessage = "SERVER - Killing thread - REASON: " + reason;
-			// The session is shut down only after both threads are aborted, so no loop still calls
+			// The session is shut down only after the loops have stopped, so no loop still calls
 			// Heartbeat or ReadMessage on it.
-			theThread.Abort();
-			// theListenThread is set only by RunServer, so this line throws if RunServer has not
-			// got that far.
-			theListenThread.Abort();
+			stopThreads();
             
             MooSettings.save();
 
@@ -111,7 +107,7 @@ namespace MooXna
             timeStart = System.DateTime.Now;
             timeEnd = System.DateTime.Now;
 
-            while (Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby)
+            while ((Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby) && !boolStopping)
             {
                 timeCurrent = System.DateTime.Now;
                 try
@@ -140,7 +136,7 @@ namespace MooXna
 
         public void pingLoop()
         {
-            while (Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby)
+            while ((Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby) && !boolStopping)
             {
                 MooXna.MooNet.ServerList.ping();
                 // Announces this server to the server list every 10 seconds for as long as a match

@@ -963,7 +963,7 @@ namespace MooXna
                                 menuItemDestination.Height,
                                 menuItemDestination.Height),
                             new Rectangle(192, 128, 64, 64),
-                            new Color(255, 255, 255, alphaValue));
+                            new Color(255, 255, 255, (int)alphaValue));
                         tsb.Draw(Main.textureProjectiles,
                             new Rectangle(
                                 menuItemDestination.X,
@@ -971,7 +971,7 @@ namespace MooXna
                                 menuItemDestination.Width,
                                 menuItemDestination.Height),
                             new Rectangle(256, 128, 64, 64),
-                            new Color(255, 255, 255, alphaValue));
+                            new Color(255, 255, 255, (int)alphaValue));
                         tsb.Draw(Main.textureProjectiles,
                             new Rectangle(
                                 menuItemDestination.X + menuItemDestination.Width,
@@ -979,7 +979,7 @@ namespace MooXna
                                 menuItemDestination.Height,
                                 menuItemDestination.Height),
                             new Rectangle(320, 128, 64, 64),
-                            new Color(255, 255, 255, alphaValue));
+                            new Color(255, 255, 255, (int)alphaValue));
                         #endregion
                         // The header is inset 3% from the top and uses 94% of the row height,
                         // leaving equal margins above and below.
@@ -991,7 +991,7 @@ namespace MooXna
 
                         #region text
 
-                        Color textColor = new Color(255, 255, 255, alphaValue);
+                        Color textColor = new Color(255, 255, 255, (int)alphaValue);
                         string descString = MooOption.currentOptions[id].description;
                         string subDescString = "";
                         // A locked entry drops its shadow and draws in black. Except for
@@ -999,7 +999,7 @@ namespace MooXna
                         if (!MooOption.currentOptions[id].enabled)
                         {
                             doShadow = false;
-                            textColor = new Color(0, 0, 0, alphaValue);
+                            textColor = new Color(0, 0, 0, (int)alphaValue);
                             if (MooOption.tempSelectedType != BonusType.Cheevo)
                             {
                                 if (Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode)
@@ -1014,7 +1014,7 @@ namespace MooXna
                         }
                         else
                         {
-                            textColor = new Color(255, 255, 255, alphaValue);
+                            textColor = new Color(255, 255, 255, (int)alphaValue);
                             if (MooOption.tempSelectedType == BonusType.Cheevo)
                             {
                                 subDescString = string.Format("{0} Nerd Points Earned", MooOption.currentOptions[id].value);
@@ -1407,7 +1407,7 @@ namespace MooXna
             settingsDocument.XmlResolver = null;
             if (Main.MooConsoleSettings.boolStorageConnected && Main.MooConsoleSettings.storageOpen())
             {
-                FileInfo settingsFile = new FileInfo(Main.MooConsoleSettings.storagePath + "\\settings.xml");
+                FileInfo settingsFile = new FileInfo(Path.Combine(Main.MooConsoleSettings.storagePath, "settings.xml"));
                 if (settingsFile.Exists)
                 {
                     FileStream settingsStream = settingsFile.OpenRead();
@@ -1453,7 +1453,7 @@ namespace MooXna
                     try
                     {
                         byte veilAlpha = byte.Parse(settingsNode.SelectSingleNode("workcolor").InnerText);
-                        VeilColor = new Color(255, 255, 255, veilAlpha);
+                        VeilColor = new Color(255, 255, 255, (int)veilAlpha);
                     }
                     catch { }
 
@@ -1499,7 +1499,7 @@ namespace MooXna
         {
             if (Main.MooConsoleSettings.boolStorageConnected && Main.MooConsoleSettings.storageOpen())
             {
-                FileInfo settingsFile = new FileInfo(Main.MooConsoleSettings.storagePath + "\\settings.xml");
+                FileInfo settingsFile = new FileInfo(Path.Combine(Main.MooConsoleSettings.storagePath, "settings.xml"));
                 StreamWriter settingsText = settingsFile.CreateText();
                 XmlTextWriter writer = new XmlTextWriter(settingsText.BaseStream, Encoding.UTF8);
                 writer.WriteStartDocument();
@@ -1885,18 +1885,19 @@ namespace MooXna
         };
         public enum WeaponTypes
         {
-            Oranges,
+            Orange,
             Pistol,
             UZI,
             Freezer,
             Rocket,
             Grenade,
             Mine,
-            Trank,
+            Tranquillaizer,
             PimplePigGun,
-            ChopperMissile,
-            MooHoleGun,
-            FireBow
+            Missile,
+            MooHole,
+            Fire,
+            NumberTypes
         };
         /// <summary>
         /// The order matches selectPerks in MooOption.init. Assign casts the carousel index
@@ -1913,7 +1914,8 @@ namespace MooXna
             Miner,
             Trank,
             Jump,
-            Immunity
+            Immunity,
+            None
         };
         public enum GameTypes
         {

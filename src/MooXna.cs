@@ -223,7 +223,7 @@ namespace MooXna
 			bool ref_press_prev_weapon = false;
 
 			// Don't pay attention to any input while in the pause menu.
-			if (Main.boolPauseMenu || (Main.MooMenu.keyboardWaitingState != MooMenu.KeyboardWaiting.notWaiting))
+			if (Main.boolPauseMenu || (Main.MooMenu.keyboardWaitingState != Main.MooMenu.KeyboardWaitingStates.none))
 			{
 				ref_press_chat = true;
 
@@ -474,7 +474,7 @@ namespace MooXna
 					// In free-for-all everyone is tagged as an enemy. Otherwise only players on
 					// another team are.
 					bool enemyTag = true;
-					if (team != MooSettings.TeamType.FFA)
+					if (team != MooSettings.Team.None)
 						if (team == entry.Value.team)
 							enemyTag = false;
 

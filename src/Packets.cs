@@ -765,7 +765,7 @@ namespace MooXna
                      bool boolisLocalHumanPlayer = false;
                      for (int i = 0; i < 4; i++)
                      {
-                        if (MooSettings.MooProfiles[i].MooControlIndex != MooSettings.MooControllers.None &&
+                        if (MooSettings.MooProfiles[i].MooControlIndex != MooSettings.ControllerOptions.None &&
                            SignedInGamer.SignedInGamers[(PlayerIndex)i] != null &&
                            SignedInGamer.SignedInGamers[(PlayerIndex)i].Gamertag == m.name && i == m.playerIndex)
                         {

@@ -288,7 +288,7 @@ namespace MooXna
             // applies them; the perks are exclusive, so at most one weapon changes.
             if (Main.theGame.boolIsServer)
             {
-                if (this.perk == MooSettings.PerkTypes.GrenadeExtender)
+                if (this.perk == MooSettings.PerkTypes.Grenade)
                 {
                     weapons[(int)MooSettings.WeaponTypes.Grenade].ammo = 1;
                 }
@@ -415,7 +415,7 @@ namespace MooXna
                             {
                                 sprite.vY = 0;
                             }
-                            sprite.vY -= MooEntity.constJumpSpeed;
+                            sprite.vY -= constJumpSpeed;
                             sprite.currentAnimation = Sprite.Animations.playerJumpingFlip;
                             currentAction = MooEntity.ActionStates.falling;
                         }

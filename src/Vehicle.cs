@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MooXna.MooNet.NetworkObject;
+using static MooXna.MooNet.NetworkObject;
 
 namespace MooXna
 {
@@ -765,7 +765,7 @@ namespace MooXna
                     // rider's width so the rider's right edge lands where their left edge would
                     // have been.
                     int xOffset = this.xOffset;
-                    if (this.sprite.Direction == MooEntity.Sprite.Directions.Left)
+                    if (this.sprite.Direction == Sprite.Directions.Left)
                     {
                         xOffset = this.sprite.Width - this.xOffset - (int)(1 * MooGame.playerDictionary[this.occupierPlayerID].sprite.Width);
                     }

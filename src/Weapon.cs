@@ -108,7 +108,7 @@ namespace MooXna
                 if (MooGame.playerDictionary[ownerID].playerModel == MooSettings.PlayerModels.Jimmles && boolSelectable) return 80;
                 if (MooGame.playerDictionary[ownerID].playerModel == MooSettings.PlayerModels.Electro_Lemon && boolSelectable) return 85;
                 if (MooGame.playerDictionary[ownerID].playerModel == MooSettings.PlayerModels.Wombat && boolSelectable) return 85;
-                if (MooGame.playerDictionary[ownerID].playerModel == MooSettings.PlayerModels.Pimplepig && boolSelectable) return 90;
+                if (MooGame.playerDictionary[ownerID].playerModel == MooSettings.PlayerModels.Agent_MOO && boolSelectable) return 90;
                 else return 50;
             }
         }
