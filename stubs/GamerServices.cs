@@ -207,6 +207,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             game = theGame;
         }
+
+        /// <summary>Pumps the dispatcher every frame, as the game's input is locked while the guide shows.</summary>
+        public override void Update(GameTime gameTime)
+        {
+            GamerServicesDispatcher.Update();
+        }
     }
 
     public static class GamerServicesDispatcher
