@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.Linq;
+using MooXna.MooNet;
+using Xunit;
+
+namespace MooXna.Tests
+{
+    [Collection("game")]
+    public class MatchTests
+    {
+        private readonly GameFixture fixture;
+
+        public MatchTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.JoinKeyboardPlayer();
+        }
+
+        private void Host(MooSettings.GameTypes type, int minimumPlayers)
+        {
+            MooSettings.boolEnableSystemLink = true;
+            MooSettings.gameType = type;
+            MooSettings.selectedMap = 0;
+            MooSettings.numMinimumPlayers = minimumPlayers;
+            fixture.Run(() =>
+            {
+                Main.currentGameState = Main.MooGameState.inGame;
+                Main.theGame = new MooGameServer();
+            });
+            fixture.Frames(2);
+        }
+
+        [Fact]
+        public void RoundEndsAtTheScoreLimitAndTheNextMapStarts()
+        {
+            MooSettings.scoreLimit = 100;
+            Host(MooSettings.GameTypes.Free_For_All, 3);
+            try
+            {
+                Player bot = MooGame.playerDictionary.Values.First(p => p.playerType == MooSettings.PlayerTypes.Bot);
+                fixture.Run(() => bot.score = 100);
+                fixture.Frames(1);
+
+                Assert.Equal(Main.MooGameState.inGameDecided, Main.currentGameState);
+                Assert.Equal(1, MooSettings.selectedMap);
+                Assert.Contains(MooGame.currentMessages, m => m.text == bot.name + " wins!");
+
+                fixture.Run(() => Main.theGame.delayNewGame = 0);
+                fixture.Frames(1);
+
+                Assert.Equal(Main.MooGameState.inGame, Main.currentGameState);
+                Assert.Equal(Main.listMultiPlayerLevels[1], Main.theGame.currentLevel.palleteName + ":" + Main.theGame.currentLevel.mapName);
+                Assert.All(MooGame.playerDictionary.Values, p => Assert.Equal(0, p.score));
+            }
+            finally
+            {
+                MooSettings.scoreLimit = 1000;
+                fixture.LeaveMatch();
+            }
+        }
+
+        [Fact]
+        public void BotsFillToTheMinimumAndLeaveWhenItDrops()
+        {
+            Host(MooSettings.GameTypes.Free_For_All, 4);
+            try
+            {
+                Assert.Equal(4, MooGame.playerDictionary.Count);
+                Assert.Equal(3, MooGame.playerDictionary.Values.Count(p => p.playerType == MooSettings.PlayerTypes.Bot));
+
+                MooSettings.numMinimumPlayers = 2;
+                fixture.Frames(1);
+
+                Assert.Equal(2, MooGame.playerDictionary.Count);
+                Assert.Single(MooGame.playerDictionary.Values, p => p.playerType == MooSettings.PlayerTypes.LocalHuman);
+            }
+            finally
+            {
+                MooSettings.numMinimumPlayers = 5;
+                fixture.LeaveMatch();
+            }
+        }
+
+        /// <summary>A match with no threads or session, for the rules alone.</summary>
+        private class RulesGame : MooGame
+        {
+            public override void broadcastPacket(MooMessage thePacket, NetworkObject.MooChannel tempChannel = NetworkObject.MooChannel.Unreliable) { }
+            public override void killThread(string reason) { }
+        }
+
+        private List<Player> Bots(int count)
+        {
+            List<Player> bots = new List<Player>();
+            fixture.Run(() => { for (int i = 0; i < count; i++) bots.Add(new BotPlayer(i)); });
+            return bots;
+        }
+
+        [Fact]
+        public void RoundEndsByTheRuleOfEachGameType()
+        {
+            RulesGame game = new RulesGame();
+            List<Player> players = Bots(3);
+
+            game.gameType = MooSettings.GameTypes.Free_For_All;
+            Assert.Null(game.roundResult(players));
+            players[1].score = MooSettings.scoreLimit;
+            Assert.Equal(players[1].name + " wins!", game.roundResult(players));
+
+            game.gameType = MooSettings.GameTypes.Team_Deathmatch;
+            Assert.Null(game.roundResult(players));
+            game.teamScore[(int)MooSettings.teamTwo] = MooSettings.scoreLimitTeam;
+            Assert.Equal(MooSettings.teamTwo.ToString().Replace('_', ' ') + " wins!", game.roundResult(players));
+
+            game.gameType = MooSettings.GameTypes.Hippietitis;
+            players.ForEach(p => p.team = MooSettings.Team.Moo_Team);
+            players[0].team = MooSettings.Team.Hippie_Infected;
+            game.boolTimerStarted = true;
+            game.delayNewRound = 10;
+            Assert.Null(game.roundResult(players));
+            game.delayNewRound = 0;
+            Assert.Equal("The Moo Team outlasted the hippies!", game.roundResult(players));
+            game.delayNewRound = 10;
+            players.ForEach(p => p.team = MooSettings.Team.Hippie_Infected);
+            Assert.Equal("The hippies infected everyone!", game.roundResult(players));
+        }
+
+        [Fact]
+        public void LevelComesFromTheListOfTheGameTypeAndWraps()
+        {
+            RulesGame game = new RulesGame();
+            game.gameType = MooSettings.GameTypes.Free_For_All;
+            MooSettings.selectedMap = Main.listMultiPlayerLevels.Length + 1;
+            Assert.Equal(Main.listMultiPlayerLevels[1], game.getLevel());
+
+            game.gameType = MooSettings.GameTypes.Coop;
+            Assert.Equal(Main.listSinglePlayerLevels[0], game.getLevel());
+            MooSettings.selectedMap = 0;
+        }
+
+        [Fact]
+        public void TeamsAreGivenByTheGameType()
+        {
+            RulesGame game = new RulesGame();
+            List<Player> players = Bots(5);
+
+            game.gameType = MooSettings.GameTypes.Team_Deathmatch;
+            game.assignTeams(players);
+            Assert.Equal(3, players.Count(p => p.team == MooSettings.teamOne));
+            Assert.Equal(2, players.Count(p => p.team == MooSettings.teamTwo));
+
+            game.gameType = MooSettings.GameTypes.Hippietitis;
+            game.assignTeams(players);
+            Assert.Single(players, p => p.team == MooSettings.Team.Hippie_Infected);
+            Assert.Equal(4, players.Count(p => p.team == MooSettings.Team.Moo_Team));
+
+            game.gameType = MooSettings.GameTypes.Free_For_All;
+            game.assignTeams(players);
+            Assert.All(players, p => Assert.Equal(MooSettings.Team.None, p.team));
+        }
+    }
+}
