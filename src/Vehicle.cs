@@ -288,7 +288,7 @@ namespace MooXna
 
                             if (Main.theGame.boolIsServer && tempKey.Value.playerType == MooSettings.PlayerTypes.RemoteHuman)
                             {
-                                Main.theGame.broadcastPacket(Packets.positionBump.Encode(tempKey.Value.playerID, impulseY, impulseX, false), MooChannel.Unreliable);
+                                Main.theGame.broadcastPacket(Packets.positionBump.Encode(tempKey.Value.playerID, impulseX, impulseY, false), MooChannel.Unreliable);
                             }
                         }
                     }
