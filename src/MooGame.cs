@@ -63,6 +63,8 @@ namespace MooXna
 
         protected MooGame()
         {
+            // The threads that derived constructors start reach Main.theGame at once.
+            Main.theGame = this;
             lock (Program.lockPlayers)
             {
                 playerDictionary.Clear();
