@@ -76,12 +76,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             }
         }
 
-        /// <summary>Signs every profile out; for tests.</summary>
-        public void Clear()
-        {
-            lock (gamers) { gamers.Clear(); }
-        }
-
         public IEnumerator<SignedInGamer> GetEnumerator()
         {
             lock (gamers)
