@@ -307,7 +307,7 @@ namespace MooXna
         /// </summary>
         public void RunThreadShadow()
         {
-            DateTime lastRequest = DateTime.MinValue;
+            DateTime lastHandshake = DateTime.MinValue;
             while (boolInGameState && !boolStopping)
             {
                 Dictionary<int, Player> shadow;
@@ -321,17 +321,14 @@ namespace MooXna
                 }
                 Main.MooConsoleSettings.updateShadowConsolePrefs();
 
-                if (!boolIsServer && theMooSession != null && DateTime.Now.Subtract(lastRequest).TotalMilliseconds >= 1000)
+                if (theMooSession != null && (Main.currentGameState == Main.MooGameState.inGameConnecting || currentLevel == null))
                 {
-                    lastRequest = DateTime.Now;
-                    if (Main.currentGameState == Main.MooGameState.inGameConnecting || currentLevel == null)
-                    {
-                        broadcastLocked(Packets.requestServerInfo.Encode);
-                    }
-                    else if (this is MooGameClient)
-                    {
-                        ((MooGameClient)this).sendHandshake();
-                    }
+                    requestServerInfo();
+                }
+                else if (!boolIsServer && theMooSession != null && DateTime.Now.Subtract(lastHandshake).TotalMilliseconds >= 1000)
+                {
+                    lastHandshake = DateTime.Now;
+                    ((MooGameClient)this).sendHandshake();
                 }
                 Thread.Sleep(150);
             }
@@ -443,13 +440,13 @@ namespace MooXna
                         Packets.hazardPosition.Bind(m);
                         return;
                     case Packets.PacketType.playerStatus:
-                        cachePlayerPacket(m, m.ReadInt(), true);
+                        cachePlayerPacket(m, m.ReadInt(), player => player.cachedStatusPacket);
                         return;
                     case Packets.PacketType.positionBump:
-                        cachePlayerPacket(m, m.ReadInt(), false);
+                        cachePlayerPacket(m, m.ReadInt(), player => player.cachedPositionBumpPacket);
                         return;
                     case Packets.PacketType.vehicleStatus:
-                        cacheVehiclePacket(m, m.ReadInt(), true);
+                        cacheVehiclePacket(m, m.ReadInt(), vehicle => vehicle.cachedStatusPacket);
                         return;
                 }
             }
@@ -462,48 +459,39 @@ namespace MooXna
                     Packets.currentPacket = new Packets.chatMessageBroadcast(m);
                     return;
                 case Packets.PacketType.playerPosition:
-                    lock (Program.lockPlayers)
-                    {
-                        int id = m.ReadInt();
-                        if (playerDictionary.ContainsKey(id))
-                        {
-                            lock (Program.lockCachePacket) playerDictionary[id].cachedPositionPacket.update(m);
-                        }
-                        else
-                        {
-                            requestServerInfo();
-                        }
-                    }
+                    cachePlayerPacket(m, m.ReadInt(), player => player.cachedPositionPacket);
                     return;
                 case Packets.PacketType.vehiclePosition:
-                    cacheVehiclePacket(m, m.ReadByte(), false);
+                    cacheVehiclePacket(m, m.ReadByte(), vehicle => vehicle.cachedPositionPacket);
                     return;
             }
             Program.debugMessage = String.Format("Dropped packet {0} from {1}", type, m.SenderAddress);
         }
 
-        private void cachePlayerPacket(MooMessage m, int id, bool status)
+        /// <summary>
+        /// Hands the packet to the cache that the player's next Update binds; an unknown id asks
+        /// the host again.
+        /// </summary>
+        private void cachePlayerPacket(MooMessage m, int id, Func<Player, Packets.InstancePacket> cache)
         {
             lock (Program.lockPlayers)
             {
                 if (playerDictionary.ContainsKey(id))
                 {
-                    Player player = playerDictionary[id];
-                    lock (Program.lockCachePacket) (status ? player.cachedStatusPacket : player.cachedPositionBumpPacket).update(m);
+                    lock (Program.lockCachePacket) cache(playerDictionary[id]).update(m);
                     return;
                 }
             }
             requestServerInfo();
         }
 
-        private void cacheVehiclePacket(MooMessage m, int id, bool status)
+        private void cacheVehiclePacket(MooMessage m, int id, Func<Vehicle, Packets.InstancePacket> cache)
         {
             lock (vehicles)
             {
                 if (id >= 0 && id < vehicles.Count)
                 {
-                    Vehicle vehicle = (Vehicle)vehicles[id];
-                    lock (Program.lockCachePacket) (status ? vehicle.cachedStatusPacket : vehicle.cachedPositionPacket).update(m);
+                    lock (Program.lockCachePacket) cache((Vehicle)vehicles[id]).update(m);
                     return;
                 }
             }
@@ -511,8 +499,8 @@ namespace MooXna
         }
 
         /// <summary>
-        /// A client that hears of an entity it does not know asks the host again, at most once a
-        /// second.
+        /// A client that is still connecting, or hears of an entity it does not know, asks the host
+        /// for its state, at most once a second.
         /// </summary>
         private void requestServerInfo()
         {

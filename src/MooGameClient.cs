@@ -138,7 +138,7 @@ namespace MooXna
 			timeStart = System.DateTime.Now;
 			timeEnd = System.DateTime.Now;
 			
-            while ((Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby) && connected != false && !boolStopping)
+            while (boolInGameState && connected != false && !boolStopping)
             {
                 timeCurrent = System.DateTime.Now;
                 // Unlike the server loop, heartbeat exceptions are not caught here and will end

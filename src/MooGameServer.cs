@@ -107,7 +107,7 @@ namespace MooXna
             timeStart = System.DateTime.Now;
             timeEnd = System.DateTime.Now;
 
-            while ((Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby) && !boolStopping)
+            while (boolInGameState && !boolStopping)
             {
                 timeCurrent = System.DateTime.Now;
                 try
@@ -136,7 +136,7 @@ namespace MooXna
 
         public void pingLoop()
         {
-            while ((Main.currentGameState == Main.MooGameState.inGame || Main.currentGameState == Main.MooGameState.inGameConnecting || Main.currentGameState == Main.MooGameState.inGameDecided || Main.currentGameState == Main.MooGameState.inGamePaused || Main.currentGameState == Main.MooGameState.inLobby) && !boolStopping)
+            while (boolInGameState && !boolStopping)
             {
                 MooXna.MooNet.ServerList.ping();
                 // Announces this server to the server list every 10 seconds for as long as a match
