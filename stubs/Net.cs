@@ -46,7 +46,6 @@ namespace Microsoft.Xna.Framework.Net
     {
         public PacketWriter() : base(new MemoryStream()) { }
         public int Length { get { return (int)BaseStream.Length; } }
-        public int Position { get { return (int)BaseStream.Position; } set { BaseStream.Position = value; } }
 
         /// <summary>Returns everything written so far and leaves the writer empty.</summary>
         internal byte[] Take()
@@ -120,7 +119,6 @@ namespace Microsoft.Xna.Framework.Net
         public bool IsHost { get { return Session.Host == this; } }
         public bool IsTalking { get { return false; } }
         public TimeSpan RoundtripTime { get { return Rtt; } }
-        public override string ToString() { return Gamertag; }
     }
 
     public class LocalNetworkGamer : NetworkGamer
@@ -191,9 +189,8 @@ namespace Microsoft.Xna.Framework.Net
 
     public class HostChangedEventArgs : EventArgs
     {
-        internal HostChangedEventArgs(NetworkGamer oldHost, NetworkGamer newHost) { OldHost = oldHost; NewHost = newHost; }
+        internal HostChangedEventArgs(NetworkGamer oldHost) { OldHost = oldHost; }
         public NetworkGamer OldHost { get; private set; }
-        public NetworkGamer NewHost { get; private set; }
     }
 
     public sealed class NetworkSession : IDisposable
@@ -581,8 +578,7 @@ namespace Microsoft.Xna.Framework.Net
             Peer next = peers.Values.First();
             hostPeerId = next.Id;
             Rebuild();
-            NetworkGamer newHost = hostGamer;
-            events.Add(() => { EventHandler<HostChangedEventArgs> h = HostChanged; if (h != null) h(this, new HostChangedEventArgs(oldHost, newHost)); });
+            events.Add(() => { EventHandler<HostChangedEventArgs> h = HostChanged; if (h != null) h(this, new HostChangedEventArgs(oldHost)); });
             foreach (NetworkGamer g in old.Gamers) RaiseLeft(g);
             rejoinGen++;
             if (next == me)
@@ -742,8 +738,7 @@ namespace Microsoft.Xna.Framework.Net
             peers = fresh;
             hostPeerId = newHostId;
             Rebuild();
-            NetworkGamer newHost = hostGamer;
-            if (hostMoved) events.Add(() => { EventHandler<HostChangedEventArgs> h = HostChanged; if (h != null) h(this, new HostChangedEventArgs(oldHost, newHost)); });
+            if (hostMoved) events.Add(() => { EventHandler<HostChangedEventArgs> h = HostChanged; if (h != null) h(this, new HostChangedEventArgs(oldHost)); });
             foreach (NetworkGamer g in old.Values) RaiseLeft(g);
         }
 

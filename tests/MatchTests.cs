@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using MooXna.MooNet;
 using Xunit;
 
@@ -78,6 +81,100 @@ namespace MooXna.Tests
             {
                 MooSettings.numMinimumPlayers = 5;
                 fixture.LeaveMatch();
+            }
+        }
+
+        [Fact]
+        public void AWonRoundAddsAWinAndTheFirstWinMoochievementThatBothSurviveSaveAndLoad()
+        {
+            MooSettings.Stat.stats[(int)MooSettings.StatType.Wins].value = 0;
+            MooSettings.Cheevo.cheevos[(int)MooSettings.CheevoType.Wins1].enabled = false;
+            MooSettings.scoreLimit = 100;
+            Host(MooSettings.GameTypes.Free_For_All, 2);
+            try
+            {
+                fixture.Run(() => MooSettings.MooProfiles[0].player.score = 100);
+                fixture.Frames(1);
+
+                Assert.Equal(1, MooSettings.Stat.stats[(int)MooSettings.StatType.Wins].value);
+                Assert.True(MooSettings.Cheevo.cheevos[(int)MooSettings.CheevoType.Wins1].enabled);
+                Assert.Equal(MooSettings.CheevoType.Wins1, Main.cheevoPromptType);
+
+                fixture.Run(() =>
+                {
+                    MooSettings.save();
+                    MooSettings.Stat.stats[(int)MooSettings.StatType.Wins].value = 0;
+                    MooSettings.Cheevo.cheevos[(int)MooSettings.CheevoType.Wins1].enabled = false;
+                    MooSettings.load();
+                });
+
+                Assert.Equal(1, MooSettings.Stat.stats[(int)MooSettings.StatType.Wins].value);
+                Assert.True(MooSettings.Cheevo.cheevos[(int)MooSettings.CheevoType.Wins1].enabled);
+            }
+            finally
+            {
+                MooSettings.scoreLimit = 1000;
+                fixture.LeaveMatch();
+            }
+        }
+
+        /// <summary>The platform's safe area, noting the viewport each call is made in.</summary>
+        private class ViewportRecorder : MooXna.MooPlatforms.MooConsolePrefs
+        {
+            public readonly List<Rectangle> Viewports = new List<Rectangle>();
+
+            public override Rectangle getTileSafe(SpriteBatch graphicsSpriteBatch)
+            {
+                Viewports.Add(graphicsSpriteBatch.GraphicsDevice.Viewport.Bounds);
+                return base.getTileSafe(graphicsSpriteBatch);
+            }
+        }
+
+        [Fact]
+        public void TwoLocalPlayersEachDrawInTheirOwnHalfOfTheScreen()
+        {
+            fixture.Run(() =>
+            {
+                Gamer.SignedInGamers.SignIn(new SignedInGamer("Second", PlayerIndex.Two));
+                Main.MooConsoleSettings.addControllerOption(MooSettings.ControllerOptions.Gamepad2);
+            });
+            Host(MooSettings.GameTypes.Free_For_All, 2);
+            ViewportRecorder recorder = new ViewportRecorder();
+            Rectangle full = Rectangle.Empty;
+            try
+            {
+                Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Two }, MooSettings.MooProfiles.Take(2).Select(p => p.player.playerIndex));
+
+                fixture.Run(() =>
+                {
+                    MooXna.MooPlatforms.MooConsolePrefs platform = Main.MooConsoleSettings;
+                    SpriteBatch batch = new SpriteBatch(Main.graphicsDeviceManager.GraphicsDevice);
+                    // The match's own threads go on using the session through the recorder.
+                    recorder.session = platform.session;
+                    Main.MooConsoleSettings = recorder;
+                    try
+                    {
+                        full = Main.graphicsDeviceManager.GraphicsDevice.Viewport.Bounds;
+                        batch.Begin();
+                        Main.theGame.Draw(new GameTime(), batch, Main.graphicsDeviceManager);
+                        batch.End();
+                    }
+                    finally
+                    {
+                        Main.MooConsoleSettings = platform;
+                        batch.Dispose();
+                    }
+                });
+
+                Rectangle top = new Rectangle(full.X, full.Y, full.Width, full.Height / 2);
+                Rectangle bottom = new Rectangle(full.X, full.Y + full.Height / 2, full.Width, full.Height / 2);
+                Assert.Equal(new[] { top, bottom }, recorder.Viewports);
+            }
+            finally
+            {
+                fixture.LeaveMatch();
+                fixture.Run(() => Main.MooConsoleSettings.removeControllerOption(MooSettings.ControllerOptions.Gamepad2));
+                MooSettings.boolShowScores = true;
             }
         }
 

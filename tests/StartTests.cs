@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace MooXna.Tests
@@ -59,6 +60,73 @@ namespace MooXna.Tests
             Assert.False(MooSettings.boolPews);
             Assert.Equal(MooSettings.PlayerModels.Wombat, MooSettings.MooProfiles[0].playerModel);
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(fixture.StorageFolder, "AMMO", "settings.xml")));
+        }
+
+        /// <summary>Selects a menu entry with Enter, through the menu's own update.</summary>
+        private static void Select(string option)
+        {
+            Main.MooMenu.selectedOption = option;
+            Main.elapsedKeystrokeMS = 300;
+            Main.previousKeyboardState = new KeyboardState();
+            Main.currentKeyboardState = new KeyboardState(Keys.Enter);
+            Main.theMenu.Update(new GameTime(), MooSettings.MooProfiles[0]);
+        }
+
+        [Fact]
+        public void CreditsShowTheCreditsFileAndStatsShowThePlayersStats()
+        {
+            fixture.JoinKeyboardPlayer();
+            string credits = null, stats = null;
+            fixture.Run(() =>
+            {
+                try
+                {
+                    Select("info_credits");
+                    credits = Main.MooMenu.whichmenu + ":" + Main.MooMenu.creditsContent;
+                    Select("credits_back");
+                    Select("info_stats");
+                    stats = Main.MooMenu.whichmenu + ":" + Main.MooMenu.creditsContent;
+                }
+                finally
+                {
+                    Main.MooMenu.whichmenu = "main";
+                }
+            });
+
+            Assert.Equal("credits:" + System.IO.File.ReadAllText("credits.txt"), credits);
+            Assert.StartsWith("stats:", stats);
+            Assert.Contains("\nKills:    " + MooSettings.Stat.stats[(int)MooSettings.StatType.Kills].value, stats);
+        }
+
+        [Fact]
+        public void ExitInTheTrialShowsTheUpsellWhoseQuitExitsTheGame()
+        {
+            fixture.JoinKeyboardPlayer();
+            bool quitOffered = false;
+            Main.MooMenu.KeyboardWaitingStates prompt = Main.MooMenu.KeyboardWaitingStates.none;
+            Main.MooGameState afterQuit = Main.MooGameState.gameMenu;
+            fixture.Run(() =>
+            {
+                try
+                {
+                    Select("main_exit");
+                    prompt = Main.MooMenu.keyboardWaitingState;
+                    quitOffered = Main.errorQuit;
+                    Main.MooMenu.clearError();
+                    afterQuit = Main.currentGameState;
+                }
+                finally
+                {
+                    // Back to the menu before the next frame, which would otherwise exit the game.
+                    Main.currentGameState = Main.MooGameState.gameMenu;
+                    Main.errorQuit = false;
+                    Main.MooMenu.clearError();
+                }
+            });
+
+            Assert.Equal(Main.MooMenu.KeyboardWaitingStates.error, prompt);
+            Assert.True(quitOffered);
+            Assert.Equal(Main.MooGameState.exiting, afterQuit);
         }
     }
 }
