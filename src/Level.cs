@@ -261,10 +261,10 @@ namespace MooXna
         public void DrawMiniMap(SpriteBatch theSpriteBatch, Player localPlayer, bool boolMessedUp,float tempMulti)
         {
             //map is 500 wide and 200, so the tiles are 500/col and 200/row
-            double tileWidthMini = 500f*tempMulti/ (MapData[0].GetUpperBound(0));
-            double tileHeightMini = 200f *tempMulti/ (MapData.GetUpperBound(0));
-            int miniX = (int)(Main.viewTileSafeAreaLocal.Right - (MapData[0].GetUpperBound(0)) * tileWidthMini);
-            int miniY = (int)(Main.viewTileSafeAreaLocal.Bottom - (MapData.GetUpperBound(0)) * tileHeightMini);
+            double tileWidthMini = 500f*tempMulti/ (MapData[0].Length);
+            double tileHeightMini = 200f *tempMulti/ (MapData.Length);
+            int miniX = (int)(Main.viewTileSafeAreaLocal.Right - (MapData[0].Length) * tileWidthMini);
+            int miniY = (int)(Main.viewTileSafeAreaLocal.Bottom - (MapData.Length) * tileHeightMini);
 
             int miniPrevious = -1;
             int miniCurrent = -1;

@@ -326,12 +326,12 @@ namespace MooXna
             }
 
             // When the hurt timer runs out while fire time remains, the state moves to OnFire. It
-            // writes the backing field directly, so no status-changed flag is raised for this
-            // change.
+            // writes the backing field directly, so it raises the status-changed flag itself.
             if (currentLife == LifeState.TakingDamage && delayHurtTime <= 0 && delayFireTime > 0)
             {
                 sprite.animationFire = true;
                 pCurrentLife = LifeState.OnFire;
+                boolStatusChangedSinceUpdate = true;
             }
             else if (currentLife == LifeState.TakingDamage && delayHurtTime <= 0)
             {

@@ -1411,7 +1411,10 @@ namespace MooXna
                 if (settingsFile.Exists)
                 {
                     FileStream settingsStream = settingsFile.OpenRead();
-                    settingsDocument.Load(settingsStream);
+                    // A malformed or cut-off file loads nothing, so every field keeps its value
+                    // and the file and storage are still closed below.
+                    try { settingsDocument.Load(settingsStream); }
+                    catch { }
                     XmlNode settingsNode = settingsDocument.SelectSingleNode("gameSettings");
 
                     try { stringUsername = new StringBuilder(settingsNode.SelectSingleNode("username").InnerText); }

@@ -50,8 +50,8 @@ namespace MooXna
 
             // Files are named from the same pair, for example mapdata_GrassyFort.map.txt; a
             // missing file throws.
-            System.IO.TextReader tr1 = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.map.txt", palleteName, mapName));
-            System.IO.TextReader tr2 = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.bounds.txt", palleteName, mapName));
+            using (System.IO.TextReader tr1 = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.map.txt", palleteName, mapName)))
+            using (System.IO.TextReader tr2 = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.bounds.txt", palleteName, mapName)))
             for (int y = 0; y < map_MapHeight; y++)
             {
                 MapData[y] = new Int16[map_MapWidth];

@@ -59,7 +59,14 @@ namespace MooXna.Tests
             Assert.Equal(3, MooSettings.volumeMusic);
             Assert.False(MooSettings.boolPews);
             Assert.Equal(MooSettings.PlayerModels.Wombat, MooSettings.MooProfiles[0].playerModel);
-            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(fixture.StorageFolder, "AMMO", "settings.xml")));
+            string settingsFile = System.IO.Path.Combine(fixture.StorageFolder, "AMMO", "settings.xml");
+            Assert.True(System.IO.File.Exists(settingsFile));
+
+            // A cut-off file keeps the settings in place instead of stopping the game.
+            System.IO.File.WriteAllText(settingsFile, "<?xml version=\"1.0\" encoding=\"utf-8\"?><gameSettings><volumeMusic>5</volu");
+            fixture.Run(() => MooSettings.load());
+            Assert.Equal(3, MooSettings.volumeMusic);
+            fixture.Run(() => MooSettings.save());
         }
 
         /// <summary>Selects a menu entry with Enter, through the menu's own update.</summary>

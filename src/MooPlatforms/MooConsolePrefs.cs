@@ -113,8 +113,10 @@ namespace MooXna.MooPlatforms
             // Otherwise this throws during content load.
             FileInfo file = new FileInfo("version.xml");
             XmlDocument manifestDocument = new XmlDocument();
-            FileStream reader = file.OpenRead();
-            manifestDocument.Load(reader);
+            using (FileStream reader = file.OpenRead())
+            {
+                manifestDocument.Load(reader);
+            }
 
             MooSettings.buildMajor = int.Parse(manifestDocument.SelectSingleNode("application").SelectSingleNode("version").SelectSingleNode("major").InnerText);
             MooSettings.buildMinor = int.Parse(manifestDocument.SelectSingleNode("application").SelectSingleNode("version").SelectSingleNode("minor").InnerText);
