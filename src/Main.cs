@@ -267,10 +267,10 @@ namespace MooXna
                                     MooSettings.selectedMap = 0;
                                 }
 
-                                // This applies to the non-coop level list. With five multiplayer
-                                // levels, an index of 3 or more wraps to 0, and a lower index
-                                // advances by one.
-                                if (theGame.gameType != MooSettings.GameTypes.Coop && MooSettings.selectedMap >= listMultiPlayerLevels.Length - 1)
+                                // Otherwise the non-coop level list applies. With five multiplayer
+                                // levels, an index of 4 or more wraps to 0, and a lower index of
+                                // either list advances by one.
+                                else if (theGame.gameType != MooSettings.GameTypes.Coop && MooSettings.selectedMap >= listMultiPlayerLevels.Length - 1)
                                 {
                                     MooSettings.selectedMap = 0;
                                 }
@@ -1126,7 +1126,7 @@ namespace MooXna
                         else if (value == "credits")
                         {
                             // The file is read again every time the credits open.
-                            creditsContent = File.OpenText("credits.txt").ReadToEnd();
+                            creditsContent = File.ReadAllText("credits.txt");
                             // The scroll starts just below the screen, in unscaled units. Draw
                             // multiplies back by DisplayMultiplierReverse.
                             creditsYposition = Main.graphicsDeviceManager.PreferredBackBufferHeight / MooSettings.DisplayMultiplierReverse;

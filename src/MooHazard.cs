@@ -11,7 +11,7 @@ namespace MooXna
         public int hazardID;
         public int ownerid;
         /// <summary>
-        /// The order of the members matters: spawn casts a random int to this enum.
+        /// The order of the members matters: the hazard packet sends the type as an int.
         /// </summary>
         public enum hazardType { explosiveBarrel, mooHole }
         hazardType pType;
@@ -55,15 +55,15 @@ namespace MooXna
 
         public static void add(Microsoft.Xna.Framework.Vector2 tempV, hazardType tempType, int ownerID, Sprite.Directions tempDir)
         {
-            // Skip ids already taken, for example ones added from packets with their own ids.
-            incrementingKey += 1;
-            while (hazards.ContainsKey(incrementingKey))
-            {
-                incrementingKey += 1;
-                
-            }
             lock (hazards)
             {
+                // Skip ids already taken, for example ones added from packets with their own ids.
+                incrementingKey += 1;
+                while (hazards.ContainsKey(incrementingKey))
+                {
+                    incrementingKey += 1;
+                    
+                }
                 hazards.Add(incrementingKey, new MooHazard(incrementingKey, tempV, tempType, ownerID,tempDir));
                 List<int> keyList = new List<int>();
                 foreach (KeyValuePair<int, MooHazard> kvp in hazards)
@@ -224,9 +224,8 @@ namespace MooXna
 
         public void spawn()
         {
-            // Next(7) can return values beyond the two enum members; those leave the sprite
-            // animation unchanged but still store the value.
-            this.type = (hazardType)Main.randomizer.Next(7);
+            // A respawned hazard keeps its type, so its pair still finds its partner.
+            this.type = pType;
             currentLife = LifeState.Active;
         }
         public static MooHazard getHazard(int tempID, Microsoft.Xna.Framework.Vector2 tempv, hazardType temptype, int owner, Sprite.Directions tempDir)

@@ -1033,9 +1033,8 @@ namespace MooXna
 
         #region Method: findNextWeapon
         /// <summary>
-        /// Steps forward, wrapping to Orange after the last slot. The skip test looks at
-        /// currentWeapon, not x: while Orange is held, the next slot is returned even if it is
-        /// empty.
+        /// Steps forward, wrapping to Orange after the last slot, and skips weapons with no ammo or
+        /// that can't be selected. Orange itself is always returned, so the search ends there.
         /// </summary>
         protected int findNextWeapon(int x)
         {
@@ -1048,7 +1047,7 @@ namespace MooXna
                 x++;
             }
 
-            if ((currentWeapon != (int)MooSettings.WeaponTypes.Orange) && ((weapons[x].ammo == 0) || (!weapons[x].boolSelectable)))
+            if ((x != (int)MooSettings.WeaponTypes.Orange) && ((weapons[x].ammo == 0) || (!weapons[x].boolSelectable)))
             {
                 return findNextWeapon(x);
 
@@ -1424,11 +1423,16 @@ namespace MooXna
                             MooSettings.Stat.publishStat(this.playerID, MooSettings.StatType.Suicides, 1);
                         }
                     }
-                    if (Main.theGame.boolIsServer)
+                    // An invulnerable player only bounces; the others were killed above or were
+                    // dead already, and are hidden.
+                    if (currentLife != LifeState.Invulnerable)
                     {
-                        MooEffect.AddSynchronized((int)sprite.Position.X, (int)sprite.Position.Y, MooEffect.Types.sound, "noooooo", Color.White);
+                        if (Main.theGame.boolIsServer)
+                        {
+                            MooEffect.AddSynchronized((int)sprite.Position.X, (int)sprite.Position.Y, MooEffect.Types.sound, "noooooo", Color.White);
+                        }
+                        currentLife = LifeState.Invisible;
                     }
-                    currentLife = LifeState.Invisible;
                 }
             }
         }

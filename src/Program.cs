@@ -48,9 +48,9 @@ namespace MooXna
                 }
                 catch (Exception e)
                 {
-                    // If blasting fails, this recursive set blasts again; a blaster that always
-                    // throws would recurse without end.
-                    debugMessage = "Error on blasting debug message:\n" + e.ToString();
+                    // If blasting fails, the failure only goes to the console, so it is not
+                    // blasted again.
+                    Console.WriteLine("Error on blasting debug message:\n" + e.ToString());
                 }
             }
         }

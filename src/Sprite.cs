@@ -645,9 +645,10 @@ namespace MooXna
             elapsedFrameAnimationTime += elapsed;
             elapsedTotalAnimationTime += elapsed;
             doParticles(elapsed);
-            // Single-frame animations never advance here. Their lifetime shows up only through
-            // elapsedTotalAnimationTime in getOpacity and Destination.
-            if (animationNumFrames > 1 && (elapsedFrameAnimationTime > animationFrameDuration ))
+            // Single-frame animations never advance here, but one with a next animation chains to
+            // it. Their lifetime shows up only through elapsedTotalAnimationTime in getOpacity and
+            // Destination.
+            if ((animationNumFrames > 1 || pNextAnimation != Animations.none) && (elapsedFrameAnimationTime > animationFrameDuration ))
             {
                 // On the last frame, this waits until the whole animation has run
                 // animationTotalDuration before it loops or chains. With a total of 0 the check is

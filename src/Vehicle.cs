@@ -600,7 +600,7 @@ namespace MooXna
                     // the ground, and upward thrust that burns fuel while jump is held.
                     if (airborne)
                     {
-                        if (this.occupierPlayerID >= 0)
+                        if (this.occupierPlayerID >= 0 || sprite.vX != 0)
                             this.currentAction = MooEntity.ActionStates.moving;
                         else
                             this.currentAction = MooEntity.ActionStates.stopped;
@@ -796,10 +796,9 @@ namespace MooXna
                     {
                         if (tempKey.Value.currentLife != MooEntity.LifeState.Invulnerable && tempKey.Value.currentLife != MooEntity.LifeState.Invisible)
                         {
-                            sprite.vX = MooEntity.collision(sprite.vX, mass, tempKey.Value.sprite.vX, tempKey.Value.mass);
-                            // This reads the vX that collision() just wrote, not the speed before
-                            // impact.
+                            // This reads the speed before impact, before collision() writes vX.
                             double tempVX = MooEntity.collisionB(this.sprite.vX, mass, tempKey.Value.sprite.vX, tempKey.Value.mass);
+                            sprite.vX = MooEntity.collision(sprite.vX, mass, tempKey.Value.sprite.vX, tempKey.Value.mass);
 
                             int blah = (int)(Math.Abs(tempVX) / 2000 * 100);
 

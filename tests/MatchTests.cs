@@ -63,6 +63,115 @@ namespace MooXna.Tests
         }
 
         [Fact]
+        public void ACoopRoundEndStaysOnTheOnlyCoopLevel()
+        {
+            Host(MooSettings.GameTypes.Coop, 2);
+            try
+            {
+                fixture.Run(() => Main.currentGameState = Main.MooGameState.inGameDecided);
+
+                Assert.Equal(0, MooSettings.selectedMap);
+            }
+            finally
+            {
+                fixture.LeaveMatch();
+            }
+        }
+
+        [Fact]
+        public void ARespawnedMooHoleKeepsItsTypeAndItsPartner()
+        {
+            Host(MooSettings.GameTypes.Free_For_All, 2);
+            try
+            {
+                fixture.Run(() =>
+                {
+                    MooHazard.add(new Vector2(1, 1), MooHazard.hazardType.mooHole, 0, Sprite.Directions.Up);
+                    MooHazard.add(new Vector2(3, 1), MooHazard.hazardType.mooHole, 0, Sprite.Directions.Up);
+                    MooHazard hole = MooHazard.hazards.Values.First();
+                    for (int i = 0; i < 20; i++)
+                    {
+                        hole.doEffect(null);
+                        hole.Update(31);
+
+                        Assert.Equal(MooEntity.LifeState.Active, hole.currentLife);
+                        Assert.Equal(MooHazard.hazardType.mooHole, hole.type);
+                        Assert.NotNull(hole.destinationHazard);
+                    }
+                });
+            }
+            finally
+            {
+                fixture.LeaveMatch();
+            }
+        }
+
+        [Fact]
+        public void FallingOutOfTheMapKillsAPlayerButAnInvulnerableOneOnlyBounces()
+        {
+            Host(MooSettings.GameTypes.Free_For_All, 2);
+            try
+            {
+                fixture.Run(() =>
+                {
+                    Player bot = MooGame.playerDictionary.Values.First(p => p.playerType == MooSettings.PlayerTypes.Bot);
+                    Vector2 belowTheMap = new Vector2(128, Main.theGame.currentLevel.map_MapHeight * 64);
+
+                    bot.currentLife = MooEntity.LifeState.Invulnerable;
+                    bot.sprite.Position = belowTheMap;
+                    bot.Update(0.02);
+                    Assert.Equal(MooEntity.LifeState.Invulnerable, bot.currentLife);
+
+                    bot.currentLife = MooEntity.LifeState.Active;
+                    bot.sprite.Position = belowTheMap;
+                    bot.Update(0.02);
+                    Assert.Equal(MooEntity.LifeState.Invisible, bot.currentLife);
+                });
+            }
+            finally
+            {
+                fixture.LeaveMatch();
+            }
+        }
+
+        [Fact]
+        public void ACarRunningOverAPlayerLaunchesItWithTheSpeedBeforeImpact()
+        {
+            Host(MooSettings.GameTypes.Free_For_All, 2);
+            try
+            {
+                fixture.Run(() =>
+                {
+                    Vehicle car = MooGame.vehicles.Cast<Vehicle>().First(v => v is vehiclePinkCar);
+                    Player bot = MooGame.playerDictionary.Values.First(p => p.playerType == MooSettings.PlayerTypes.Bot);
+                    bot.currentLife = MooEntity.LifeState.Active;
+                    bot.sprite.Position = car.sprite.Position;
+                    bot.sprite.vX = 0;
+                    car.sprite.vX = 1000;
+
+                    car.Update(0.001);
+
+                    Assert.Equal(0.707 * MooEntity.collisionB(1000, car.mass, 0, bot.mass), bot.sprite.vX, 6);
+                });
+            }
+            finally
+            {
+                fixture.LeaveMatch();
+            }
+        }
+
+        [Fact]
+        public void AOneFrameHurtAnimationReturnsToTheNormalOne()
+        {
+            Sprite sprite = new Sprite(new Rectangle(0, 0, 128, 128), new Rectangle(0, 0, 128, 128), 256, 256);
+            sprite.currentAnimation = Sprite.Animations.snippyHurt;
+
+            sprite.doAnimation(1.1);
+
+            Assert.Equal(Sprite.Animations.snippyNormal, sprite.currentAnimation);
+        }
+
+        [Fact]
         public void BotsFillToTheMinimumAndLeaveWhenItDrops()
         {
             Host(MooSettings.GameTypes.Free_For_All, 4);

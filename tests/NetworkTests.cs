@@ -110,6 +110,28 @@ namespace MooXna.Tests
             }
         }
 
+        [Fact]
+        public void HostingWithoutAnnouncingMakesASessionThatTheBrowserDoesNotList()
+        {
+            MooSettings.boolAnnounce = false;
+            fixture.Run(() =>
+            {
+                Main.currentGameState = Main.MooGameState.inGame;
+                Main.theGame = new MooGameServer();
+            });
+            try
+            {
+                Assert.True(WaitFor(() => Main.MooConsoleSettings.session != null));
+                Assert.False(MooGame.theMooSession.boolOffline);
+                Assert.Equal(0, NetworkSession.Find(NetworkSessionType.SystemLink, new[] { new SignedInGamer("Joiner", PlayerIndex.One) }, BuildProperties()).Count);
+            }
+            finally
+            {
+                MooSettings.boolAnnounce = true;
+                fixture.LeaveMatch();
+            }
+        }
+
         private static NetworkSession HostPeer(CancellationTokenSource stop)
         {
             NetworkSession host = NetworkSession.Create(NetworkSessionType.SystemLink, new[] { new SignedInGamer("Hoster", PlayerIndex.One) }, 12, 0, BuildProperties());

@@ -13,13 +13,13 @@ namespace MooXna.MooNet
         }
         
         /// <summary>
-        /// Creates a session as host. When boolAnnounce is set, all slots go to the max-gamers
-        /// count; otherwise they go to the private-slot count, so the session is not offered to
-        /// open matchmaking.
+        /// Creates a session as host. All slots go to the max-gamers count; when boolAnnounce is
+        /// not set, they are all private slots too, so the session is not offered to open
+        /// matchmaking.
         /// </summary>
         public void Host()
         {
-            int bufferMax = 0;
+            int bufferMax = MooSettings.numMaxPlayers;
             int bufferLess = 0;
 
             if (MooSettings.boolAnnounce)
@@ -260,7 +260,8 @@ namespace MooXna.MooNet
                         NetworkGamer sender;
                         localGamer.ReceiveData(MooMessage.pReader, out sender);
 
-                        if (!sender.IsLocal)
+                        // The sender is null when that gamer has already left the session.
+                        if (sender != null && !sender.IsLocal)
                         {
                             localChange = true;
                             Main.theGame.handlePacket(new MooMessage(sender));
