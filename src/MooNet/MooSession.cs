@@ -19,7 +19,7 @@ namespace MooXna.MooNet
         /// </summary>
         public void Host()
         {
-            int bufferMax = MooSettings.numMaxPlayers;
+            int bufferMax = 0;
             int bufferLess = 0;
 
             if (MooSettings.boolAnnounce)
@@ -28,6 +28,7 @@ namespace MooXna.MooNet
             }
             else
             {
+                bufferMax = MooSettings.numMaxPlayers;
                 bufferLess = MooSettings.numMaxPlayers;
             }
             NetworkSessionProperties sessionProperties = new NetworkSessionProperties();
