@@ -115,7 +115,7 @@ namespace MooXna.Tests
                 fixture.Run(() =>
                 {
                     Player bot = MooGame.playerDictionary.Values.First(p => p.playerType == MooSettings.PlayerTypes.Bot);
-                    Vector2 belowTheMap = new Vector2(128, Main.theGame.currentLevel.map_MapHeight * 64);
+                    Vector2 belowTheMap = new Vector2(128, Main.theGame.currentLevel.map_MapHeight * 64 + 256);
 
                     bot.currentLife = MooEntity.LifeState.Invulnerable;
                     bot.sprite.Position = belowTheMap;
