@@ -384,6 +384,8 @@ namespace MooXna
                         Packets.ping.Bind(m);
                         return;
                     case Packets.PacketType.requestServerInfo:
+                        // Players before packets, the order that sendServerUpdates takes.
+                        lock (Program.lockPlayers)
                         lock (Program.lockWritePackets)
                         {
                             sendPacketToClient(Packets.serverInfo.Encode(), m, NetworkObject.MooChannel.Unreliable);

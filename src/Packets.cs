@@ -138,6 +138,7 @@ namespace MooXna
             try
             {
                tempPlayerIDS = new List<int>();
+               lock (Program.lockPlayers)
                foreach (var temp in MooGame.playerDictionary.Keys)
                   tempPlayerIDS.Add(temp);
             }
@@ -145,6 +146,7 @@ namespace MooXna
             {
                Program.debugMessage = "Error copying players to serverinfo (First time)";
                tempPlayerIDS = new List<int>();
+               lock (Program.lockPlayers)
                foreach (var temp in MooGame.playerDictionary.Keys)
                   tempPlayerIDS.Add(temp);
             }
