@@ -182,7 +182,7 @@ namespace MooXna
         public void Draw(SpriteBatch theSpriteBatch, double elapsed, bool boolMessedUp, Vector2 pointBG)
         {
             
-            if (Main.tempZoomIndex > 1) {
+            if (Main.cameraZoom > 1) {
               
                     theSpriteBatch.End();
 
@@ -199,12 +199,12 @@ namespace MooXna
             int tileRowYmod;
 
             int tileColumnXMap =(int)Math.Floor(Main.CameraPos.Left/ (tileWidth * 1.0));
-            tileColumnXMod= (int)Math.Ceiling(Main.CameraPos.Right/ (tileWidth*Main.tempZoomIndex * 1.0));
+            tileColumnXMod= (int)Math.Ceiling(Main.CameraPos.Right/ (tileWidth*Main.cameraZoom * 1.0));
 
 
             int tileRowYMap = (int)Math.Floor(Main.CameraPos.Top / (tileHeight * 1.0));
 
-            tileRowYmod =(int)Math.Ceiling(Main.CameraPos.Bottom / (tileHeight *Main.tempZoomIndex * 1.0));
+            tileRowYmod =(int)Math.Ceiling(Main.CameraPos.Bottom / (tileHeight *Main.cameraZoom * 1.0));
 
             int tileColumnXWid = (int)Math.Ceiling(Main.CameraPos.Right/ (tileWidth * 1.0));
             int tileRowYHt = (int)Math.Ceiling(Main.CameraPos.Bottom / (tileHeight * 1.0));
@@ -249,7 +249,7 @@ namespace MooXna
 
                 }
             }
-            if (Main.tempZoomIndex > 1)
+            if (Main.cameraZoom > 1)
             {
                 theSpriteBatch.End();
                 theSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
@@ -263,8 +263,8 @@ namespace MooXna
             //map is 500 wide and 200, so the tiles are 500/col and 200/row
             double tileWidthMini = 500f*tempMulti/ (MapData[0].Length);
             double tileHeightMini = 200f *tempMulti/ (MapData.Length);
-            int miniX = (int)(Main.viewTileSafeAreaLocal.Right - (MapData[0].Length) * tileWidthMini);
-            int miniY = (int)(Main.viewTileSafeAreaLocal.Bottom - (MapData.Length) * tileHeightMini);
+            int miniX = (int)(Main.viewTitleSafeAreaLocal.Right - (MapData[0].Length) * tileWidthMini);
+            int miniY = (int)(Main.viewTitleSafeAreaLocal.Bottom - (MapData.Length) * tileHeightMini);
 
             int miniPrevious = -1;
             int miniCurrent = -1;

@@ -63,11 +63,11 @@ namespace MooXna
                 return new GameTime(gameTimeTotal, gameTimeChange);
             }
         }
-        public static Rectangle viewTileSafeArea = new Rectangle();
-        public static Rectangle viewTileSafeAreaLocal = new Rectangle();
+        public static Rectangle viewTitleSafeArea = new Rectangle();
+        public static Rectangle viewTitleSafeAreaLocal = new Rectangle();
         public static MooSettings.CheevoType cheevoPromptType;
         public static Rectangle CameraPos = new Rectangle();
-        public static float tempZoomIndex;
+        public static float cameraZoom;
         public static GraphicsDeviceManager graphicsDeviceManager;
         public static ContentManager graphicsContentManager;
         private static int pCurrentslide = 0;
@@ -169,7 +169,7 @@ namespace MooXna
             CameraPos = new Rectangle((int)tempX, (int)tempY, graphicsDeviceManager.GraphicsDevice.Viewport.Width, graphicsDeviceManager.GraphicsDevice.Viewport.Height);
             // CameraRender uses this zoom, so it must be set together with CameraPos before any
             // rendering.
-            tempZoomIndex = tempPlayer.zoomIndex;
+            cameraZoom = tempPlayer.zoomIndex;
         }
         /// <summary>
         /// Positions are floored and sizes ceilinged so that neighbouring tiles overlap rather than
@@ -179,10 +179,10 @@ namespace MooXna
         public static Rectangle CameraRender(Rectangle rectToModify)
         {
             return new Rectangle(
-                (int)Math.Floor((double)((rectToModify.X - CameraPos.X) * tempZoomIndex)),
-                (int)Math.Floor((double)((rectToModify.Y - CameraPos.Y) * tempZoomIndex)),
-                (int)Math.Ceiling((double)(rectToModify.Width * tempZoomIndex)),
-                (int)Math.Ceiling((double)(rectToModify.Height * tempZoomIndex)));
+                (int)Math.Floor((double)((rectToModify.X - CameraPos.X) * cameraZoom)),
+                (int)Math.Floor((double)((rectToModify.Y - CameraPos.Y) * cameraZoom)),
+                (int)Math.Ceiling((double)(rectToModify.Width * cameraZoom)),
+                (int)Math.Ceiling((double)(rectToModify.Height * cameraZoom)));
         }
         /// <summary>
         /// The position is zoomed like CameraRender, but the size is kept in screen pixels. Use it
@@ -191,8 +191,8 @@ namespace MooXna
         public static Rectangle CameraRenderNoZoom(Rectangle rectToModify)
         {
             return new Rectangle(
-                (int)Math.Floor((double)((rectToModify.X - CameraPos.X) * tempZoomIndex)),
-                (int)Math.Floor((double)((rectToModify.Y - CameraPos.Y) * tempZoomIndex)),
+                (int)Math.Floor((double)((rectToModify.X - CameraPos.X) * cameraZoom)),
+                (int)Math.Floor((double)((rectToModify.Y - CameraPos.Y) * cameraZoom)),
                 (int)Math.Ceiling((double)(rectToModify.Width * 1f)),
                 (int)Math.Ceiling((double)(rectToModify.Height * 1f)));
         }
@@ -936,7 +936,7 @@ namespace MooXna
                 // This is frame time, not logic time. The intro timeline therefore advances even
                 // when logic is paused.
                 elapsedPressStart += (float)gameTime.ElapsedGameTime.TotalSeconds;
-                viewTileSafeArea = MooConsoleSettings.getTileSafe(graphicsSpriteBatch);
+                viewTitleSafeArea = MooConsoleSettings.getTitleSafe(graphicsSpriteBatch);
                 // The multipliers scale the UI by width plus height. Example: 1280x720 gives 2000,
                 // so DisplayMultiplier is 2000/1120 ≈ 1.79 and DisplayMultiplierReverse is
                 // 2000/3000 ≈ 0.67. At 640x480 the sum is 1120, which gives 1 and ≈ 0.37.
@@ -2023,24 +2023,24 @@ namespace MooXna
                 colorHighlightShadow = new Color(0, 0, 0, 255);
             }
             /// <summary>
-            /// The profile text is drawn twice, black 1 px offset then white, in the tile-safe
+            /// The profile text is drawn twice, black 1 px offset then white, in the title-safe
             /// corner at UI scale.
             /// </summary>
             public void DrawNerdPoints(SpriteBatch tsb, GameTime gameTime)
             {
                 string theString = MooSettings.Stat.Profile();
                 
-                tsb.DrawString(Main.fontSmall, theString, new Vector2(Main.viewTileSafeArea.X + 1, Main.viewTileSafeArea.Y + 1), Color.Black, 0, new Vector2(), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
-                tsb.DrawString(Main.fontSmall, theString, new Vector2(Main.viewTileSafeArea.X, Main.viewTileSafeArea.Y), Color.White, 0, new Vector2(), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
+                tsb.DrawString(Main.fontSmall, theString, new Vector2(Main.viewTitleSafeArea.X + 1, Main.viewTitleSafeArea.Y + 1), Color.Black, 0, new Vector2(), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
+                tsb.DrawString(Main.fontSmall, theString, new Vector2(Main.viewTitleSafeArea.X, Main.viewTitleSafeArea.Y), Color.White, 0, new Vector2(), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
             }
             public static void drawError(SpriteBatch tsb)
             {
                 string theString = errorMessage;
                 SpriteFont fontA = Main.fontMedium;
                 SpriteFont fontB = Main.fontMediumBold;
-                // The box is the message measured at UI scale and centred in the tile-safe area.
+                // The box is the message measured at UI scale and centred in the title-safe area.
                 // Its height then grows by one bold line to make room for the buttons below.
-                Rectangle tempError = new Rectangle(Main.viewTileSafeArea.Center.X - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X / 2), Main.viewTileSafeArea.Center.Y - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).Y / 2)
+                Rectangle tempError = new Rectangle(Main.viewTitleSafeArea.Center.X - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X / 2), Main.viewTitleSafeArea.Center.Y - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).Y / 2)
                 , (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X), (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).Y));
                 int tempHeight = tempError.Bottom;
                 Color tempColor  = colorHighlight;
@@ -2054,7 +2054,7 @@ namespace MooXna
 
                 // The buttons are centred as icon plus label. Each icon is a square as wide as the
                 // label's line height.
-                int tempDrawX = Main.viewTileSafeArea.Center.X - (int)((fontB.MeasureString("Continue").X + (int)(fontB.MeasureString("Continue").Y * MooSettings.DisplayMultiplierReverse)) / 2 * MooSettings.DisplayMultiplierReverse);
+                int tempDrawX = Main.viewTitleSafeArea.Center.X - (int)((fontB.MeasureString("Continue").X + (int)(fontB.MeasureString("Continue").Y * MooSettings.DisplayMultiplierReverse)) / 2 * MooSettings.DisplayMultiplierReverse);
                 int tempDrawXIcon = tempDrawX - (int)(5 * MooSettings.DisplayMultiplierReverse);
                 int tempDrawYIcon = tempHeight;            
                 string theLabel = "Buy    ";
@@ -2090,7 +2090,7 @@ namespace MooXna
                 string theString = stringMooTip;
                 SpriteFont fontA = Main.fontSmall;
                 SpriteFont fontB = Main.fontMediumBold;
-                Rectangle tempError = new Rectangle(Main.viewTileSafeArea.Right - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X), Main.viewTileSafeArea.Top + (int)(128 * MooSettings.DisplayMultiplierReverse), 
+                Rectangle tempError = new Rectangle(Main.viewTitleSafeArea.Right - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X), Main.viewTitleSafeArea.Top + (int)(128 * MooSettings.DisplayMultiplierReverse), 
                     (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X), (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).Y));
                 Color tempColor = colorHighlight;
                 Color tempColorAlt = colorHighlightShadow;            
@@ -2155,7 +2155,7 @@ namespace MooXna
                 screenCenterWidth = Main.graphicsDeviceManager.GraphicsDevice.Viewport.Width / 2;            
                 int normalSpacing = (int)(fontA.MeasureString(buildheader).Y * 1.25 * MooSettings.DisplayMultiplierReverse);
                 int spacing = (int)(fontA.MeasureString("X").Y * 1.25 * MooSettings.DisplayMultiplierReverse);
-                tempY = Main.viewTileSafeArea.Top;
+                tempY = Main.viewTitleSafeArea.Top;
                 int chosenY = 0;            
                 lock (optionsMain)
                 {
@@ -2170,7 +2170,7 @@ namespace MooXna
                                 // The list scrolls up one row at a time until the selected row and
                                 // the one after it fit above the safe bottom. The header row is
                                 // included in the count.
-                                while (tempY + (normalSpacing) + ((chosenY + 1) * spacing) > Main.viewTileSafeArea.Bottom)
+                                while (tempY + (normalSpacing) + ((chosenY + 1) * spacing) > Main.viewTitleSafeArea.Bottom)
                                 {
                                     tempY -= spacing;
                                 }
@@ -2206,7 +2206,7 @@ namespace MooXna
 
                     // The header is drawn only while scrolling has not pushed it off the top. Its
                     // height is added either way, so the rows stay aligned.
-                    if (tempY >= Main.viewTileSafeArea.Top)
+                    if (tempY >= Main.viewTitleSafeArea.Top)
                     {
                         tsb.DrawString(fontA, theHeaderString, new Vector2(screenCenterWidth - (int)(fontA.MeasureString(theHeaderString).X * 0.5 * MooSettings.DisplayMultiplierReverse) + 1, tempY + 1), Color.Black, 0, new Vector2(0, 0), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
                         tsb.DrawString(fontA, theHeaderString, new Vector2(screenCenterWidth - (int)(fontA.MeasureString(theHeaderString).X * 0.5 * MooSettings.DisplayMultiplierReverse), tempY), tempColor, 0, new Vector2(0, 0), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
@@ -2261,16 +2261,16 @@ namespace MooXna
                                     // top edge becomes an up arrow and a row at the bottom edge
                                     // becomes a down arrow, each replacing the entry to show that
                                     // more options exist.
-                                    if (tempY >= Main.viewTileSafeArea.Top && tempY + spacing <= Main.viewTileSafeArea.Bottom)
+                                    if (tempY >= Main.viewTitleSafeArea.Top && tempY + spacing <= Main.viewTitleSafeArea.Bottom)
                                     {
-                                        if (tempY - spacing < Main.viewTileSafeArea.Top)
+                                        if (tempY - spacing < Main.viewTitleSafeArea.Top)
                                         {
                                             int tempX1 = screenCenterWidth - (int)(fontA.MeasureString("<").X / 2 * MooSettings.DisplayMultiplierReverse);
                                             Vector2 tempOrigin1 = new Vector2(fontA.MeasureString("<").X * MooSettings.DisplayMultiplierReverse / 2, fontA.MeasureString("<").Y * MooSettings.DisplayMultiplierReverse / 2);
                                             tsb.DrawString(fontA, "<", new Vector2(tempX1 + 1 + tempOrigin1.X, tempY + 1 + tempOrigin1.Y), tempColorNewBackgroundAlt, MathHelper.ToRadians(90), tempOrigin1, MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
                                             tsb.DrawString(fontA, "<", new Vector2(tempX1 + tempOrigin1.X, tempY + tempOrigin1.Y), tempColorNewForeground, MathHelper.ToRadians(90), tempOrigin1, MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
                                         }
-                                        else if (tempY + (spacing * 2) > Main.viewTileSafeArea.Bottom)
+                                        else if (tempY + (spacing * 2) > Main.viewTitleSafeArea.Bottom)
                                         {
                                             int tempX1 = screenCenterWidth - (int)(fontA.MeasureString("<").X / 2 * MooSettings.DisplayMultiplierReverse);
                                             Vector2 tempOrigin1 = new Vector2(fontA.MeasureString("<").X * MooSettings.DisplayMultiplierReverse / 2, fontA.MeasureString("<").Y * MooSettings.DisplayMultiplierReverse / 2);
@@ -2599,10 +2599,10 @@ namespace MooXna
                      
                         // The four control glyphs sit in the top-right of the safe area, 64 px
                         // each at UI scale, in player order.
-                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTileSafeArea.Right - 256 * MooSettings.DisplayMultiplierReverse), Main.viewTileSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[0].Source, Color.White);
-                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTileSafeArea.Right - 192 * MooSettings.DisplayMultiplierReverse), Main.viewTileSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[1].Source, Color.White);
-                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTileSafeArea.Right - 128 * MooSettings.DisplayMultiplierReverse), Main.viewTileSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[2].Source, Color.White);
-                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTileSafeArea.Right - 64 * MooSettings.DisplayMultiplierReverse), Main.viewTileSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[3].Source, Color.White);
+                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTitleSafeArea.Right - 256 * MooSettings.DisplayMultiplierReverse), Main.viewTitleSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[0].Source, Color.White);
+                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTitleSafeArea.Right - 192 * MooSettings.DisplayMultiplierReverse), Main.viewTitleSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[1].Source, Color.White);
+                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTitleSafeArea.Right - 128 * MooSettings.DisplayMultiplierReverse), Main.viewTitleSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[2].Source, Color.White);
+                        tsb.Draw(Main.textureProjectiles, new Rectangle((int)(Main.viewTitleSafeArea.Right - 64 * MooSettings.DisplayMultiplierReverse), Main.viewTitleSafeArea.Top, (int)(64 * MooSettings.DisplayMultiplierReverse), (int)(64 * MooSettings.DisplayMultiplierReverse)), MooSettings.menuPlayerControlSprites[3].Source, Color.White);
 
                         if (whichmenu == "main")
                         {

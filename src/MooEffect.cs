@@ -45,7 +45,7 @@ namespace MooXna
         /// Remaining lifetime in seconds; an effect is removed once this reaches zero, so zero at
         /// construction means it is dropped on the next update.
         /// </summary>
-        double elapsedDuration = 0;
+        double remainingDuration = 0;
         Types type;
         Color color;
         Sprite sprite;
@@ -83,7 +83,7 @@ namespace MooXna
         /// Sets type-specific texture, size, lifetime and sound, builds the sprite centred on (x,
         /// y), then picks the animation and velocity.
         /// </summary>
-        public MooEffect(int x, int y, MooEffect.Types tempSize, string tempMessage, Color tempColor, float vx, float vy, int tempid)
+        public MooEffect(int x, int y, MooEffect.Types effectType, string tempMessage, Color tempColor, float vx, float vy, int tempid)
         {
             int sizeX = 0;
             int sizeY = 0;
@@ -96,7 +96,7 @@ namespace MooXna
             double hitboxOffsetYPercent = 0;
 
 
-            type = tempSize;
+            type = effectType;
             color = tempColor;
             message = tempMessage;
 
@@ -113,7 +113,7 @@ namespace MooXna
                     sizeX = tempSize1;
                     sizeY = tempSize1;
 
-                    elapsedDuration = 0.5;
+                    remainingDuration = 0.5;
                     sound = "big explosion";
                     break;
                 // Corpses need the player's model texture and colour; a missing player or any
@@ -140,7 +140,7 @@ namespace MooXna
                             // at 64x128.
                             imageX = 128;
                             imageY = 256;
-                            elapsedDuration = 60;
+                            remainingDuration = 60;
                             if (type == Types.PlayerBurntCorpse)
                             {
                                 this.color = Color.Black;
@@ -161,13 +161,13 @@ namespace MooXna
                         else
                         {
                             playerPositionID = -1;
-                            elapsedDuration = 0;
+                            remainingDuration = 0;
                         }
                     }
                     catch (Exception e)
                     {
                         playerPositionID = -1;
-                        elapsedDuration = 0; // Drop if there's a bug.
+                        remainingDuration = 0; // Drop if there's a bug.
                         Program.debugMessage = string.Format("Error drawing burnt corpse: {0}", e.ToString());
                     }
                     break;
@@ -181,7 +181,7 @@ namespace MooXna
 
                     sizeX = tempSize3;
                     sizeY = tempSize3;
-                    elapsedDuration = 0;
+                    remainingDuration = 0;
                     sound = "Splat";
 
                     // These adds go through the same list lock already held here; lock in C# is
@@ -209,7 +209,7 @@ namespace MooXna
                     // Scale shrinks the drawn rectangle: 64 * 0.75 = 48 pixels, centred on the
                     // origin.
                     scale = 0.75;
-                    elapsedDuration = 60;
+                    remainingDuration = 60;
                     boolGravity = true;
                     boolRotate = true;
                     break;
@@ -223,7 +223,7 @@ namespace MooXna
                     sizeX = tempSize1;
                     sizeY = tempSize1;
 
-                    elapsedDuration = 0.5;
+                    remainingDuration = 0.5;
                     sound = "medium explosion";
                     break;
                 case MooEffect.Types.Pop:
@@ -236,7 +236,7 @@ namespace MooXna
                     sizeX = tempSize1;
                     sizeY = tempSize1;
 
-                    elapsedDuration = 0.5;
+                    remainingDuration = 0.5;
                     sound = "CarEject";
                     break;
                 case MooEffect.Types.Blood:
@@ -250,7 +250,7 @@ namespace MooXna
                     sizeX = tempSize1;
                     sizeY = tempSize1;
 
-                    elapsedDuration = 0.5;
+                    remainingDuration = 0.5;
                     break;
                 case MooEffect.Types.NonHit:
                     boolGravity = false;
@@ -263,7 +263,7 @@ namespace MooXna
                     sizeX = tempSize1;
                     sizeY = tempSize1;
 
-                    elapsedDuration = 0.5;
+                    remainingDuration = 0.5;
                     break;
                 case MooEffect.Types.SmokeSmall:
                     boolFloat = true;
@@ -276,7 +276,7 @@ namespace MooXna
                     sizeX = tempSize1;
                     sizeY = tempSize1;
 
-                    elapsedDuration = 0.5;
+                    remainingDuration = 0.5;
                     break;
                 case MooEffect.Types.Fire:
                     boolFloat = true;
@@ -290,7 +290,7 @@ namespace MooXna
                     sizeX = tempSize1;
                     sizeY = tempSize1;
 
-                    elapsedDuration = 0.25;
+                    remainingDuration = 0.25;
                     break;
                 // A one-pixel placeholder that exists only to carry its sound; Update removes
                 // sound effects on their first pass.
@@ -305,7 +305,7 @@ namespace MooXna
                     sizeX = tempSize2;
                     sizeY = tempSize2;
 
-                    elapsedDuration = 1;
+                    remainingDuration = 1;
                     break;
                 case MooEffect.Types.hugeText:
                     texture = Main.texturePixel;
@@ -317,7 +317,7 @@ namespace MooXna
                     sizeX = tempSize4;
                     sizeY = tempSize4;
 
-                    elapsedDuration = 5;
+                    remainingDuration = 5;
                     break;
                 case MooEffect.Types.text:
                 case MooEffect.Types.textSmall:
@@ -330,7 +330,7 @@ namespace MooXna
                     sizeX = tempSize5;
                     sizeY = tempSize5;
 
-                    elapsedDuration = 1;
+                    remainingDuration = 1;
                     boolFloat = true;
                     break;
                 default:
@@ -343,7 +343,7 @@ namespace MooXna
                     sizeX = tempSize6;
                     sizeY = tempSize6;
 
-                    elapsedDuration = 1;
+                    remainingDuration = 1;
                     break;
             }
 
@@ -424,11 +424,11 @@ namespace MooXna
         /// Adds locally, plays its sound, and on the host also sends the effect with velocity and
         /// id over the unreliable channel, so clients may miss some.
         /// </summary>
-        public static void AddSynchronized(int x, int y, MooEffect.Types tempSize, string tempMessage, Color tempColor, float vx, float vy, int tempid)
+        public static void AddSynchronized(int x, int y, MooEffect.Types effectType, string tempMessage, Color tempColor, float vx, float vy, int tempid)
         {
             lock (effectList)
             {
-                MooEffect tempEffect = new MooEffect(x, y, tempSize, tempMessage, tempColor, vx, vy, tempid);
+                MooEffect tempEffect = new MooEffect(x, y, effectType, tempMessage, tempColor, vx, vy, tempid);
                 effectList.Add(tempEffect);
 
                 if (tempEffect.sound.Length > 0)
@@ -438,18 +438,18 @@ namespace MooXna
 
                 // If we're the server, broadcast these things.
                 if (Main.theGame.boolIsServer)
-                    Main.theGame.broadcastPacket(Packets.specialEffectMoving.Encode(x, y, (int)tempSize, tempMessage, tempColor, vx, vy, tempid), MooXna.MooNet.NetworkObject.MooChannel.Unreliable);
+                    Main.theGame.broadcastPacket(Packets.specialEffectMoving.Encode(x, y, (int)effectType, tempMessage, tempColor, vx, vy, tempid), MooXna.MooNet.NetworkObject.MooChannel.Unreliable);
             }
         }
 
         /// <summary>
         /// Same as above without velocity or player id; a different packet type is sent.
         /// </summary>
-        public static void AddSynchronized(int x, int y, MooEffect.Types tempSize, string tempMessage, Color tempColor)
+        public static void AddSynchronized(int x, int y, MooEffect.Types effectType, string tempMessage, Color tempColor)
         {
             lock (effectList)
             {
-                MooEffect tempEffect = new MooEffect(x, y, tempSize, tempMessage, tempColor, 0, 0, 0);
+                MooEffect tempEffect = new MooEffect(x, y, effectType, tempMessage, tempColor, 0, 0, 0);
                 effectList.Add(tempEffect);
 
                 if (tempEffect.sound.Length > 0)
@@ -459,7 +459,7 @@ namespace MooXna
 
                 // Broadcast these puppies everywhere!
                 if (Main.theGame.boolIsServer)
-                    Main.theGame.broadcastPacket(Packets.specialEffect.Encode(x, y, (int)tempSize, tempMessage, tempColor), MooXna.MooNet.NetworkObject.MooChannel.Unreliable);
+                    Main.theGame.broadcastPacket(Packets.specialEffect.Encode(x, y, (int)effectType, tempMessage, tempColor), MooXna.MooNet.NetworkObject.MooChannel.Unreliable);
             }
         }
 
@@ -467,7 +467,7 @@ namespace MooXna
         /// Local only, never broadcast; used for effects each machine derives itself, and ignored
         /// outside the in-game states.
         /// </summary>
-        public static void AddUnsynchronized(int x, int y, MooEffect.Types tempSize, string tempMessage, Color tempColor, float vx, float vy, int tempid)
+        public static void AddUnsynchronized(int x, int y, MooEffect.Types effectType, string tempMessage, Color tempColor, float vx, float vy, int tempid)
         {
             lock (effectList)
             {
@@ -477,7 +477,7 @@ namespace MooXna
                         || Main.currentGameState == Main.MooGameState.inGamePaused
                         || Main.currentGameState == Main.MooGameState.inGameDecided)
                     {
-                        MooEffect tempEffect = new MooEffect(x, y, tempSize, tempMessage, tempColor, vx, vy, tempid);
+                        MooEffect tempEffect = new MooEffect(x, y, effectType, tempMessage, tempColor, vx, vy, tempid);
                         effectList.Add(tempEffect);
 
                         if (tempEffect.sound.Length > 0)
@@ -489,7 +489,7 @@ namespace MooXna
             }
         }
 
-        public static void AddUnsynchronized(int x, int y, MooEffect.Types tempSize, string tempMessage, Color tempColor)
+        public static void AddUnsynchronized(int x, int y, MooEffect.Types effectType, string tempMessage, Color tempColor)
         {
             lock (effectList)
             {
@@ -499,7 +499,7 @@ namespace MooXna
                         || Main.currentGameState == Main.MooGameState.inGamePaused
                         || Main.currentGameState == Main.MooGameState.inGameDecided)
                     {
-                        MooEffect tempEffect = new MooEffect(x, y, tempSize, tempMessage, tempColor, 0, 0, 0);
+                        MooEffect tempEffect = new MooEffect(x, y, effectType, tempMessage, tempColor, 0, 0, 0);
                         effectList.Add(tempEffect);
 
                         if (tempEffect.sound.Length > 0)
@@ -528,7 +528,7 @@ namespace MooXna
             {
                 for (int i = effectList.Count - 1; i >= 0; i--)
                 {
-                    if (effectList[i].elapsedDuration > 0)
+                    if (effectList[i].remainingDuration > 0)
                         effectList[i].DrawEffect(theSpriteBatch, elapsed);
                 }
             }
@@ -613,8 +613,8 @@ namespace MooXna
             {
                 for (int i = effectList.Count - 1; i >= 0; i--)
                 {
-                    effectList[i].elapsedDuration -= elapsed;
-                    if (effectList[i].elapsedDuration > 0 && effectList[i].type != Types.sound)
+                    effectList[i].remainingDuration -= elapsed;
+                    if (effectList[i].remainingDuration > 0 && effectList[i].type != Types.sound)
                         effectList[i].UpdateEffect(elapsed);
                     else
                         effectList.RemoveAt(i);
@@ -637,7 +637,7 @@ namespace MooXna
                 // is removed next update.
                 if (sprite.detectCollisionAndBounce(elapsed, 0.3d, false))
                 {
-                    elapsedDuration = 0;
+                    remainingDuration = 0;
                 }
                 else
                 {

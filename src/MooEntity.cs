@@ -107,7 +107,7 @@ namespace MooXna
         protected double delayFreezeTime = 0;
         protected double delayFireTime = 0;
         protected double delayTranqTime = 0;
-        protected double delayDethKlok = 0;
+        protected double delayDeath = 0;
         protected double constMoveSpeed;
         protected double constAccMove;
         protected double constDecMove;
@@ -292,9 +292,9 @@ namespace MooXna
             {
                 delayUseKey -= elapsed;
             }
-            if (delayDethKlok > 0)
+            if (delayDeath > 0)
             {
-                delayDethKlok -= elapsed;
+                delayDeath -= elapsed;
             }
             if (delayHurtTime > 0)
             {

@@ -51,7 +51,7 @@ namespace MooXna
         public double delayNewRound, delayNewGame, elapsedSceneUpdateMS;
         public MooSettings.GameTypes gameType;
         public Level currentLevel;
-        public int playerIndex, numberOfLocalPlayers;
+        public int nextPlayerID, numberOfLocalPlayers;
         public int[] teamScore = new int[Enum.GetValues(typeof(MooSettings.Team)).Length];
         public Timing costDrawTime = new Timing(), receiveThreadElapsed = new Timing(), costHeartbeatRun = new Timing();
 
@@ -771,13 +771,13 @@ namespace MooXna
                 spriteBatch.End();
                 graphics.GraphicsDevice.Viewport = view;
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-                Main.viewTileSafeAreaLocal = Main.MooConsoleSettings.getTileSafe(spriteBatch);
+                Main.viewTitleSafeAreaLocal = Main.MooConsoleSettings.getTitleSafe(spriteBatch);
                 locals[i].drawPerspective(spriteBatch, elapsed);
             }
             spriteBatch.End();
             graphics.GraphicsDevice.Viewport = fullView;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-            Rectangle safe = Main.viewTileSafeArea;
+            Rectangle safe = Main.viewTitleSafeArea;
 
             List<Player> players;
             lock (Program.lockPlayers)

@@ -22,7 +22,7 @@ namespace MooXna
             // getLevel() must return text with at least one ':'; the part before it and the part
             // after it become the two Level arguments. Without a ':', indexing [1] throws.
             currentLevel = new Level(this.getLevel().Split(':')[0], this.getLevel().Split(':')[1]);
-            playerIndex = 0;
+            nextPlayerID = 0;
 
             // Scans the four controller slots. Each slot with a control assigned gets the next
             // dense player id, so slots 0 and 2 active give ids 0 and 1.
@@ -30,10 +30,10 @@ namespace MooXna
             {
                 if (MooSettings.MooProfiles[index].MooControlIndex != MooSettings.ControllerOptions.None)
                 {
-                    // playerIndex++ is evaluated inside the argument list, after the dictionary
+                    // nextPlayerID++ is evaluated inside the argument list, after the dictionary
                     // key has already been read. The key and the player id therefore match, and
                     // the counter then moves past them.
-                    playerDictionary.Add(playerIndex, new LocalPlayer(playerIndex++, (Microsoft.Xna.Framework.PlayerIndex)index));
+                    playerDictionary.Add(nextPlayerID, new LocalPlayer(nextPlayerID++, (Microsoft.Xna.Framework.PlayerIndex)index));
                     numberOfLocalPlayers++;
                 }
             }

@@ -250,7 +250,7 @@ namespace MooXna
 				float temp = zoomIndex - (float)(1f * elapsed);
 				// Zoom out is refused once 1280 times the new zoom would no longer exceed the safe
 				// area height. Example: a height of 720 stops zooming out at about 0.5625.
-				if (Main.viewTileSafeAreaLocal.Height < (1280*temp))
+				if (Main.viewTitleSafeAreaLocal.Height < (1280*temp))
 					zoomIndex -= (float)(1f * elapsed);
 			}
 
@@ -536,15 +536,15 @@ namespace MooXna
 					// Shadow first.
 					graphicsSpriteBatch.DrawString(hudFontLarge, scoreText,
 							new Vector2(
-								(float)Main.viewTileSafeAreaLocal.Left + 1f,
-								(float)Main.viewTileSafeAreaLocal.Top + 1f),
+								(float)Main.viewTitleSafeAreaLocal.Left + 1f,
+								(float)Main.viewTitleSafeAreaLocal.Top + 1f),
 							Color.Black, 0f, new Vector2(0f, 0f), xnaUIAdjustment, SpriteEffects.None, 1f);
 
 					// Same text on top.
 					graphicsSpriteBatch.DrawString(hudFontLarge, scoreText,
 							new Vector2(
-								(float)Main.viewTileSafeAreaLocal.Left,
-								(float)Main.viewTileSafeAreaLocal.Top),
+								(float)Main.viewTitleSafeAreaLocal.Left,
+								(float)Main.viewTitleSafeAreaLocal.Top),
 							drawColorString, 0f, new Vector2(0f, 0f), xnaUIAdjustment, SpriteEffects.None, 1f);
 
 
@@ -559,8 +559,8 @@ namespace MooXna
 						// fraction.
 						graphicsSpriteBatch.Draw(Main.textureHealthBottom, 
 							new Rectangle(
-								(int)((double)Main.viewTileSafeAreaLocal.Left + (int)((double)450 * (lifeMeter / (double)100) * hudScaleAdjustment) + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
-								(int)((double)Main.viewTileSafeAreaLocal.Top - ((float)15 * hudScaleAdjustment)),
+								(int)((double)Main.viewTitleSafeAreaLocal.Left + (int)((double)450 * (lifeMeter / (double)100) * hudScaleAdjustment) + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
+								(int)((double)Main.viewTitleSafeAreaLocal.Top - ((float)15 * hudScaleAdjustment)),
 								(int)((double)(450 - (int)((double)450 * (lifeMeter / 100))) * hudScaleAdjustment),
 								(int)((double)125 * hudScaleAdjustment)),
 							new Rectangle((int)(Main.textureHealthBottom.Width * (lifeMeter / 100)),
@@ -569,8 +569,8 @@ namespace MooXna
 						// Lifebar top, scaled up for 1080p
 						graphicsSpriteBatch.Draw(Main.textureHealthTop,
 							new Rectangle(
-								(int)((double)Main.viewTileSafeAreaLocal.Left + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
-								(int)((double)Main.viewTileSafeAreaLocal.Top - ((float)15 * hudScaleAdjustment)),
+								(int)((double)Main.viewTitleSafeAreaLocal.Left + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
+								(int)((double)Main.viewTitleSafeAreaLocal.Top - ((float)15 * hudScaleAdjustment)),
 								(int)((double)450 * (lifeMeter / (double)100) * hudScaleAdjustment),
 								(int)((double)125 * hudScaleAdjustment)),
 							new Rectangle(0, 0, (int)(Main.textureHealthTop.Width * (lifeMeter / 100)), Main.textureHealthTop.Height),
@@ -597,8 +597,8 @@ namespace MooXna
 							tempstr += " Press A to continue!";
 
 						// Shadow first, scaled up for 1080p.
-						int pozX = (int)((double)Main.viewTileSafeAreaLocal.Left + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment));
-						int pozY = Main.viewTileSafeAreaLocal.Top;
+						int pozX = (int)((double)Main.viewTitleSafeAreaLocal.Left + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment));
+						int pozY = Main.viewTitleSafeAreaLocal.Top;
 						graphicsSpriteBatch.DrawString(hudFontLarge, tempstr,
 							new Vector2(pozX + 1, pozY + 1),
 							Main.MooMenu.colorHighlightShadow, 0f, new Vector2(0f, 0f), tempmod, SpriteEffects.None, 1f);
@@ -628,7 +628,7 @@ namespace MooXna
 				if (boolShowMiniMap)
 					Main.theGame.currentLevel.DrawMiniMap(graphicsSpriteBatch, this, (currentLife == MooEntity.LifeState.trippingBalls), xnaUIAdjustment);
 
-				int offset_right = Main.viewTileSafeAreaLocal.Left;
+				int offset_right = Main.viewTitleSafeAreaLocal.Left;
 				// Weapons before the current slot are drawn as 100-unit icons, the current one at
 				// 200, then the later slots. Weapons that are not selectable or have 0 ammo are
 				// left out. An ammo of -1 still shows an icon but no count.
@@ -643,7 +643,7 @@ namespace MooXna
 							// line height.
 							Rectangle r = new Rectangle(
 								(int)offset_right,
-								Main.viewTileSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (100 * hudScaleAdjustment)),
+								Main.viewTitleSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (100 * hudScaleAdjustment)),
 								(int)(100 * hudScaleAdjustment),
 								(int)(100 * hudScaleAdjustment));
 
@@ -674,7 +674,7 @@ namespace MooXna
 
 				// Draw weapon icon, scaled up for 1080p
 				Rectangle rectW = new Rectangle((int)offset_right,
-					Main.viewTileSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (200 * hudScaleAdjustment)),
+					Main.viewTitleSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (200 * hudScaleAdjustment)),
 					(int)(200 * hudScaleAdjustment),
 					(int)(200 * hudScaleAdjustment));
 
@@ -710,7 +710,7 @@ namespace MooXna
 						{
 							Rectangle r = new Rectangle(
 								(int)offset_right,
-								Main.viewTileSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (100 * hudScaleAdjustment)),
+								Main.viewTitleSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (100 * hudScaleAdjustment)),
 								(int)(100 * hudScaleAdjustment),
 								(int)(100 * hudScaleAdjustment));
 
@@ -751,14 +751,14 @@ namespace MooXna
 				// Draw weapon/perk name with shadow.
 				graphicsSpriteBatch.DrawString(hudFontLarge, tempstr2,
 					new Vector2(
-						(float)Main.viewTileSafeAreaLocal.Left + 1f,
-						(float)(Main.viewTileSafeAreaLocal.Bottom - (int)(hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + 1)),
+						(float)Main.viewTitleSafeAreaLocal.Left + 1f,
+						(float)(Main.viewTitleSafeAreaLocal.Bottom - (int)(hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + 1)),
 					Color.Black, 0f, new Vector2(0f, 0f), xnaUIAdjustment, SpriteEffects.None, 1f);
 			
 				graphicsSpriteBatch.DrawString(hudFontLarge, tempstr2,
 					new Vector2(
-						(float)Main.viewTileSafeAreaLocal.Left,
-						(float)(Main.viewTileSafeAreaLocal.Bottom - (int)(hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment))),
+						(float)Main.viewTitleSafeAreaLocal.Left,
+						(float)(Main.viewTitleSafeAreaLocal.Bottom - (int)(hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment))),
 					MooSettings.colorHud, 0f, new Vector2(0f, 0f), xnaUIAdjustment, SpriteEffects.None, 1f);
 			}
 		}

@@ -99,7 +99,7 @@ namespace MooXna
                }
                Main.currentGameState = mGS;
                Main.theGame.gameType = (MooSettings.GameTypes)tempPacket.ReadInt();
-               Main.theGame.playerIndex = tempPacket.ReadInt();
+               Main.theGame.nextPlayerID = tempPacket.ReadInt();
                MooSettings.numMinimumPlayers = tempPacket.ReadInt();
 
                int num = tempPacket.ReadInt();
@@ -158,7 +158,7 @@ namespace MooXna
                messageToSend.Write(Main.theGame.currentLevel.mapName);
                messageToSend.Write((int)Main.currentGameState);
                messageToSend.Write((int)Main.theGame.gameType);
-               messageToSend.Write(Main.theGame.playerIndex);
+               messageToSend.Write(Main.theGame.nextPlayerID);
                messageToSend.Write(MooSettings.numMinimumPlayers);
 
                messageToSend.Write(tempPlayerIDS.Count);
@@ -335,9 +335,9 @@ namespace MooXna
             {
                if (!isFatal)
                {
-                  while (MooGame.playerDictionary.ContainsKey(Main.theGame.playerIndex))
+                  while (MooGame.playerDictionary.ContainsKey(Main.theGame.nextPlayerID))
                   {
-                     Main.theGame.playerIndex += 1;
+                     Main.theGame.nextPlayerID += 1;
                   }
                   bool boolExists = false;
                   foreach (var temp in MooGame.playerDictionary)
@@ -349,16 +349,16 @@ namespace MooXna
                   }
                   if (!boolExists)
                   {
-                     MooGame.playerDictionary.Add(Main.theGame.playerIndex, new RemotePlayer(Main.theGame.playerIndex, tempname, tempId));
-                     MooGame.playerDictionary[Main.theGame.playerIndex].localhost = this.localhost;
-                     MooGame.playerDictionary[Main.theGame.playerIndex].gender = this.gender;
-                     MooGame.playerDictionary[Main.theGame.playerIndex].playerModel = this.playerModel;
-                     MooGame.playerDictionary[Main.theGame.playerIndex].perk = this.playerPerk;
-                     MooGame.playerDictionary[Main.theGame.playerIndex].playerLevel = this.level;
+                     MooGame.playerDictionary.Add(Main.theGame.nextPlayerID, new RemotePlayer(Main.theGame.nextPlayerID, tempname, tempId));
+                     MooGame.playerDictionary[Main.theGame.nextPlayerID].localhost = this.localhost;
+                     MooGame.playerDictionary[Main.theGame.nextPlayerID].gender = this.gender;
+                     MooGame.playerDictionary[Main.theGame.nextPlayerID].playerModel = this.playerModel;
+                     MooGame.playerDictionary[Main.theGame.nextPlayerID].perk = this.playerPerk;
+                     MooGame.playerDictionary[Main.theGame.nextPlayerID].playerLevel = this.level;
 
-                     MooGame.playerDictionary[Main.theGame.playerIndex].remoteEndpoint = this.remoteEndpoint;
-                     handshakeMessage = MooGame.playerDictionary[Main.theGame.playerIndex].name + " Connected!";
-                     Main.theGame.playerIndex += 1;
+                     MooGame.playerDictionary[Main.theGame.nextPlayerID].remoteEndpoint = this.remoteEndpoint;
+                     handshakeMessage = MooGame.playerDictionary[Main.theGame.nextPlayerID].name + " Connected!";
+                     Main.theGame.nextPlayerID += 1;
                   }
                }
             }
@@ -542,7 +542,7 @@ namespace MooXna
       }
       public class specialEffect : PacketBase
       {
-         public static MooMessage Encode(int x, int y, int tempSize, string tempMessage, Color tempColor)
+         public static MooMessage Encode(int x, int y, int effectType, string tempMessage, Color tempColor)
          {
             lock (Program.lockWritePackets)
             {
@@ -550,7 +550,7 @@ namespace MooXna
                messageToSend.WriteMooType(PacketType.specialEffect);
                messageToSend.Write(Convert.ToInt32(x));
                messageToSend.Write(Convert.ToInt32(y));
-               messageToSend.Write(Convert.ToInt32(tempSize));
+               messageToSend.Write(Convert.ToInt32(effectType));
                messageToSend.Write(tempMessage);
                messageToSend.Write(tempColor.R);
                messageToSend.Write(tempColor.G);
@@ -576,14 +576,14 @@ namespace MooXna
       }
       public class specialEffectMoving : PacketBase
       {
-         public static MooMessage Encode(int x, int y, int tempSize, string tempMessage, Color tempColor, float vx, float vy, int playerid)
+         public static MooMessage Encode(int x, int y, int effectType, string tempMessage, Color tempColor, float vx, float vy, int playerid)
          {
             lock (Program.lockWritePackets)
             {
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.specialEffectMoving);
                messageToSend.Write(new HalfVector2(x, y));
-               messageToSend.Write(Convert.ToInt32(tempSize));
+               messageToSend.Write(Convert.ToInt32(effectType));
                messageToSend.Write(tempMessage);
                messageToSend.Write(tempColor.R);
                messageToSend.Write(tempColor.G);

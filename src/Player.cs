@@ -390,7 +390,7 @@ namespace MooXna
                     }
                     else if (value == LifeState.Dead)
                     {
-                        delayDethKlok = 2;
+                        delayDeath = 2;
                         sprite.currentAnimation = Sprite.Animations.playerWalking;
                         // Only the server turns a dead player into an infected hippie in
                         // Hippietitis and zeroes health; clients learn of this through the status
@@ -946,7 +946,7 @@ namespace MooXna
                 Rectangle tempDestination = sprite.Destination;
                 // The corpse is rotated -1.57 rad (about -90 degrees) around its center and
                 // shifted down 7/8 of its height, so it lies on the floor.
-                tempDestination.Y += (int)(Main.tempZoomIndex * sprite.Height * 7 / 8);
+                tempDestination.Y += (int)(Main.cameraZoom * sprite.Height * 7 / 8);
                 theSpriteBatch.Draw(texturePlayer, tempDestination, sprite.Source, color, -1.57f, new Vector2(sprite.Width / 2, sprite.Height / 2), SpriteEffects.None, 0);
             }
 
@@ -1303,7 +1303,7 @@ namespace MooXna
                     sprite.vX = -constMoveSpeed;
                 }
             }
-            else if (delayDethKlok <= 0)
+            else if (delayDeath <= 0)
             {
                 // In Hippietitis, dead players respawn as soon as the death delay runs out.
                 // Elsewhere they must press jump. Only the server changes the state.

@@ -51,7 +51,7 @@ namespace MooXna
                             lifeMeter = 0;
                             // Update switches a dead Snippy to Invisible once this five-second
                             // timer expires.
-                            delayDethKlok = 5;
+                            delayDeath = 5;
                             break;
                     }
                     pCurrentLife = value;
@@ -64,7 +64,7 @@ namespace MooXna
             UpdateTimerVariables(elapsed);
             sprite.doAnimation(elapsed);
 
-            if (currentLife == LifeState.Dead && delayDethKlok <= 0)
+            if (currentLife == LifeState.Dead && delayDeath <= 0)
             {
                 currentLife = LifeState.Invisible;
             }

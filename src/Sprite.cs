@@ -1640,7 +1640,7 @@ namespace MooXna
             {
                 // The destination is shifted by half the sprite's size at the current zoom so the
                 // rotation origin in PointRotate lands on the sprite's centre.
-                Rectangle tempDest = new Rectangle((int)(Destination.X + ((Width / 2) * Main.tempZoomIndex)), (int)(Destination.Y + (Height / 2) * Main.tempZoomIndex), Destination.Width, Destination.Height);
+                Rectangle tempDest = new Rectangle((int)(Destination.X + ((Width / 2) * Main.cameraZoom)), (int)(Destination.Y + (Height / 2) * Main.cameraZoom), Destination.Width, Destination.Height);
                 return tempDest;
             }
         }

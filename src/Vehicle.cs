@@ -194,7 +194,7 @@ namespace MooXna
                             // Invisible is the removed state after a crash. The same 10-second
                             // respawn timer applies. Only the server zeroes health, since health
                             // is server-owned.
-                            delayDethKlok = 10;
+                            delayDeath = 10;
                             if (Main.theGame.boolIsServer)
                             {
                                 lifeMeter = 0;
@@ -202,7 +202,7 @@ namespace MooXna
                             break;
                         case MooEntity.LifeState.Dead:
                             sprite.currentAnimation = animationDead;
-                            delayDethKlok = 10;
+                            delayDeath = 10;
                             if (Main.theGame.boolIsServer)
                             {
                                 // Only the server spawns the synchronized explosion effect, so
@@ -530,7 +530,7 @@ namespace MooXna
 
                 bool boolGrounded = sprite.checkFloor();
 
-                if (delayDethKlok <= 0)
+                if (delayDeath <= 0)
                 {
                     if (this.currentLife == LifeState.Invisible || this.currentLife == LifeState.Dead)
                     {

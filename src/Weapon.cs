@@ -193,7 +193,7 @@ namespace MooXna
                     tempConstOffsetX = constGunWidth - tempConstOffsetX;
                 }
                 
-                return new Rectangle((int)(MooGame.playerDictionary[ownerID].sprite.Destination.X + (tempConstOffsetX * 0.5f * Main.tempZoomIndex)),(int)( MooGame.playerDictionary[ownerID].sprite.Destination.Y + (constGunOffsetY * 0.5f * Main.tempZoomIndex)),(int)( spriteArm.Width * Main.tempZoomIndex), (int)(spriteArm.Height * Main.tempZoomIndex));
+                return new Rectangle((int)(MooGame.playerDictionary[ownerID].sprite.Destination.X + (tempConstOffsetX * 0.5f * Main.cameraZoom)),(int)( MooGame.playerDictionary[ownerID].sprite.Destination.Y + (constGunOffsetY * 0.5f * Main.cameraZoom)),(int)( spriteArm.Width * Main.cameraZoom), (int)(spriteArm.Height * Main.cameraZoom));
             }
         }
 
@@ -217,7 +217,7 @@ namespace MooXna
                 }
                 // Adds 32 px times the zoom to match the 32,32 rotation origin passed to Draw, so
                 // the sprite rotates about its centre.
-                Rectangle rectCamera = new Rectangle((int)(spriteBullet.Destination.X + 32f * Main.tempZoomIndex), (int)(spriteBullet.Destination.Y + 32f * Main.tempZoomIndex), spriteBullet.Destination.Width, spriteBullet.Destination.Height);
+                Rectangle rectCamera = new Rectangle((int)(spriteBullet.Destination.X + 32f * Main.cameraZoom), (int)(spriteBullet.Destination.Y + 32f * Main.cameraZoom), spriteBullet.Destination.Width, spriteBullet.Destination.Height);
                 theSpriteBatch.Draw(Main.textureProjectiles, rectCamera, spriteBullet.Source, Color.White, spriteBullet.angle, new Vector2(32, 32), spriteBullet.flipEffect, 0);
             }
 

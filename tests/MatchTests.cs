@@ -232,10 +232,10 @@ namespace MooXna.Tests
         {
             public readonly List<Rectangle> Viewports = new List<Rectangle>();
 
-            public override Rectangle getTileSafe(SpriteBatch graphicsSpriteBatch)
+            public override Rectangle getTitleSafe(SpriteBatch graphicsSpriteBatch)
             {
                 Viewports.Add(graphicsSpriteBatch.GraphicsDevice.Viewport.Bounds);
-                return base.getTileSafe(graphicsSpriteBatch);
+                return base.getTitleSafe(graphicsSpriteBatch);
             }
         }
 

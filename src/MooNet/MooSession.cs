@@ -78,7 +78,7 @@ namespace MooXna.MooNet
         /// </summary>
         public void MooClient(int ConnectID)
         {
-            Main.MooConsoleSettings.session = NetworkSession.Join(((ServerElement)ServerElement.elementList[ConnectID]).serverIP);
+            Main.MooConsoleSettings.session = NetworkSession.Join(((ServerElement)ServerElement.elementList[ConnectID]).availableSession);
             Main.MooConsoleSettings.session.Update();
             Main.MooConsoleSettings.session.GamerLeft += new EventHandler<GamerLeftEventArgs>(session_GamerLeft);
             Main.MooConsoleSettings.session.HostChanged += new EventHandler<HostChangedEventArgs>(session_HostChanged);
@@ -97,7 +97,7 @@ namespace MooXna.MooNet
             }
             else
             {
-                Main.MooConsoleSettings.session = NetworkSession.Join(((ServerElement)ServerElement.elementList[int.Parse(ConnectID)]).serverIP);
+                Main.MooConsoleSettings.session = NetworkSession.Join(((ServerElement)ServerElement.elementList[int.Parse(ConnectID)]).availableSession);
             }
             Main.MooConsoleSettings.session.Update();
             Main.MooConsoleSettings.session.GamerLeft += new EventHandler<GamerLeftEventArgs>(session_GamerLeft);

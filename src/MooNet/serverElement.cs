@@ -15,9 +15,9 @@ namespace MooXna.MooNet
         public string serverName;
         public string buildVersion;
         /// <summary>
-        /// Despite the name, this holds the found session object that Join takes, not an address.
+        /// The found session object that Join takes.
         /// </summary>
-        public AvailableNetworkSession serverIP;
+        public AvailableNetworkSession availableSession;
         public int numPlayers;
         
         public static void clear()
@@ -37,7 +37,7 @@ namespace MooXna.MooNet
             // build.
             this.buildVersion = buildStr;
             this.numPlayers = playercount;
-            this.serverIP = TempSess;
+            this.availableSession = TempSess;
         }
 
     }

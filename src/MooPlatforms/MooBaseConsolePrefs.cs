@@ -45,7 +45,7 @@ namespace MooXna.MooPlatforms
         /// <summary>
         /// Without a platform safe area, the whole viewport is used as the drawable region.
         /// </summary>
-        public virtual Rectangle getTileSafe(SpriteBatch graphicsSpriteBatch)
+        public virtual Rectangle getTitleSafe(SpriteBatch graphicsSpriteBatch)
         {
             return new Rectangle(0, 0, graphicsSpriteBatch.GraphicsDevice.Viewport.Width, graphicsSpriteBatch.GraphicsDevice.Viewport.Height);
         }

@@ -122,7 +122,7 @@ namespace MooXna.MooPlatforms
             MooSettings.buildMinor = int.Parse(manifestDocument.SelectSingleNode("application").SelectSingleNode("version").SelectSingleNode("minor").InnerText);
 
         }
-        public override Rectangle getTileSafe(SpriteBatch graphicsSpriteBatch)
+        public override Rectangle getTitleSafe(SpriteBatch graphicsSpriteBatch)
         {
             if (MooConsolePrefs.boolPC)
             {
