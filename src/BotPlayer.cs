@@ -201,7 +201,7 @@ namespace MooXna
 				this.UpdateLogic(elapsed);
 				// Twelve weapon slots, matching the range scanned when picking a ranged weapon in
 				// UpdateAI.
-				for (int i = 0; i < 12; i++)
+				for (int i = 0; i < Weapon.numberOfWeapons; i++)
 				{
 					this.weapons[i].Update(elapsed);
 				}
@@ -490,7 +490,7 @@ namespace MooXna
 										// The last slot with ammo wins, so the highest-numbered
 										// usable weapon is chosen. If none qualifies, the current
 										// weapon is kept.
-										for (int i = 1; i < 12; i++)
+										for (int i = 1; i < Weapon.numberOfWeapons; i++)
 										{
 											if (this.weapons[i].boolSelectable && this.weapons[i].ammo > 0)
 											{

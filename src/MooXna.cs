@@ -155,7 +155,7 @@ namespace MooXna
 				UpdateLogic(elapsed);
 
 				// Every player is assumed to carry exactly 12 weapon slots.
-				for (int i = 0; i < 12; i++)
+				for (int i = 0; i < Weapon.numberOfWeapons; i++)
 				{
 					weapons[i].Update(elapsed);
 				}
@@ -701,7 +701,7 @@ namespace MooXna
 				// The later small icons start after the wide current-weapon cell.
 				offset_right += (int)(200 * hudScaleAdjustment);
 
-				for (int a = currentWeapon + 1; a < 12; a++)
+				for (int a = currentWeapon + 1; a < Weapon.numberOfWeapons; a++)
 				{
 					if (weapons[a].boolSelectable)
 					{
@@ -800,7 +800,7 @@ namespace MooXna
 			{
 				UpdateLogic(elapsed);
 
-				for (int i = 0; i < 12; i++)
+				for (int i = 0; i < Weapon.numberOfWeapons; i++)
 				{
 					weapons[i].Update(elapsed);
 				}

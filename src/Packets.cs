@@ -971,7 +971,7 @@ namespace MooXna
                messageToSend.Write(Convert.ToByte((int)MooGame.playerDictionary[playerid].team));
                messageToSend.Write(new HalfSingle(MooGame.playerDictionary[playerid].ping).PackedValue);
                messageToSend.Write(new HalfVector2(MooGame.playerDictionary[playerid].spawnPoint.X, MooGame.playerDictionary[playerid].spawnPoint.Y).PackedValue);
-               for (int i = 0; i < 12; i++)
+               for (int i = 0; i < Weapon.numberOfWeapons; i++)
                {
                   messageToSend.Write(!(MooGame.playerDictionary[playerid].weapons[i].ammo == 0));
                   if (MooGame.playerDictionary[playerid].weapons[i].ammo != 0)
@@ -981,7 +981,7 @@ namespace MooXna
             }
          }
 
-         private int[] weaponAmmo = new int[12];
+         private int[] weaponAmmo = new int[Weapon.numberOfWeapons];
          private byte lifeMeter;
          private HalfSingle ping;
          private int playerid;
@@ -1001,7 +1001,7 @@ namespace MooXna
                team = (MooSettings.Team)Convert.ToInt32(tempPacket.ReadByte());
                ping = tempPacket.ReadHalfSingle();
                spawnPoint = tempPacket.ReadHalfVector2();
-               for (int i = 0; i < 12; i++)
+               for (int i = 0; i < Weapon.numberOfWeapons; i++)
                {
                   bool boolStatus = tempPacket.ReadBoolean();
                   if (!boolStatus)
@@ -1028,7 +1028,7 @@ namespace MooXna
                MooGame.playerDictionary[playerid].team = team;
                MooGame.playerDictionary[playerid].ping = ping.ToSingle();
                MooGame.playerDictionary[playerid].spawnPoint = this.spawnPoint.ToVector2();
-               for (int i = 0; i < 12; i++)
+               for (int i = 0; i < Weapon.numberOfWeapons; i++)
                {
                   if (weaponAmmo[i] > MooGame.playerDictionary[playerid].weapons[i].ammo)
                   {

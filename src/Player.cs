@@ -30,7 +30,7 @@ namespace MooXna
         public MooTap tapMooHole = new MooTap(MooTap.TapType.AirAttack);
         public MooTap tapTranq = new MooTap(MooTap.TapType.tapTranq);
 
-        public Weapon[] weapons = new Weapon[12];
+        public Weapon[] weapons = new Weapon[Weapon.numberOfWeapons];
 
         // True = Male
         public bool gender = true;
