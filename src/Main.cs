@@ -1768,7 +1768,7 @@ namespace MooXna
                                 Main.initializeClient(-1);
                                 break;
                             case "newmulti_port":
-                                textbuffer = new StringBuilder(MooSettings.gamePort.Split(':')[1]);
+                                textbuffer = new StringBuilder(MooSettings.gameAddress.Split(':')[1]);
                                 Main.elapsedKeystrokeMS = 0;
                                 keyboardWaitingState = KeyboardWaitingStates.textInput;
                                 break;
@@ -2500,7 +2500,7 @@ namespace MooXna
                                                     }
                                                     else
                                                     {
-                                                        theString = MooSettings.gamePort.Split(':')[1].ToString();
+                                                        theString = MooSettings.gameAddress.Split(':')[1].ToString();
                                                     }
                                                     break;
                                                 case "newmulti_map":

@@ -23,7 +23,7 @@ namespace MooXna
 
             try
             {
-                string theServerAddy = MooSettings.gamePort;
+                string theServerAddy = MooSettings.gameAddress;
                 // A negative connectID means no list entry was chosen. Otherwise the id selects a
                 // ServerElement from elementList, and theServerAddy is used only for the debug
                 // message.
@@ -69,7 +69,7 @@ namespace MooXna
 
             try
             {
-                string theServerAddy = MooSettings.gamePort;
+                string theServerAddy = MooSettings.gameAddress;
 
                 Program.debugMessage = "Trying to connect to:" + theServerAddy;
 

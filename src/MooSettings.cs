@@ -1384,7 +1384,7 @@ namespace MooXna
         public static double volumeSound = 10;
         public static double volumeMusic = 10;
         public static ScreenSizes screenSize = ScreenSizes.x640x480;
-        public static string gamePort = "127.0.0.1:22182";
+        public static string gameAddress = "127.0.0.1:22182";
         public static bool boolAsyncLogic = false;
         public static int scoreLimit = 1000;
         public static int scoreLimitTeam = 2500;
