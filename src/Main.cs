@@ -35,8 +35,7 @@ namespace MooXna
             {
                 // The gap is measured from the last getGametime call without advancing it, so
                 // peeking never changes the next delta.
-                TimeSpan tempPreMills = System.DateTime.Now.Subtract(CurrentTime);
-                return (int)tempPreMills.TotalMilliseconds;
+                return (int)System.DateTime.Now.Subtract(CurrentTime).TotalMilliseconds;
             }
             public static GameTime getGametime()
             {
@@ -48,8 +47,7 @@ namespace MooXna
                 // forward. Example: 400 ms since the last call yields a 50 ms delta, not 400.
                 if (CurrentTime.Subtract(PreviousTime).TotalMilliseconds > 50)
                 {
-                    TimeSpan tempMaxTime = new TimeSpan(0, 0, 0, 0, 50);
-                    PreviousTime = CurrentTime.Subtract(tempMaxTime);
+                    PreviousTime = CurrentTime.Subtract(new TimeSpan(0, 0, 0, 0, 50));
                 }
 
                 // Both "thread" and "game" spans are computed from the clamped PreviousTime, so
@@ -156,14 +154,14 @@ namespace MooXna
             }
             // The lower and right edges are tested after the zero clamp. On a map smaller than the
             // visible area this sets the offset negative and still reports the axis as locked.
-            if (tempY > theGame.currentLevel.map_MapHeight * 64 - graphicsDeviceManager.GraphicsDevice.Viewport.Height / tempPlayer.zoomIndex)
+            if (tempY > theGame.currentLevel.map_MapHeight * Level.tileHeight - graphicsDeviceManager.GraphicsDevice.Viewport.Height / tempPlayer.zoomIndex)
             {
-                tempY = theGame.currentLevel.map_MapHeight * 64 - graphicsDeviceManager.GraphicsDevice.Viewport.Height / tempPlayer.zoomIndex;
+                tempY = theGame.currentLevel.map_MapHeight * Level.tileHeight - graphicsDeviceManager.GraphicsDevice.Viewport.Height / tempPlayer.zoomIndex;
                 tempPlayer.skyLockY = true;
             }
-            if (tempX > theGame.currentLevel.map_MapWidth * 64 - graphicsDeviceManager.GraphicsDevice.Viewport.Width / tempPlayer.zoomIndex)
+            if (tempX > theGame.currentLevel.map_MapWidth * Level.tileWidth - graphicsDeviceManager.GraphicsDevice.Viewport.Width / tempPlayer.zoomIndex)
             {
-                tempX = theGame.currentLevel.map_MapWidth * 64 - graphicsDeviceManager.GraphicsDevice.Viewport.Width / tempPlayer.zoomIndex;
+                tempX = theGame.currentLevel.map_MapWidth * Level.tileWidth - graphicsDeviceManager.GraphicsDevice.Viewport.Width / tempPlayer.zoomIndex;
                 tempPlayer.skyLockX = true;
             }
             CameraPos = new Rectangle((int)tempX, (int)tempY, graphicsDeviceManager.GraphicsDevice.Viewport.Width, graphicsDeviceManager.GraphicsDevice.Viewport.Height);
@@ -375,8 +373,7 @@ namespace MooXna
             }
             else
             {
-                DisplayModeCollection displayModes = GraphicsAdapter.DefaultAdapter.SupportedDisplayModes;
-                foreach (DisplayMode dm in displayModes)
+                foreach (DisplayMode dm in GraphicsAdapter.DefaultAdapter.SupportedDisplayModes)
                 {
                     try
                     {
@@ -446,8 +443,8 @@ namespace MooXna
                     // The enum names have the form "x<W>x<H>". Splitting on 'x' gives an empty
                     // element 0, then element 1 and element 2. Example: x1920x1200 yields "",
                     // "1920" and "1200". Element 1 is passed first and element 2 second.
-                    int tempHeight = int.Parse(((MooSettings.ScreenSizes)MooSettings.screenSize).ToString().Split('x')[1]);
-                    if (!InitGraphicsMode(tempHeight, int.Parse(((MooSettings.ScreenSizes)MooSettings.screenSize).ToString().Split('x')[2])))
+                    int tempWidth = int.Parse(MooSettings.screenSize.ToString().Split('x')[1]);
+                    if (!InitGraphicsMode(tempWidth, int.Parse(MooSettings.screenSize.ToString().Split('x')[2])))
                     {
                         InitGraphicsMode(640, 480);
                         // The flag is shown as "(FAIL!)" next to the size option in the menu.
@@ -904,11 +901,10 @@ namespace MooXna
             {
                 foreach (MooProfile tempProfile in MooSettings.MooProfiles)
                 {
-                    MooSettings.ControllerOptions tempOption = tempProfile.MooControlIndex;
                     // The previous pad state is copied before the new one is read, so
                     // MenuSelect-style edge checks compare consecutive steps.
                     tempProfile.gPadPrev.copyState(tempProfile.gPad);
-                    tempProfile.gPad = MooGamePad.getGamepadState(tempOption);
+                    tempProfile.gPad = MooGamePad.getGamepadState(tempProfile.MooControlIndex);
                 }
                 this.doKeyboardUpdate(gameTime);
             }
@@ -1052,9 +1048,9 @@ namespace MooXna
                 {
                     graphicsSpriteBatch.End();  //end the batch need to be done here per XNA docs
                 }
-                catch (Exception dispose)
+                catch (Exception ex)
                 {
-                    Program.debugMessage = "MAIN DRAWING ERROR: " + dispose.ToString();
+                    Program.debugMessage = "MAIN DRAWING ERROR: " + ex.ToString();
                     graphicsSpriteBatch = new SpriteBatch(Main.graphicsDeviceManager.GraphicsDevice);
                 }
 
@@ -1333,8 +1329,7 @@ namespace MooXna
                 get
                 {
                     // Next(6) returns 0..5, so one of the six cases always returns.
-                    int choice = Main.randomizer.Next(6);
-                    switch (choice)
+                    switch (Main.randomizer.Next(6))
                     {
                         case 0: return "MOOTIP: Press the Back\nbutton to switch scores\nand messages on or off.";
                         case 1: return "MOOTIP: to defeat the \nenemy, shoot at it until\nit dies.";
@@ -1350,8 +1345,8 @@ namespace MooXna
             public static string stringMooTip;
             /// <summary>
             /// Handles one profile's input for the current menu. It is called once per profile per
-            /// logic step, with the modes selectInput, none, textInput and error handled in that
-            /// order of priority.
+            /// logic step; it handles the selectInput and none modes and does nothing in the
+            /// textInput and error modes.
             /// </summary>
             public void Update(GameTime gameTime, MooProfile tempProfile)
             {
@@ -1417,17 +1412,17 @@ namespace MooXna
                             {
                                 // Opacity moves in steps of 5 within 0..255, clamped so that it
                                 // cannot wrap.
-                                int color = MooSettings.VeilColor.A - 5;
-                                if (color < 0) color = 0;
-                                MooSettings.VeilColor = new Color(255, 255, 255, color);
+                                int alpha = MooSettings.VeilColor.A - 5;
+                                if (alpha < 0) alpha = 0;
+                                MooSettings.VeilColor = new Color(255, 255, 255, alpha);
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
                             else if (tempProfile.MenuRight())
                             {
-                                int color = MooSettings.VeilColor.A + 5;
-                                if (color > 255) color = 255;
-                                MooSettings.VeilColor = new Color(255, 255, 255, color);
+                                int alpha = MooSettings.VeilColor.A + 5;
+                                if (alpha > 255) alpha = 255;
+                                MooSettings.VeilColor = new Color(255, 255, 255, alpha);
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
@@ -1435,41 +1430,41 @@ namespace MooXna
                         case "options_volumesound":
                             // Volume is kept in whole steps 0..10. The menu bar draws volume/10 of
                             // its width.
-                            double temp1 = MooSettings.volumeSound;
+                            double soundVolume = MooSettings.volumeSound;
                             if (tempProfile.MenuLeft())
                             {
-                                temp1 -= 1.0;
-                                if (temp1 < 0) temp1 = 0;
-                                MooSettings.volumeSound = temp1;
+                                soundVolume -= 1.0;
+                                if (soundVolume < 0) soundVolume = 0;
+                                MooSettings.volumeSound = soundVolume;
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
                             else if (tempProfile.MenuRight())
                             {
-                                temp1 += 1.0;
-                                if (temp1 > 10) temp1 = 10;
-                                MooSettings.volumeSound = temp1;
+                                soundVolume += 1.0;
+                                if (soundVolume > 10) soundVolume = 10;
+                                MooSettings.volumeSound = soundVolume;
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
                             break;
                         case "options_volumemusic":
-                            double temp2 = MooSettings.volumeMusic;
+                            double musicVolume = MooSettings.volumeMusic;
                             if (tempProfile.MenuLeft())
                             {
-                                temp2 -= 1.0;
-                                if (temp2 < 0) temp2 = 0;
-                                MooSettings.volumeMusic = temp2;
-                                Main.MooConsoleSettings.setMusicVolume(temp2);
+                                musicVolume -= 1.0;
+                                if (musicVolume < 0) musicVolume = 0;
+                                MooSettings.volumeMusic = musicVolume;
+                                Main.MooConsoleSettings.setMusicVolume(musicVolume);
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
                             else if (tempProfile.MenuRight())
                             {
-                                temp2 += 1.0;
-                                if (temp2 > 10) temp2 = 10;
-                                MooSettings.volumeMusic = temp2;
-                                Main.MooConsoleSettings.setMusicVolume(temp2);
+                                musicVolume += 1.0;
+                                if (musicVolume > 10) musicVolume = 10;
+                                MooSettings.volumeMusic = musicVolume;
+                                Main.MooConsoleSettings.setMusicVolume(musicVolume);
                                 MooSettings.save();
                                 Main.elapsedKeystrokeMS = 0;
                             }
@@ -1878,9 +1873,8 @@ namespace MooXna
                                     // Browser entries are expected to be named "browser_<index>".
                                     // Element 1 of the split indexes ServerElement.elementList.
                                     int tempNum = int.Parse(selectedOption.Split('_')[1]);
-                                    int serverIndex = tempNum;
                                     MooXna.MooNet.ServerElement tempElement = (MooXna.MooNet.ServerElement)MooXna.MooNet.ServerElement.elementList[tempNum];
-                                    Main.initializeClient(serverIndex);
+                                    Main.initializeClient(tempNum);
                                 }
 
                                 break;
@@ -2000,7 +1994,7 @@ namespace MooXna
             public static void UpdateTextColor(double elapsed)
             {
                 int limit = 100;
-                int limitBottom2 = 0;
+                int limitBottom = 0;
                 if (activeColorIncreasing)
                 {
                     activeColorValue += 500 * elapsed;
@@ -2013,9 +2007,9 @@ namespace MooXna
                 else
                 {
                     activeColorValue -= 150 * elapsed;
-                    if (activeColorValue <= limitBottom2)
+                    if (activeColorValue <= limitBottom)
                     {
-                        activeColorValue = limitBottom2;
+                        activeColorValue = limitBottom;
                         activeColorIncreasing = true;
                     }
                 }
@@ -2459,10 +2453,10 @@ namespace MooXna
                                                     break;
                                                 case "options_screensize":
                                                     theString = "";
-                                                    if ((MooSettings.ScreenSizes)MooSettings.screenSize != 0) theString += "< ";
-                                                    theString += ((MooSettings.ScreenSizes)MooSettings.screenSize).ToString().Split('x')[1] + " X " + ((MooSettings.ScreenSizes)MooSettings.screenSize).ToString().Split('x')[2];
+                                                    if (MooSettings.screenSize != 0) theString += "< ";
+                                                    theString += MooSettings.screenSize.ToString().Split('x')[1] + " X " + MooSettings.screenSize.ToString().Split('x')[2];
                                                     if (Main.boolResolutionFail) theString += " (FAIL!)";
-                                                    if ((MooSettings.ScreenSizes)MooSettings.screenSize != MooSettings.ScreenSizes.x1920x1200) theString += " >";
+                                                    if (MooSettings.screenSize != MooSettings.ScreenSizes.x1920x1200) theString += " >";
                                                     break;
                                                 case "options_hitboxes":
                                                     theString = MooSettings.boolDebugBoxes.ToString();
