@@ -24,8 +24,7 @@ namespace MooXna
             if (!MooGame.playerDictionary.ContainsKey(victim))
                 return "";
             // Next(2) yields 0 or 1 only, so the default case below never runs.
-            int randomizer = Main.randomizer.Next(2);
-            switch (randomizer)
+            switch (Main.randomizer.Next(2))
             {
                 case 0:
                     return MooGame.playerDictionary[victim].name + " got " + MooSettings.getHeShe(MooGame.playerDictionary[victim].gender,"his") + " face rocked by " + MooGame.playerDictionary[killer].name + "!";
@@ -64,8 +63,7 @@ namespace MooXna
             if (!MooGame.playerDictionary.ContainsKey(victim))
                 return "";
             // Next(2) yields 0 or 1 only, so the default case below never runs.
-            int randomizer = Main.randomizer.Next(2);
-            switch (randomizer)
+            switch (Main.randomizer.Next(2))
             {
                 case 0:
                     return MooGame.playerDictionary[victim].name + " got " + MooSettings.getHeShe(MooGame.playerDictionary[victim].gender,"his") + " to " + MooGame.playerDictionary[killer].name + "'s choppa!";

@@ -78,8 +78,8 @@ namespace MooXna
         {
             if (animationFadeOut == true && elapsedTotalAnimationTime > animationFrameDuration)
             {
-                double checkeroo = 1.0 - (elapsedTotalAnimationTime - animationFrameDuration) / (animationTotalDuration - animationFrameDuration);
-                return (byte)(checkeroo * 255.0);
+                double opacityRatio = 1.0 - (elapsedTotalAnimationTime - animationFrameDuration) / (animationTotalDuration - animationFrameDuration);
+                return (byte)(opacityRatio * 255.0);
             }
             return 255;
         }
@@ -762,7 +762,7 @@ namespace MooXna
             }
         }
         /// <summary>
-        /// does a collision check during a move operation to stop the player if they hit a wall
+        /// does a collision check for a move operation and reports whether the player would hit a wall
         /// </summary>
         public bool detectXCollisionForMove(double elapsed, double deltaX, double deltaY)
         {
@@ -775,10 +775,10 @@ namespace MooXna
             // top end. Example: X 100 to Right 150 gives columns 1 to 3, so tiles 1 and 2 are
             // checked. Convert.ToInt16 throws if a coordinate exceeds the range of a 16-bit
             // integer once divided by 64.
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / 64));
-            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / 64));
-            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / Level.tileWidth));
+            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / Level.tileHeight));
             int checkTile;
             double tempVX = dX;
 
@@ -824,9 +824,9 @@ namespace MooXna
         /// </summary>
         public bool detectPitForMove(Rectangle tempHitbox)
         {
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(tempHitbox.X) / 64));
-            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(tempHitbox.Y) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(tempHitbox.Right) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(tempHitbox.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(tempHitbox.Y) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(tempHitbox.Right) / Level.tileWidth));
             int hitDown = Main.theGame.currentLevel.BoundMapData.GetLength(0);
             int checkTile;
 
@@ -868,10 +868,10 @@ namespace MooXna
             {
                 dX = 1;
             }
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / 64));
-            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / 64));
-            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / Level.tileWidth));
+            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / Level.tileHeight));
             int checkTile;
             bool mooHoled = false;
             MooHazard mooHoleHazard = null;
@@ -920,20 +920,20 @@ namespace MooXna
                                 // ignored. This reads row y-1, which requires y to be at least 1.
                                 // Kind 3 stops only a downward move, which makes it a one-way
                                 // floor.
-                                if (y * 64 >= hitBox.Bottom && y * 64 < hitBoxProjected.Bottom && Main.theGame.currentLevel.BoundMapData[y - 1][x] / 256 != 1)
+                                if (y * Level.tileHeight >= hitBox.Bottom && y * Level.tileHeight < hitBoxProjected.Bottom && Main.theGame.currentLevel.BoundMapData[y - 1][x] / 256 != 1)
                                 {
-                                    tempDY = y * 64 - hitBox.Bottom;
+                                    tempDY = y * Level.tileHeight - hitBox.Bottom;
                                     tempVY = 0;
                                 }
                             }
                         }
                         else if (tempDY < 0 && checkTile == 1) // moving up
                         {
-                            if ((y + 1) * 64 <= hitBox.Top)
+                            if ((y + 1) * Level.tileHeight <= hitBox.Top)
                             {
-                                if ((y + 1) * 64 > hitBoxProjected.Top && Main.theGame.currentLevel.BoundMapData[y + 1][x] / 256 != 1)//checking if it's the top of a block
+                                if ((y + 1) * Level.tileHeight > hitBoxProjected.Top && Main.theGame.currentLevel.BoundMapData[y + 1][x] / 256 != 1)//checking if it's the bottom of a block
                                 {
-                                    tempDY = (y + 1) * 64 - hitBox.Top;
+                                    tempDY = (y + 1) * Level.tileHeight - hitBox.Top;
                                     tempVY = 0;
 
                                 }
@@ -945,20 +945,20 @@ namespace MooXna
                         {
                             // The same edge rule applies horizontally: only the exposed left face
                             // of a block can stop a rightward move. This reads column x-1.
-                            if (x * 64 >= hitBox.Right && x * 64 < hitBoxProjected.Right && Main.theGame.currentLevel.BoundMapData[y][x - 1] / 256 != 1) //checking if left side of block
+                            if (x * Level.tileWidth >= hitBox.Right && x * Level.tileWidth < hitBoxProjected.Right && Main.theGame.currentLevel.BoundMapData[y][x - 1] / 256 != 1) //checking if left side of block
                             {
-                                tempDX = x * 64 - hitBox.Right;
+                                tempDX = x * Level.tileWidth - hitBox.Right;
                                 tempVX = 0;
                             }
 
                         }
                         else if (tempDX < 0 && checkTile == 1) // moving left
                         {
-                            if ((x + 1) * 64 <= hitBox.Left)
+                            if ((x + 1) * Level.tileWidth <= hitBox.Left)
                             {
-                                if ((x + 1) * 64 > hitBoxProjected.Left && Main.theGame.currentLevel.BoundMapData[y][x + 1] / 256 != 1)//checking left
+                                if ((x + 1) * Level.tileWidth > hitBoxProjected.Left && Main.theGame.currentLevel.BoundMapData[y][x + 1] / 256 != 1)//checking left
                                 {
-                                    tempDX = (x + 1) * 64 - hitBox.Left;
+                                    tempDX = (x + 1) * Level.tileWidth - hitBox.Left;
                                     tempVX = 0;
                                 }
 
@@ -1012,7 +1012,7 @@ namespace MooXna
                         vY = tempVY2;
                         vX = tempVX2;
                         Position.X -= (float)(mooHoleHazard.sprite.Position.X - target.sprite.Position.X + offsetX);
-                        Position.Y = target.sprite.Position.Y + 64;
+                        Position.Y = target.sprite.Position.Y + Level.tileHeight;
                         snapToTiles(false);
                     }
                     else if (mooHoleHazard.destinationHazard.sprite.Direction == Sprite.Directions.Left)
@@ -1028,7 +1028,7 @@ namespace MooXna
                         vX = tempVY2;
                         vY = tempVX2;
                         Position.Y -= (float)(mooHoleHazard.sprite.Position.Y - target.sprite.Position.Y + offsetY);
-                        Position.X = target.sprite.Position.X + 64;
+                        Position.X = target.sprite.Position.X + Level.tileWidth;
                     }
                     // The step is cleared so the caller does not add the pre-teleport motion after
                     // the jump.
@@ -1136,10 +1136,10 @@ namespace MooXna
         /// </summary>
         public void snapToTiles(bool vertical)
         {
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.X) / 64));
-            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.Y) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Right) / 64));
-            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Bottom) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.Y) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Right) / Level.tileWidth));
+            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Bottom) / Level.tileHeight));
             int checkTile;
             bool mooHoled = false;
             for (int x = hitLeft; x < hitRight; x++)
@@ -1160,26 +1160,26 @@ namespace MooXna
                         // The side is chosen by comparing the tile edge with the sprite's top-left
                         // position, not its centre. A tile starting at or below Position.Y puts
                         // the sprite on top of it.
-                        if (y * 64 >= Position.Y)
+                        if (y * Level.tileHeight >= Position.Y)
                         {
-                            Position.Y = y * 64 - Height;
+                            Position.Y = y * Level.tileHeight - Height;
                         }
                         else
                         {
-                            Position.Y = (y + 1) * 64;
+                            Position.Y = (y + 1) * Level.tileHeight;
                         }
                         mooHoled = true;
                      
                     }
                     else if (checkTile == 1 && !mooHoled && !vertical)
                     {
-                        if (x * 64 >= Position.X)
+                        if (x * Level.tileWidth >= Position.X)
                         {
-                            Position.X = x * 64 - Width;
+                            Position.X = x * Level.tileWidth - Width;
                         }
                         else
                         {
-                            Position.X = (x + 1) * 64;
+                            Position.X = (x + 1) * Level.tileWidth;
                         }
                         mooHoled = true;
 
@@ -1199,13 +1199,13 @@ namespace MooXna
         {
             dX = vX * elapsed;
             dY = vY * elapsed;
-            bool swapThisShiznit = false;
-            bool swapThisShiznit2 = false;
+            bool bouncedY = false;
+            bool bouncedX = false;
             bool stop = false;
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / 64));
-            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / 64));
-            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / Level.tileWidth));
+            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / Level.tileHeight));
             int checkTile;
             for (int x = hitLeft; x < hitRight; x++)
             {
@@ -1227,15 +1227,15 @@ namespace MooXna
                     if (vY >= 0 && checkTile == 1) //moving down
                     {
                     
-                        if (y * 64 >= hitBox.Bottom)
+                        if (y * Level.tileHeight >= hitBox.Bottom)
                         {
                             // The upper bound here is <= where detectCollisionAndStop uses <, so a
                             // box ending exactly on the face still bounces. This reads row y-1.
-                            if (y * 64 <= hitBoxProjected.Bottom && Main.theGame.currentLevel.BoundMapData[y - 1][x] / 256 != 1)
+                            if (y * Level.tileHeight <= hitBoxProjected.Bottom && Main.theGame.currentLevel.BoundMapData[y - 1][x] / 256 != 1)
                             {
-                                dY = y * 64 - hitBox.Bottom;
+                                dY = y * Level.tileHeight - hitBox.Bottom;
                                
-                                swapThisShiznit = true;
+                                bouncedY = true;
                                 
                                 if (sticky == true)
                                 {
@@ -1250,13 +1250,13 @@ namespace MooXna
                     else if (vY < 0 && checkTile == 1) // moving up
                     {
                      
-                        if ((y + 1) * 64 <= hitBox.Top)
+                        if ((y + 1) * Level.tileHeight <= hitBox.Top)
                         {
-                            if ((y + 1) * 64 >= hitBoxProjected.Top && Main.theGame.currentLevel.BoundMapData[y + 1][x] / 256 != 1)//checking if it's the top of a block
+                            if ((y + 1) * Level.tileHeight >= hitBoxProjected.Top && Main.theGame.currentLevel.BoundMapData[y + 1][x] / 256 != 1)//checking if it's the bottom of a block
                             {
-                                dY = (y + 1)  * 64 - hitBox.Top;
+                                dY = (y + 1)  * Level.tileHeight - hitBox.Top;
                    
-                                swapThisShiznit = true;
+                                bouncedY = true;
 
                             }
 
@@ -1266,14 +1266,14 @@ namespace MooXna
                     if (vX > 0 && checkTile == 1) //moving right
                     {
                      
-                        if (x * 64 >= hitBox.Right)
+                        if (x * Level.tileWidth >= hitBox.Right)
                         {
-                            if (x * 64 <= hitBoxProjected.Right && Main.theGame.currentLevel.BoundMapData[y][x-1] / 256 != 1) //checking if left side of block
+                            if (x * Level.tileWidth <= hitBoxProjected.Right && Main.theGame.currentLevel.BoundMapData[y][x-1] / 256 != 1) //checking if left side of block
                             {
-                                dX = x * 64 - hitBox.Right;
+                                dX = x * Level.tileWidth - hitBox.Right;
 
                                
-                                swapThisShiznit2 =true;
+                                bouncedX =true;
                             }
 
                         }
@@ -1282,14 +1282,14 @@ namespace MooXna
                     else if (vX < 0 && checkTile == 1) // moving left
                     {
                  
-                        if ((x + 1) * 64 <= hitBox.Left)
+                        if ((x + 1) * Level.tileWidth <= hitBox.Left)
                         {
-                            if ((x + 1) * 64 >= hitBoxProjected.Left &&  Main.theGame.currentLevel.BoundMapData[y][x+1] / 256 != 1)//checking left
+                            if ((x + 1) * Level.tileWidth >= hitBoxProjected.Left &&  Main.theGame.currentLevel.BoundMapData[y][x+1] / 256 != 1)//checking left
                             {
-                                dX = (x + 1) * 64 - hitBox.Left;
+                                dX = (x + 1) * Level.tileWidth - hitBox.Left;
 
                                 
-                                swapThisShiznit2 = true;
+                                bouncedX = true;
                             }
 
                         }
@@ -1300,20 +1300,20 @@ namespace MooXna
                 }
 
             }
-            if (swapThisShiznit2 == true)
+            if (bouncedX == true)
             {
                 vX *= -1;
 
 
             }
 
-            if (swapThisShiznit == true)
+            if (bouncedY == true)
             {
                 vY *= -1;
             }
             // Friction applies to both axes on any bounce, but only to vX while resting on the
             // floor without a bounce.
-            if (swapThisShiznit == true || swapThisShiznit2 ==true)
+            if (bouncedY == true || bouncedX ==true)
             {
                 vX *= deceleration;
                 vY *= deceleration;
@@ -1324,11 +1324,11 @@ namespace MooXna
             }
             // && binds tighter than ||, so stop zeroes the velocity on both axes regardless of
             // which bounce happened. A bounce leaving 1 pixel or less per step comes to rest.
-            if (swapThisShiznit2 == true && Math.Abs(vX * elapsed) <= 1 || stop == true)
+            if (bouncedX == true && Math.Abs(vX * elapsed) <= 1 || stop == true)
             {
                 vX = 0;
             }
-            if(swapThisShiznit == true && Math.Abs(vY * elapsed) <= 1 || stop == true)
+            if(bouncedY == true && Math.Abs(vY * elapsed) <= 1 || stop == true)
             {
                 vY = 0;
             }
@@ -1347,10 +1347,10 @@ namespace MooXna
             Sprite.Directions direction = Sprite.Directions.Up;
             bool hazardDeployed = false;
             Vector2 location = new Microsoft.Xna.Framework.Vector2();
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / 64));
-            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / 64));
-            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / Level.tileWidth));
+            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / Level.tileHeight));
             int checkTile;
             for (int x = hitLeft; x < hitRight; x++)
             {
@@ -1371,9 +1371,9 @@ namespace MooXna
                     if (vY >= 0 && checkTile == 1) //moving down
                     {
 
-                        if (y * 64 >= hitBox.Bottom)
+                        if (y * Level.tileHeight >= hitBox.Bottom)
                         {
-                            if (y * 64 <= hitBoxProjected.Bottom && Main.theGame.currentLevel.BoundMapData[y - 1][x] / 256 != 1)
+                            if (y * Level.tileHeight <= hitBoxProjected.Bottom && Main.theGame.currentLevel.BoundMapData[y - 1][x] / 256 != 1)
                             {
                                 direction = Sprite.Directions.Up;
                                 location = new Microsoft.Xna.Framework.Vector2(x ,y );
@@ -1386,9 +1386,9 @@ namespace MooXna
                     else if (vY < 0 && checkTile == 1) // moving up
                     {
 
-                        if ((y + 1) * 64 <= hitBox.Top)
+                        if ((y + 1) * Level.tileHeight <= hitBox.Top)
                         {
-                            if ((y + 1) * 64 >= hitBoxProjected.Top && Main.theGame.currentLevel.BoundMapData[y + 1][x] / 256 != 1)//checking if it's the top of a block
+                            if ((y + 1) * Level.tileHeight >= hitBoxProjected.Top && Main.theGame.currentLevel.BoundMapData[y + 1][x] / 256 != 1)//checking if it's the bottom of a block
                             {
                                 direction = Sprite.Directions.Down;
                                 location = new Microsoft.Xna.Framework.Vector2(x, y);
@@ -1402,9 +1402,9 @@ namespace MooXna
                     if (vX > 0 && checkTile == 1) //moving right
                     {
 
-                        if (x * 64 >= hitBox.Right)
+                        if (x * Level.tileWidth >= hitBox.Right)
                         {
-                            if (x * 64 <= hitBoxProjected.Right && Main.theGame.currentLevel.BoundMapData[y][x - 1] / 256 != 1) //checking if left side of block
+                            if (x * Level.tileWidth <= hitBoxProjected.Right && Main.theGame.currentLevel.BoundMapData[y][x - 1] / 256 != 1) //checking if left side of block
                             {
                                 direction = Sprite.Directions.Left;
                                 location = new Microsoft.Xna.Framework.Vector2(x , y );
@@ -1417,9 +1417,9 @@ namespace MooXna
                     else if (vX < 0 && checkTile == 1) // moving left
                     {
 
-                        if ((x + 1) * 64 <= hitBox.Left)
+                        if ((x + 1) * Level.tileWidth <= hitBox.Left)
                         {
-                            if ((x + 1) * 64 >= hitBoxProjected.Left && Main.theGame.currentLevel.BoundMapData[y][x + 1] / 256 != 1)//checking left
+                            if ((x + 1) * Level.tileWidth >= hitBoxProjected.Left && Main.theGame.currentLevel.BoundMapData[y][x + 1] / 256 != 1)//checking left
                             {
                                 direction = Sprite.Directions.Right;
                                 location = new Microsoft.Xna.Framework.Vector2(x , y );
@@ -1451,10 +1451,10 @@ namespace MooXna
         /// </summary>
         public bool detectCollision()
         {
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / 64));
-            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / 64));
-            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBoxProjected.Y) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Right) / Level.tileWidth));
+            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBoxProjected.Bottom) / Level.tileHeight));
             for (int x = hitLeft; x < hitRight; x++)
             {
                 for (int y = hitUp; y < hitDown; y++)
@@ -1487,16 +1487,16 @@ namespace MooXna
         /// </summary>
         public bool checkFloor()
         {
-            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.X) / 64));
-            int hitDown = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.Bottom) / 64));
-            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Right) / 64));
+            int hitLeft = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.X) / Level.tileWidth));
+            int hitUp = Convert.ToInt16(Math.Floor(Convert.ToDouble(hitBox.Bottom) / Level.tileHeight));
+            int hitRight = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Right) / Level.tileWidth));
             // Bottom+1 makes the ceiling cover the next row when the bottom sits exactly on a tile
             // edge. Example: Bottom 128 gives rows 2 to 3, so only row 2, the tile just below, is
             // checked.
-            int hitUp = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Bottom + 1) / 64));
+            int hitDown = Convert.ToInt16(Math.Ceiling(Convert.ToDouble(hitBox.Bottom + 1) / Level.tileHeight));
             for (int x = hitLeft; x < hitRight; x++)
             {
-                for (int y = hitDown; y < hitUp; y++)
+                for (int y = hitUp; y < hitDown; y++)
                 {
                     if (y > Main.theGame.currentLevel.BoundMapData.GetUpperBound(0) || y < 0)
                     {
@@ -1512,7 +1512,7 @@ namespace MooXna
 
                         if (Main.theGame.currentLevel.BoundMapData[y][x] / 256 == 1 || Main.theGame.currentLevel.BoundMapData[y][x] / 256 == 3)
                         {
-                            if (y * 64 >= hitBox.Bottom)
+                            if (y * Level.tileHeight >= hitBox.Bottom)
                             {
                                 return true;
                             }
@@ -1640,8 +1640,7 @@ namespace MooXna
             {
                 // The destination is shifted by half the sprite's size at the current zoom so the
                 // rotation origin in PointRotate lands on the sprite's centre.
-                Rectangle tempDest = new Rectangle((int)(Destination.X + ((Width / 2) * Main.cameraZoom)), (int)(Destination.Y + (Height / 2) * Main.cameraZoom), Destination.Width, Destination.Height);
-                return tempDest;
+                return new Rectangle((int)(Destination.X + ((Width / 2) * Main.cameraZoom)), (int)(Destination.Y + (Height / 2) * Main.cameraZoom), Destination.Width, Destination.Height);
             }
         }
         public Rectangle Source

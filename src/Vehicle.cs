@@ -32,7 +32,7 @@ namespace MooXna
         public Vector2 pointSpawn;
         /// <summary>
         /// Fuel on a 0..100 scale. It refills at 15 per second on the ground and drains at 20 per
-        /// second while thrusting in the air.
+        /// second while thrusting.
         /// </summary>
         private double fuel = 100;
 
@@ -82,18 +82,18 @@ namespace MooXna
         /// </summary>
         public void Eject()
         {
-            int x = this.occupierPlayerID;
+            int riderID = this.occupierPlayerID;
 
             // The player is only touched if they are still listed and still riding. Otherwise only
             // the occupier field is cleared.
-            if (MooGame.playerDictionary.ContainsKey(x) && MooGame.playerDictionary[x].currentLife == MooEntity.LifeState.ridingVehicle)
+            if (MooGame.playerDictionary.ContainsKey(riderID) && MooGame.playerDictionary[riderID].currentLife == MooEntity.LifeState.ridingVehicle)
             {
-                tapMomentum.Tap(x);
+                tapMomentum.Tap(riderID);
 
                 // Stops the ejected player from using the key again at once, and the brief
                 // fake-hurt state keeps them from getting back in that same frame.
-                MooGame.playerDictionary[x].delayUseKey = 0.75;
-                MooGame.playerDictionary[x].currentLife = MooEntity.LifeState.TakingFakeDamage;
+                MooGame.playerDictionary[riderID].delayUseKey = 0.75;
+                MooGame.playerDictionary[riderID].currentLife = MooEntity.LifeState.TakingFakeDamage;
             }
             this.occupierPlayerID = -1;
         }
@@ -244,10 +244,9 @@ namespace MooXna
 
             foreach (KeyValuePair<int, Player> tempKey in MooGame.playerDictionary)
             {
-                Rectangle playerBox = tempKey.Value.sprite.hitBox;
                 // Riders are skipped here because they are hurt through their own vehicle's
                 // doHurt. Dead, Invisible and Invulnerable players take nothing.
-                if (playerBox.Intersects(damageBox) &&
+                if (tempKey.Value.sprite.hitBox.Intersects(damageBox) &&
                     tempKey.Value.currentLife != MooEntity.LifeState.Dead &&
                     tempKey.Value.currentLife != MooEntity.LifeState.Invisible &&
                     tempKey.Value.currentLife != MooEntity.LifeState.ridingVehicle &&
@@ -297,32 +296,32 @@ namespace MooXna
 
             // The same splash on other vehicles. Their damage then passes through Vehicle.doHurt,
             // which may set off a chain explosion.
-            foreach (Vehicle tempKey in MooGame.vehicles)
+            foreach (Vehicle otherVehicle in MooGame.vehicles)
             {
-                if (tempKey != this)
+                if (otherVehicle != this)
                 {
-                    if (tempKey.sprite.hitBox.Intersects(damageBox) &&
-                        tempKey.currentLife != MooEntity.LifeState.Dead &&
-                        tempKey.currentLife != MooEntity.LifeState.Invisible &&
-                        tempKey.currentLife != MooEntity.LifeState.Invulnerable)
+                    if (otherVehicle.sprite.hitBox.Intersects(damageBox) &&
+                        otherVehicle.currentLife != MooEntity.LifeState.Dead &&
+                        otherVehicle.currentLife != MooEntity.LifeState.Invisible &&
+                        otherVehicle.currentLife != MooEntity.LifeState.Invulnerable)
                     {
-                        double deltaY = this.sprite.Center.Y - tempKey.sprite.hitBoxCenter.Y;
-                        double deltaX = this.sprite.Center.X - tempKey.sprite.hitBoxCenter.X;
+                        double deltaY = this.sprite.Center.Y - otherVehicle.sprite.hitBoxCenter.Y;
+                        double deltaX = this.sprite.Center.X - otherVehicle.sprite.hitBoxCenter.X;
                         double distance = Math.Sqrt(deltaY * deltaY + deltaX * deltaX);
                         double anglePlayerXvehicle = Math.Atan2(deltaY, deltaX);
 
                         if (distance < explosionRadius)
                         {
                             double scalar = (1 - distance / explosionRadius);
-                            tempKey.sprite.vY -= Math.Sin(anglePlayerXvehicle) * 1000 * scalar;
-                            tempKey.sprite.vX -= Math.Cos(anglePlayerXvehicle) * 1000 * scalar;
+                            otherVehicle.sprite.vY -= Math.Sin(anglePlayerXvehicle) * 1000 * scalar;
+                            otherVehicle.sprite.vX -= Math.Cos(anglePlayerXvehicle) * 1000 * scalar;
 
                             if (!MooGame.playerDictionary.ContainsKey(explodePlayer))
-                                tempKey.doHurt(this.damageSplash * scalar, -1, tempKey.ownerName + " got car bombed!", LifeState.TakingDamage, MooSettings.killType.kill);
-                            else if (explodePlayer == tempKey.occupierPlayerID)
-                                tempKey.doHurt(this.damageSplash * scalar, -1, String.Format("{0} killed themself with an exploding car!", tempKey.ownerName), LifeState.TakingDamage, MooSettings.killType.kill);
+                                otherVehicle.doHurt(this.damageSplash * scalar, -1, otherVehicle.ownerName + " got car bombed!", LifeState.TakingDamage, MooSettings.killType.kill);
+                            else if (explodePlayer == otherVehicle.occupierPlayerID)
+                                otherVehicle.doHurt(this.damageSplash * scalar, -1, String.Format("{0} killed themself with an exploding car!", otherVehicle.ownerName), LifeState.TakingDamage, MooSettings.killType.kill);
                             else
-                                tempKey.doHurt(this.damageSplash * scalar, explodePlayer, String.Format("{0} killed {1} with an exploding car!", MooGame.playerDictionary[explodePlayer].name, tempKey.ownerName), LifeState.TakingDamage, MooSettings.killType.kill);
+                                otherVehicle.doHurt(this.damageSplash * scalar, explodePlayer, String.Format("{0} killed {1} with an exploding car!", MooGame.playerDictionary[explodePlayer].name, otherVehicle.ownerName), LifeState.TakingDamage, MooSettings.killType.kill);
                         }
                     }
                 }
@@ -350,7 +349,8 @@ namespace MooXna
         protected Sprite.Animations animationRider = Sprite.Animations.playerInPinkCar;
 
         /// <summary>
-        /// Ignored while Dead. Setting jumping starts a jump only from the ground. Setting stopped
+        /// Ignored while Dead. Setting jumping gives the upward speed whenever airborne (the
+        /// flying-type flag) is false, without checking ground contact. Setting stopped
         /// drops momentum credit, because a stopped car can no longer run anyone over.
         /// </summary>
         public override MooEntity.ActionStates currentAction
@@ -386,17 +386,17 @@ namespace MooXna
         }
         /// <summary>
         /// Cached packet objects are made once here and reused for network updates. The sprite is a
-        /// 256x128 frame from a 512x256 sheet. hitx, hity, width and height give the hit box, which
+        /// 256x128 frame from a 512x256 sheet. hitx, hity, hitw and hith give the hit box, which
         /// the subclasses pass in.
         /// </summary>
-        protected Vehicle(int x, int y, double hitx , double hity, double width, double height)
+        protected Vehicle(int x, int y, double hitx , double hity, double hitw, double hith)
         {
             cachedPositionPacket = new Packets.vehiclePosition();
             cachedPositionBumpPacket = new Packets.positionBump();
             cachedStatusPacket = new Packets.vehicleStatus();
 
             this.pointSpawn = new Vector2(x, y);
-            this.sprite = new Sprite(new Rectangle((int)x, (int)y, 256, 128),new Rectangle(0,0,256,128),512,256,hitx,hity,width,height);
+            this.sprite = new Sprite(new Rectangle(x, y, 256, 128),new Rectangle(0,0,256,128),512,256,hitx,hity,hitw,hith);
         }
 
         public override void Draw(SpriteBatch theSpriteBatch, double elapsed)
@@ -418,8 +418,7 @@ namespace MooXna
                     if (this.occupierPlayerID < 0)
                     {
                         theSpriteBatch.DrawString(Main.fontSmall, this.name, new Vector2(sprite.Destination.X + 1, (int)(sprite.Destination.Y - 8 - (int)(2*MooSettings.DisplayMultiplier) - Main.fontSmall.MeasureString(name).Y * MooSettings.DisplayMultiplierReverse + 1)) , Color.Black, 0, new Vector2(0,0), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
-                        Color tempColor = Color.Lime;
-                        theSpriteBatch.DrawString(Main.fontSmall, this.name, new Vector2(sprite.Destination.X, (int)(sprite.Destination.Y - 8 - (int)(2*MooSettings.DisplayMultiplier) - Main.fontSmall.MeasureString(name).Y * MooSettings.DisplayMultiplierReverse)), tempColor, 0, new Vector2(0,0), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
+                        theSpriteBatch.DrawString(Main.fontSmall, this.name, new Vector2(sprite.Destination.X, (int)(sprite.Destination.Y - 8 - (int)(2*MooSettings.DisplayMultiplier) - Main.fontSmall.MeasureString(name).Y * MooSettings.DisplayMultiplierReverse)), Color.Lime, 0, new Vector2(0,0), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
                     }
                     theSpriteBatch.Draw(Main.texturePixel, new Rectangle(this.sprite.Destination.X, this.sprite.Destination.Y - 8 - (int)(2 * MooSettings.DisplayMultiplier), (int)(75 * MooSettings.DisplayMultiplier), (int)(2 * MooSettings.DisplayMultiplier)), Color.DarkGreen);
                     // The bar width is 75 times the share of health. For example, lifeMeter 40
@@ -547,8 +546,7 @@ namespace MooXna
                     {
                         if (tempPlayer.Value.playerID != this.occupierPlayerID && tempPlayer.Value.currentLife == LifeState.Active)
                         {
-                            Rectangle tempBox = tempPlayer.Value.sprite.hitBox;
-                            if (tempBox.Intersects(sprite.hitBox) && tempPlayer.Value.perk != MooSettings.PerkTypes.Immunity)
+                            if (tempPlayer.Value.sprite.hitBox.Intersects(sprite.hitBox) && tempPlayer.Value.perk != MooSettings.PerkTypes.Immunity)
                             {
                                 tempPlayer.Value.currentLife = LifeState.OnFire;
                                 if (occupierPlayerID == -1)
@@ -712,18 +710,18 @@ namespace MooXna
 
                     if (!sprite.detectCollisionAndStop(elapsed, false, -1))
                     {
-                        double X = Math.Abs(sprite.vX - afterMOV);
+                        double speedLost = Math.Abs(sprite.vX - afterMOV);
                         // Wall damage is 100 for every 2000 of speed lost, rounded down. For
                         // example, stopping from 1400 gives 70.
-                        double oof = (int)(X / 2000 * 100);
-                        if (oof > 0)
+                        double wallDamage = (int)(speedLost / 2000 * 100);
+                        if (wallDamage > 0)
                         {
-                            doHurt(oof, this.occupierPlayerID, this.ownerName + " drove into a wall. ", MooEntity.LifeState.TakingDamage, MooSettings.killType.environmentalKill);
+                            doHurt(wallDamage, this.occupierPlayerID, this.ownerName + " drove into a wall. ", MooEntity.LifeState.TakingDamage, MooSettings.killType.environmentalKill);
                             MooSound.Play("clunk");
                         }
 
-                        // sprite.dX and sprite.dY are added to the position here and rounded to
-                        // whole pixels.
+                        // sprite.dX and sprite.dY are added to the position here and truncated
+                        // toward zero to whole pixels.
                         sprite.Position = new Vector2((int)(sprite.Position.X + sprite.dX), (int)(sprite.Position.Y + sprite.dY));
                         // Losing more than 1000 speed in one frame, from a crash and a wall
                         // together, throws the rider out.
@@ -764,15 +762,15 @@ namespace MooXna
                     // When facing left, the seat is mirrored across the vehicle width, using the
                     // rider's width so the rider's right edge lands where their left edge would
                     // have been.
-                    int xOffset = this.xOffset;
+                    int seatX = this.xOffset;
                     if (this.sprite.Direction == Sprite.Directions.Left)
                     {
-                        xOffset = this.sprite.Width - this.xOffset - (int)(1 * MooGame.playerDictionary[this.occupierPlayerID].sprite.Width);
+                        seatX = this.sprite.Width - this.xOffset - MooGame.playerDictionary[this.occupierPlayerID].sprite.Width;
                     }
                     MooGame.playerDictionary[this.occupierPlayerID].sprite.Direction = this.sprite.Direction;
                     // The rider's position and velocity follow the vehicle every frame, so the
                     // rider's own physics do not pull them apart.
-                    MooGame.playerDictionary[this.occupierPlayerID].sprite.Position = new Vector2(this.sprite.Position.X + xOffset, this.sprite.Position.Y + this.yOffset);
+                    MooGame.playerDictionary[this.occupierPlayerID].sprite.Position = new Vector2(this.sprite.Position.X + seatX, this.sprite.Position.Y + this.yOffset);
                     MooGame.playerDictionary[this.occupierPlayerID].sprite.vX = this.sprite.vX;
                     MooGame.playerDictionary[this.occupierPlayerID].sprite.vY = this.sprite.vY;
                 }
@@ -800,14 +798,14 @@ namespace MooXna
                             double tempVX = MooEntity.collisionB(this.sprite.vX, mass, tempKey.Value.sprite.vX, tempKey.Value.mass);
                             sprite.vX = MooEntity.collision(sprite.vX, mass, tempKey.Value.sprite.vX, tempKey.Value.mass);
 
-                            int blah = (int)(Math.Abs(tempVX) / 2000 * 100);
+                            int runOverDamage = (int)(Math.Abs(tempVX) / 2000 * 100);
 
                             // In Ghost_Ride_The_Whip mode, being hit gives the victim points equal
                             // to the damage, awarded on the server.
-                            if (Main.theGame.gameType == MooSettings.GameTypes.Ghost_Ride_The_Whip && Main.theGame.boolIsServer && tempKey.Value.lifeMeter > 0 && blah > 0)
+                            if (Main.theGame.gameType == MooSettings.GameTypes.Ghost_Ride_The_Whip && Main.theGame.boolIsServer && tempKey.Value.lifeMeter > 0 && runOverDamage > 0)
                             {
-                                tempKey.Value.bumpScore(blah);
-                                MooSettings.Stat.publishStat(tempKey.Key, MooSettings.StatType.ghostRidePoints, blah);
+                                tempKey.Value.bumpScore(runOverDamage);
+                                MooSettings.Stat.publishStat(tempKey.Key, MooSettings.StatType.ghostRidePoints, runOverDamage);
                             }
                             int tempPlayerID = -1;
 
@@ -892,39 +890,39 @@ namespace MooXna
         /// </summary>
         private void doVehicleCollision(double elapsed)
         {
-            foreach (Vehicle tempKey in MooGame.vehicles)
+            foreach (Vehicle otherVehicle in MooGame.vehicles)
             {
                 Rectangle newBox = new Rectangle((int)(this.sprite.hitBox.X + this.sprite.vX * elapsed), this.sprite.hitBox.Y, this.sprite.hitBox.Width, this.sprite.hitBox.Height);
 
                 // Both vehicles must be Active. A burning or hurt vehicle passes through other
                 // vehicles.
                 if (this.currentLife == MooEntity.LifeState.Active &&
-                    MooGame.vehicles.IndexOf(this) != MooGame.vehicles.IndexOf(tempKey) &&
-                    tempKey.currentLife == MooEntity.LifeState.Active)
+                    MooGame.vehicles.IndexOf(this) != MooGame.vehicles.IndexOf(otherVehicle) &&
+                    otherVehicle.currentLife == MooEntity.LifeState.Active)
                 {
-                    if (tempKey.sprite.hitBox.Intersects(newBox))
+                    if (otherVehicle.sprite.hitBox.Intersects(newBox))
                     {
                         // The hit counts only if this vehicle is more than half a width to one
                         // side and moving toward the other faster than it. This stops a second
                         // exchange on the next frame once they are separating.
-                        if ((this.sprite.Position.X < tempKey.sprite.Position.X - this.sprite.Width / 2 && this.sprite.vX > tempKey.sprite.vX && sprite.vX > 0) || (this.sprite.Position.X > tempKey.sprite.Position.X + this.sprite.Width / 2 && this.sprite.vX < 0 && this.sprite.vX < tempKey.sprite.vX))
+                        if ((this.sprite.Position.X < otherVehicle.sprite.Position.X - this.sprite.Width / 2 && this.sprite.vX > otherVehicle.sprite.vX && sprite.vX > 0) || (this.sprite.Position.X > otherVehicle.sprite.Position.X + this.sprite.Width / 2 && this.sprite.vX < 0 && this.sprite.vX < otherVehicle.sprite.vX))
                         {
                             double thisOVX = this.sprite.vX;
-                            double otherOVX = tempKey.sprite.vX;
+                            double otherOVX = otherVehicle.sprite.vX;
 
                             // The old speeds are kept first so both results use the speeds from
                             // before impact.
-                            tempKey.sprite.vX = MooEntity.collision(otherOVX,tempKey.mass , thisOVX, this.mass);
-                            this.sprite.vX = MooEntity.collisionB(otherOVX,tempKey.mass , thisOVX, this.mass);
+                            otherVehicle.sprite.vX = MooEntity.collision(otherOVX,otherVehicle.mass , thisOVX, this.mass);
+                            this.sprite.vX = MooEntity.collisionB(otherOVX,otherVehicle.mass , thisOVX, this.mass);
 
                             double damage = (int)(Math.Abs(this.sprite.vX - thisOVX) / 2000 * 100);
-                            double damage2 = (int)(Math.Abs(tempKey.sprite.vX - otherOVX) / 2000 * 100);
+                            double damage2 = (int)(Math.Abs(otherVehicle.sprite.vX - otherOVX) / 2000 * 100);
 
                             // Crash blame: if both have riders, each is credited to the other
                             // driver. Otherwise the death has no killer.
-                            if (MooGame.playerDictionary.ContainsKey(this.occupierPlayerID) && MooGame.playerDictionary.ContainsKey(tempKey.occupierPlayerID))
+                            if (MooGame.playerDictionary.ContainsKey(this.occupierPlayerID) && MooGame.playerDictionary.ContainsKey(otherVehicle.occupierPlayerID))
                             {
-                                this.doHurt(damage, tempKey.occupierPlayerID, MooGame.playerDictionary[this.occupierPlayerID].name + " died crashing into " + MooGame.playerDictionary[tempKey.occupierPlayerID].name, MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
+                                this.doHurt(damage, otherVehicle.occupierPlayerID, MooGame.playerDictionary[this.occupierPlayerID].name + " died crashing into " + MooGame.playerDictionary[otherVehicle.occupierPlayerID].name, MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
                             }
                             else if (MooGame.playerDictionary.ContainsKey(this.occupierPlayerID))
                             {
@@ -935,17 +933,17 @@ namespace MooXna
                                 this.doHurt(damage, -1, "", MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
                             }
 
-                            if (MooGame.playerDictionary.ContainsKey(tempKey.occupierPlayerID) && MooGame.playerDictionary.ContainsKey(occupierPlayerID))
+                            if (MooGame.playerDictionary.ContainsKey(otherVehicle.occupierPlayerID) && MooGame.playerDictionary.ContainsKey(occupierPlayerID))
                             {
-                                tempKey.doHurt(damage2, this.occupierPlayerID, MooGame.playerDictionary[tempKey.occupierPlayerID].name + " died crashing into " + MooGame.playerDictionary[occupierPlayerID].name, MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
+                                otherVehicle.doHurt(damage2, this.occupierPlayerID, MooGame.playerDictionary[otherVehicle.occupierPlayerID].name + " died crashing into " + MooGame.playerDictionary[occupierPlayerID].name, MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
                             }
-                            else if (MooGame.playerDictionary.ContainsKey(tempKey.occupierPlayerID))
+                            else if (MooGame.playerDictionary.ContainsKey(otherVehicle.occupierPlayerID))
                             {
-                                tempKey.doHurt(damage2, -1, MooGame.playerDictionary[tempKey.occupierPlayerID].name + " can't drive", MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
+                                otherVehicle.doHurt(damage2, -1, MooGame.playerDictionary[otherVehicle.occupierPlayerID].name + " can't drive", MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
                             }
                             else
                             {
-                                tempKey.doHurt(damage2, -1, "", MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
+                                otherVehicle.doHurt(damage2, -1, "", MooEntity.LifeState.TakingDamage, MooSettings.killType.kill);
                             }
                         }
                     }
