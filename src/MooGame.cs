@@ -467,7 +467,7 @@ namespace MooXna
                     cacheVehiclePacket(m, m.ReadByte(), vehicle => vehicle.cachedPositionPacket);
                     return;
             }
-            Program.debugMessage = String.Format("Dropped packet {0} from {1}", type, m.SenderAddress);
+            Program.debugMessage = String.Format("Dropped packet {0} from {1}", type, m.SenderGamertag);
         }
 
         /// <summary>

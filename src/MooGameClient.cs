@@ -129,8 +129,8 @@ namespace MooXna
 
         public void RunClientListener()
 		{
-			// connected is never cleared in this method, so the loop ends only when the game state
-			// leaves the in-game and lobby set.
+			// connected is never cleared in this method, so the loop ends when the game state
+			// leaves the in-game and lobby set, when boolStopping is set, or when Heartbeat throws.
 			bool connected = true;
 			Program.debugMessage = "Initialized Client Listener Thread";
 			
@@ -150,11 +150,9 @@ namespace MooXna
                     // messages.
                     timeStart = timeEnd;
                     timeEnd = System.DateTime.Now;
-                    TimeSpan elapsed = timeEnd.Subtract(timeStart);
-                    receiveThreadElapsed.value = (double)elapsed.TotalMilliseconds;
+                    receiveThreadElapsed.value = timeEnd.Subtract(timeStart).TotalMilliseconds;
                 }
-                TimeSpan py = System.DateTime.Now.Subtract(timeCurrent);
-                costHeartbeatRun.value = py.TotalMilliseconds;
+                costHeartbeatRun.value = System.DateTime.Now.Subtract(timeCurrent).TotalMilliseconds;
                 Thread.Sleep(1);
 			}
             Program.debugMessage = "Ended Client Listener Thread";

@@ -124,12 +124,10 @@ namespace MooXna
                 {
                     timeStart = timeEnd;
                     timeEnd = System.DateTime.Now;
-                    TimeSpan elapsed = timeEnd.Subtract(timeStart);
-                    receiveThreadElapsed.value = elapsed.TotalMilliseconds;
+                    receiveThreadElapsed.value = timeEnd.Subtract(timeStart).TotalMilliseconds;
                 }
                 // Time spent in one heartbeat and read pass, excluding the sleep.
-                TimeSpan py = System.DateTime.Now.Subtract(timeCurrent);
-                costHeartbeatRun.value = py.TotalMilliseconds;
+                costHeartbeatRun.value = System.DateTime.Now.Subtract(timeCurrent).TotalMilliseconds;
                 Thread.Sleep(1);
             }
         }
@@ -139,8 +137,8 @@ namespace MooXna
             while (boolInGameState && !boolStopping)
             {
                 MooXna.MooNet.ServerList.ping();
-                // Announces this server to the server list every 10 seconds for as long as a match
-                // or lobby state lasts.
+                // Calls ServerList.ping every 10 seconds while a match or lobby state lasts; ping is
+                // currently empty, so nothing is announced.
                 Thread.Sleep(10000);
             }
         }

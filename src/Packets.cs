@@ -92,12 +92,12 @@ namespace MooXna
                tempPacket.ResetReadPointer();
                string thePalleteName = tempPacket.ReadString();
                string theMapName = tempPacket.ReadString();
-               Main.MooGameState mGS = (Main.MooGameState)tempPacket.ReadInt();
-               if (Main.currentGameState != mGS)
+               Main.MooGameState newState = (Main.MooGameState)tempPacket.ReadInt();
+               if (Main.currentGameState != newState)
                {
                   Main.theGame.currentLevel = new Level(thePalleteName, theMapName);
                }
-               Main.currentGameState = mGS;
+               Main.currentGameState = newState;
                Main.theGame.gameType = (MooSettings.GameTypes)tempPacket.ReadInt();
                Main.theGame.nextPlayerID = tempPacket.ReadInt();
                MooSettings.numMinimumPlayers = tempPacket.ReadInt();
@@ -191,7 +191,7 @@ namespace MooXna
                {
                   MooGame.statusOnlineVisibility = "Confirmed";
                   MooMessage messageToSend = new MooMessage();
-                  messageToSend.Write(Convert.ToByte(1));
+                  messageToSend.Write(Convert.ToByte((int)PacketType.pong));
                   Main.theGame.broadcastPacket(messageToSend, NetworkObject.MooChannel.Unreliable);
                }
             }
@@ -251,7 +251,7 @@ namespace MooXna
                return messageToSend;
             }
          }
-         private int tempPID;
+         private int playerid;
          private MooSettings.StatType tempStatType;
          private double value;
          public playerStat(MooMessage tempPacket)
@@ -259,7 +259,7 @@ namespace MooXna
             lock (Program.lockReadPackets)
             {
                tempPacket.ResetReadPointer();
-               tempPID = tempPacket.ReadInt();
+               playerid = tempPacket.ReadInt();
                tempStatType = (MooSettings.StatType)Convert.ToInt32(tempPacket.ReadByte());
                value = tempPacket.ReadSingle();
             }
@@ -268,7 +268,7 @@ namespace MooXna
          {
             lock (Program.lockPlayers)
             {
-               if (MooGame.playerDictionary.ContainsKey(tempPID) && MooGame.playerDictionary[tempPID].playerType == MooSettings.PlayerTypes.LocalHuman && MooGame.playerDictionary[tempPID].playerIndex == MooSettings.MainController)
+               if (MooGame.playerDictionary.ContainsKey(playerid) && MooGame.playerDictionary[playerid].playerType == MooSettings.PlayerTypes.LocalHuman && MooGame.playerDictionary[playerid].playerIndex == MooSettings.MainController)
                {
                   MooSettings.Stat.stats[(int)tempStatType].value += value;
                }
@@ -277,9 +277,9 @@ namespace MooXna
       }
       public class handshakeInit : PacketBase
       {
-         private string tempname;
+         private string gamertag;
          private string remoteEndpoint;
-         private int tempId;
+         private int controllerIndex;
          private bool gender;
          private string localhost;
          private MooSettings.PlayerModels playerModel;
@@ -310,14 +310,14 @@ namespace MooXna
             {
                tempPacket.ResetReadPointer();
                this.minorVersion = tempPacket.ReadInt();
-               this.tempname = tempPacket.ReadString();
+               this.gamertag = tempPacket.ReadString();
                this.localhost = tempPacket.ReadString();
-               this.tempId = tempPacket.ReadInt();
+               this.controllerIndex = tempPacket.ReadInt();
                this.gender = tempPacket.ReadBoolean();
                this.playerModel = (MooSettings.PlayerModels)tempPacket.ReadInt();
                this.playerPerk = (MooSettings.PerkTypes)tempPacket.ReadInt();
                this.level = tempPacket.ReadInt();
-               this.remoteEndpoint = tempPacket.SenderAddress;
+               this.remoteEndpoint = tempPacket.SenderGamertag;
                this.tempMessage = tempPacket;
             }
          }
@@ -342,14 +342,14 @@ namespace MooXna
                   bool boolExists = false;
                   foreach (var temp in MooGame.playerDictionary)
                   {
-                     if (temp.Value.localhost == this.localhost && (int)temp.Value.playerIndex == this.tempId)
+                     if (temp.Value.localhost == this.localhost && (int)temp.Value.playerIndex == this.controllerIndex)
                      {
                         boolExists = true;
                      }
                   }
                   if (!boolExists)
                   {
-                     MooGame.playerDictionary.Add(Main.theGame.nextPlayerID, new RemotePlayer(Main.theGame.nextPlayerID, tempname, tempId));
+                     MooGame.playerDictionary.Add(Main.theGame.nextPlayerID, new RemotePlayer(Main.theGame.nextPlayerID, gamertag, controllerIndex));
                      MooGame.playerDictionary[Main.theGame.nextPlayerID].localhost = this.localhost;
                      MooGame.playerDictionary[Main.theGame.nextPlayerID].gender = this.gender;
                      MooGame.playerDictionary[Main.theGame.nextPlayerID].playerModel = this.playerModel;
@@ -369,13 +369,13 @@ namespace MooXna
                   NetworkObject.MooChannel.Unreliable);
                MooGame.WriteInGameConsole(MooGame.GameMessage.MessageType.Status, handshakeMessage);
                Main.theGame.elapsedSceneUpdateMS = MooSettings.delaySceneRefresh;
-               MooGame.elapsedServerUpdateMS = MooGame.loopRefreshThreshold; //Amount of delay before info updated.
+               MooGame.elapsedServerUpdateMS = MooGame.loopRefreshThreshold; //Forces the sends on the next server update.
             }
             Program.debugMessage = "Handshake Recieved, sending Acknowlegement";
             if (!shouldContinue)
             {
                Main.theGame.sendPacketToClient(
-                  Packets.problemHandshake.Encode(tempname,isFatal),
+                  Packets.problemHandshake.Encode(gamertag,isFatal),
                   this.tempMessage,
                   NetworkObject.MooChannel.Unreliable);
             }
@@ -390,7 +390,7 @@ namespace MooXna
             {
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.chatMessageBroadcast);
-               messageToSend.Write((int)playerID);
+               messageToSend.Write(playerID);
                messageToSend.Write(Message);
                return messageToSend;
             }
@@ -500,16 +500,16 @@ namespace MooXna
                messageToSend.WriteMooType(PacketType.bulletBroadcast);
                messageToSend.Write(playerID);
                messageToSend.Write(weaponID);
-               messageToSend.Write(Convert.ToSingle(xPos));
-               messageToSend.Write(Convert.ToSingle(yPos));
-               messageToSend.Write(Convert.ToSingle(tempAngle));
+               messageToSend.Write(xPos);
+               messageToSend.Write(yPos);
+               messageToSend.Write(tempAngle);
                messageToSend.Write(Convert.ToByte((int)tempDir));
                return messageToSend;
             }
          }
-         private float f1;
-         private float f2;
-         private float f3;
+         private float xPos;
+         private float yPos;
+         private float angle;
          private int playerid;
          private int weaponid;
          private Sprite.Directions tempdir;
@@ -520,9 +520,9 @@ namespace MooXna
                tempPacket.ResetReadPointer();
                this.playerid = tempPacket.ReadInt();
                this.weaponid = tempPacket.ReadInt();
-               this.f1 = tempPacket.ReadSingle();
-               this.f2 = tempPacket.ReadSingle();
-               this.f3 = tempPacket.ReadSingle();
+               this.xPos = tempPacket.ReadSingle();
+               this.yPos = tempPacket.ReadSingle();
+               this.angle = tempPacket.ReadSingle();
                this.tempdir = (Sprite.Directions)Convert.ToInt32(tempPacket.ReadByte());
             }
          }
@@ -534,7 +534,7 @@ namespace MooXna
                   IsValidIndex(MooGame.playerDictionary[playerid].weapons, this.weaponid))
                {
                   MooGame.playerDictionary[playerid].weapons[this.weaponid].newBullet(
-                     f1, f2, f3, tempdir, this.weaponid
+                     xPos, yPos, angle, tempdir, this.weaponid
                   );
                }
             }
@@ -548,9 +548,9 @@ namespace MooXna
             {
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.specialEffect);
-               messageToSend.Write(Convert.ToInt32(x));
-               messageToSend.Write(Convert.ToInt32(y));
-               messageToSend.Write(Convert.ToInt32(effectType));
+               messageToSend.Write(x);
+               messageToSend.Write(y);
+               messageToSend.Write(effectType);
                messageToSend.Write(tempMessage);
                messageToSend.Write(tempColor.R);
                messageToSend.Write(tempColor.G);
@@ -583,7 +583,7 @@ namespace MooXna
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.specialEffectMoving);
                messageToSend.Write(new HalfVector2(x, y));
-               messageToSend.Write(Convert.ToInt32(effectType));
+               messageToSend.Write(effectType);
                messageToSend.Write(tempMessage);
                messageToSend.Write(tempColor.R);
                messageToSend.Write(tempColor.G);
@@ -614,7 +614,7 @@ namespace MooXna
                   tempColor,
                   tempVelocity.ToVector2().X,
                   tempVelocity.ToVector2().Y,
-                  (int)tempPlayerid
+                  tempPlayerid
                );
             }
          }
@@ -709,12 +709,12 @@ namespace MooXna
             MooMessage messageToSend = new MooMessage();
             messageToSend.WriteMooType(PacketType.playerInfo);
             Program.debugMessage = "Sent Playerinfos";
-            int twork = 0;
+            int playersWritten = 0;
             lock (Program.lockWritePackets)
             {
                foreach (var pInfo in MooGame.playerDictionary)
                {
-                  twork++;
+                  playersWritten++;
                   messageToSend.Write(pInfo.Key);
                   messageToSend.Write(pInfo.Value.playerType == MooSettings.PlayerTypes.Bot);
                   messageToSend.Write(pInfo.Value.name);
@@ -726,7 +726,7 @@ namespace MooXna
                   messageToSend.Write(pInfo.Value.color.R);
                   messageToSend.Write(pInfo.Value.color.G);
                   messageToSend.Write(pInfo.Value.color.B);
-                  messageToSend.Write(twork < MooGame.playerDictionary.Count);
+                  messageToSend.Write(playersWritten < MooGame.playerDictionary.Count);
                }
                return messageToSend;
             }
@@ -814,8 +814,8 @@ namespace MooXna
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.playerVibrate);
                messageToSend.Write(playerid);
-               messageToSend.Write(Convert.ToByte(magnitude));
-               messageToSend.Write(Convert.ToSingle(lengthOfTime));
+               messageToSend.Write(magnitude);
+               messageToSend.Write(lengthOfTime);
                return messageToSend;
 
             }
@@ -839,9 +839,9 @@ namespace MooXna
             {
                if (MooGame.playerDictionary.ContainsKey(playerid))
                {
-                  if (magnitude == 0)
+                  if (magnitude == (int)Main.VibrationPattern.Low)
                      MooGame.playerDictionary[playerid].delayPlayerVibrateLow = lengthOfTime;
-                  else if (magnitude == 1)
+                  else if (magnitude == (int)Main.VibrationPattern.Medium)
                      MooGame.playerDictionary[playerid].delayPlayerVibrateMedium = lengthOfTime;
                   else
                      MooGame.playerDictionary[playerid].delayPlayerVibrateHigh = lengthOfTime;
@@ -858,7 +858,7 @@ namespace MooXna
             {
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.playerPosition);
-               messageToSend.Write((int)playerid);
+               messageToSend.Write(playerid);
                messageToSend.Write(new HalfVector2(
                   MooGame.playerDictionary[playerid].sprite.Position.X,
                   MooGame.playerDictionary[playerid].sprite.Position.Y));
@@ -869,15 +869,15 @@ namespace MooXna
                   MooGame.playerDictionary[playerid].requestX,
                   MooGame.playerDictionary[playerid].requestY));
 
-               messageToSend.Write((bool)MooGame.playerDictionary[playerid].requestJump);
-               messageToSend.Write((bool)MooGame.playerDictionary[playerid].boolDuckCancel);
-               messageToSend.Write((bool)MooGame.playerDictionary[playerid].requestDuck);
-               messageToSend.Write((bool)MooGame.playerDictionary[playerid].requestShoot);
-               messageToSend.Write((bool)MooGame.playerDictionary[playerid].requestUse);
+               messageToSend.Write(MooGame.playerDictionary[playerid].requestJump);
+               messageToSend.Write(MooGame.playerDictionary[playerid].boolDuckCancel);
+               messageToSend.Write(MooGame.playerDictionary[playerid].requestDuck);
+               messageToSend.Write(MooGame.playerDictionary[playerid].requestShoot);
+               messageToSend.Write(MooGame.playerDictionary[playerid].requestUse);
                messageToSend.Write(Convert.ToByte(MooGame.playerDictionary[playerid].currentWeapon));
                messageToSend.Write(Convert.ToByte((int)MooGame.playerDictionary[playerid].currentAction));
                if (!MooPlatforms.MooBaseConsolePrefs.boolTrueXNA)
-                  messageToSend.Write((bool)MooGame.playerDictionary[playerid].requestTalk);
+                  messageToSend.Write(MooGame.playerDictionary[playerid].requestTalk);
                return messageToSend;
             }
          }
@@ -965,7 +965,7 @@ namespace MooXna
 
                messageToSend.WriteMooType(PacketType.playerStatus);
                messageToSend.Write(playerid);
-               messageToSend.Write((int)MooGame.playerDictionary[playerid].score);
+               messageToSend.Write(MooGame.playerDictionary[playerid].score);
                messageToSend.Write(Convert.ToByte(MooGame.playerDictionary[playerid].lifeMeter));
                messageToSend.Write(Convert.ToByte((int)MooGame.playerDictionary[playerid].currentLife));
                messageToSend.Write(Convert.ToByte((int)MooGame.playerDictionary[playerid].team));
@@ -1003,8 +1003,7 @@ namespace MooXna
                spawnPoint = tempPacket.ReadHalfVector2();
                for (int i = 0; i < Weapon.numberOfWeapons; i++)
                {
-                  bool boolStatus = tempPacket.ReadBoolean();
-                  if (!boolStatus)
+                  if (!tempPacket.ReadBoolean())
                      weaponAmmo[i] = 0;
                   else
                      weaponAmmo[i] = tempPacket.ReadInt16();
@@ -1052,8 +1051,7 @@ namespace MooXna
                {
                   Vehicle tempVehicle = (Vehicle)MooGame.vehicles[vehicleID];
                   messageToSend.WriteMooType(PacketType.vehiclePosition);
-                  byte tempByte = Convert.ToByte(vehicleID);
-                  messageToSend.Write(tempByte);
+                  messageToSend.Write(Convert.ToByte(vehicleID));
                   messageToSend.Write(new HalfVector2(tempVehicle.sprite.Position.X, tempVehicle.sprite.Position.Y));
                   messageToSend.Write(new HalfVector2(
                      Convert.ToSingle(tempVehicle.sprite.vX),
@@ -1066,14 +1064,14 @@ namespace MooXna
          private HalfVector2 localPos;
          private HalfVector2 localV;
          private int playerid;
-         private int tempID;
+         private int vehicleID;
          private MooEntity.ActionStates currentAction;
          public override void update(MooMessage tempPacket)
          {
             lock (Program.lockReadPackets)
             {
                tempPacket.ResetReadPointer();
-               tempID = tempPacket.ReadByte();
+               vehicleID = tempPacket.ReadByte();
                localPos = tempPacket.ReadHalfVector2();
                localV = tempPacket.ReadHalfVector2();
                currentAction = (MooEntity.ActionStates)Convert.ToInt32(tempPacket.ReadByte());
@@ -1082,17 +1080,17 @@ namespace MooXna
          }
          public override void BindFromCache()
          {
-            if (tempID >= 0 && tempID < MooGame.vehicles.Count)
+            if (vehicleID >= 0 && vehicleID < MooGame.vehicles.Count)
             {
-               playerid = ((Vehicle)MooGame.vehicles[tempID]).occupierPlayerID;
+               playerid = ((Vehicle)MooGame.vehicles[vehicleID]).occupierPlayerID;
                if (!MooGame.playerDictionary.ContainsKey(playerid) ||
                   MooGame.playerDictionary[playerid].playerType != MooSettings.PlayerTypes.LocalHuman)
                {
-                  ((Vehicle)MooGame.vehicles[tempID]).sprite.Position.X = localPos.ToVector2().X;
-                  ((Vehicle)MooGame.vehicles[tempID]).sprite.Position.Y = localPos.ToVector2().Y;
-                  ((Vehicle)MooGame.vehicles[tempID]).sprite.vX = localV.ToVector2().X;
-                  ((Vehicle)MooGame.vehicles[tempID]).sprite.vY = localV.ToVector2().Y;
-                  ((Vehicle)MooGame.vehicles[tempID]).currentAction = currentAction;
+                  ((Vehicle)MooGame.vehicles[vehicleID]).sprite.Position.X = localPos.ToVector2().X;
+                  ((Vehicle)MooGame.vehicles[vehicleID]).sprite.Position.Y = localPos.ToVector2().Y;
+                  ((Vehicle)MooGame.vehicles[vehicleID]).sprite.vX = localV.ToVector2().X;
+                  ((Vehicle)MooGame.vehicles[vehicleID]).sprite.vY = localV.ToVector2().Y;
+                  ((Vehicle)MooGame.vehicles[vehicleID]).currentAction = currentAction;
                }
             }
             base.BindFromCache();
@@ -1120,14 +1118,14 @@ namespace MooXna
          }
          private float lifeMeter;
          private int playerid;
-         private int tempID;
+         private int vehicleID;
          private MooEntity.LifeState currentLife;
          public override void update(MooMessage tempPacket)
          {
             lock (Program.lockReadPackets)
             {
                tempPacket.ResetReadPointer();
-               tempID = tempPacket.ReadInt();
+               vehicleID = tempPacket.ReadInt();
                currentLife = (MooEntity.LifeState)tempPacket.ReadInt();
                playerid = tempPacket.ReadInt();
                lifeMeter = tempPacket.ReadSingle();
@@ -1136,14 +1134,13 @@ namespace MooXna
          }
          public override void BindFromCache()
          {
-            if (tempID >= 0 && tempID < MooGame.vehicles.Count)
+            if (vehicleID >= 0 && vehicleID < MooGame.vehicles.Count)
             {
-               Vehicle myVehicle = (Vehicle)MooGame.vehicles[tempID];
+               Vehicle myVehicle = (Vehicle)MooGame.vehicles[vehicleID];
 
-               MooEntity.LifeState tempState = currentLife;
                int tempPlayerID = playerid;
                //No matter what, set stuff.
-               myVehicle.currentLife = tempState;
+               myVehicle.currentLife = currentLife;
                if (tempPlayerID != myVehicle.occupierPlayerID)
                {
                   if (tempPlayerID == -1 &&
@@ -1169,15 +1166,15 @@ namespace MooXna
 
       public class positionBump : InstancePacket
       {
-         public static MooMessage Encode(int playerID, float tempX, float tempY, bool boolAbsolute)
+         public static MooMessage Encode(int playerID, float vX, float vY, bool boolAbsolute)
          {
             lock (Program.lockWritePackets)
             {
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.positionBump);
                messageToSend.Write(playerID);
-               messageToSend.Write(Convert.ToSingle(tempX));
-               messageToSend.Write(Convert.ToSingle(tempY));
+               messageToSend.Write(vX);
+               messageToSend.Write(vY);
                messageToSend.Write(boolAbsolute);
                return messageToSend;
 
@@ -1240,8 +1237,7 @@ namespace MooXna
             lock (Program.lockReadPackets)
             {
                tempPacket.ResetReadPointer();
-               Vector2 tempPoint = new Vector2(tempPacket.ReadSingle(), tempPacket.ReadSingle());
-               Pickup tempPickup = Pickup.getPickup(tempPoint);
+               Pickup tempPickup = Pickup.getPickup(new Vector2(tempPacket.ReadSingle(), tempPacket.ReadSingle()));
                tempPickup.type = (Pickup.pickupType)tempPacket.ReadInt();
                tempPickup.currentLife = (MooEntity.LifeState)tempPacket.ReadInt();
             }
@@ -1250,18 +1246,18 @@ namespace MooXna
 
       public class hazardPosition : PacketBase
       {
-         public static MooMessage Encode(MooHazard tempPick)
+         public static MooMessage Encode(MooHazard hazard)
          {
             lock (Program.lockWritePackets)
             {
                MooMessage messageToSend = new MooMessage();
                messageToSend.WriteMooType(PacketType.hazardPosition);
-               messageToSend.Write(tempPick.hazardID);
-               messageToSend.Write(tempPick.pointSpawn.X);
-               messageToSend.Write(tempPick.pointSpawn.Y);
-               messageToSend.Write((int)tempPick.type);
-               messageToSend.Write(tempPick.ownerid);
-               messageToSend.Write(Convert.ToByte((int)tempPick.sprite.Direction));
+               messageToSend.Write(hazard.hazardID);
+               messageToSend.Write(hazard.pointSpawn.X);
+               messageToSend.Write(hazard.pointSpawn.Y);
+               messageToSend.Write((int)hazard.type);
+               messageToSend.Write(hazard.ownerid);
+               messageToSend.Write(Convert.ToByte((int)hazard.sprite.Direction));
                return messageToSend;
             }
          }

@@ -11,8 +11,7 @@ namespace MooXna.MooNet
     {
         public static void blastError(object sender, UnhandledExceptionEventArgs e)
         {
-            Exception currentException = (Exception)e.ExceptionObject;
-            Program.debugMessage = "FATAL ERROR: " + currentException.ToString();
+            Program.debugMessage = "FATAL ERROR: " + ((Exception)e.ExceptionObject).ToString();
         }
 
         public static void blastLine(string value)

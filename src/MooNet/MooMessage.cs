@@ -82,7 +82,7 @@ namespace MooXna.MooNet
             owner = inputGamer;
         }
 
-        public string SenderAddress
+        public string SenderGamertag
         {
             get
             {
@@ -102,7 +102,7 @@ namespace MooXna.MooNet
         /// Copies the other message's sender only when it has one. A false result leaves this owner
         /// unchanged.
         /// </summary>
-        public bool getValue(MooMessage tempMessage)
+        public bool copyOwnerFrom(MooMessage tempMessage)
         {
             if (tempMessage.content != null)
             {
@@ -175,16 +175,16 @@ namespace MooXna.MooNet
         /// </summary>
         public HalfSingle ReadHalfSingle()
         {
-            HalfSingle multiplicityOfOne = new HalfSingle();
-            multiplicityOfOne.PackedValue = pReader.ReadUInt16();
-            return multiplicityOfOne;
+            HalfSingle half = new HalfSingle();
+            half.PackedValue = pReader.ReadUInt16();
+            return half;
         }
 
         public HalfVector2 ReadHalfVector2()
         {
-            HalfVector2 testVect = new HalfVector2();
-            testVect.PackedValue = pReader.ReadUInt32();
-            return testVect;
+            HalfVector2 halfVector = new HalfVector2();
+            halfVector.PackedValue = pReader.ReadUInt32();
+            return halfVector;
         }
 
         /// <summary>
@@ -210,8 +210,7 @@ namespace MooXna.MooNet
         /// </summary>
         public Packets.PacketType ReadType()
         {
-            int tempType = Convert.ToInt32(pReader.ReadByte());
-            return (Packets.PacketType)tempType;
+            return (Packets.PacketType)Convert.ToInt32(pReader.ReadByte());
         }
 
         public void WriteMooType(Packets.PacketType tempType)

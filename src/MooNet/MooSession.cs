@@ -19,17 +19,17 @@ namespace MooXna.MooNet
         /// </summary>
         public void Host()
         {
-            int bufferMax = 0;
-            int bufferLess = 0;
+            int maxGamers = 0;
+            int privateGamerSlots = 0;
 
             if (MooSettings.boolAnnounce)
             {
-                bufferMax = MooSettings.numMaxPlayers;
+                maxGamers = MooSettings.numMaxPlayers;
             }
             else
             {
-                bufferMax = MooSettings.numMaxPlayers;
-                bufferLess = MooSettings.numMaxPlayers;
+                maxGamers = MooSettings.numMaxPlayers;
+                privateGamerSlots = MooSettings.numMaxPlayers;
             }
             NetworkSessionProperties sessionProperties = new NetworkSessionProperties();
             // Property slot 0 holds buildMinor, and loadServerList filters on the same slot, so
@@ -42,13 +42,13 @@ namespace MooXna.MooNet
                 {
                     Main.MooConsoleSettings.session = NetworkSession.Create(NetworkSessionType.SystemLink,
                         MooSettings.SignedInGamers(),
-                        bufferMax,bufferLess, sessionProperties);
+                        maxGamers,privateGamerSlots, sessionProperties);
                 }
                 else
                 {
                     Main.MooConsoleSettings.session = NetworkSession.Create(NetworkSessionType.PlayerMatch,
                         MooSettings.SignedInLiveGamers(),
-                        bufferMax, bufferLess, sessionProperties);
+                        maxGamers, privateGamerSlots, sessionProperties);
                 }
                 // Host migration must stay enabled for session_HostChanged to be reached at all;
                 // join-in-progress lets players enter a running match.
@@ -119,16 +119,16 @@ namespace MooXna.MooNet
         /// </summary>
         void session_HostChanged(object sender, HostChangedEventArgs e)
         {
-            bool resultBool = false;
+            bool isLocalHost = false;
             foreach (NetworkGamer localGamer in Main.MooConsoleSettings.session.LocalGamers)
             {
                 if (Main.MooConsoleSettings.session.Host.Gamertag == localGamer.Gamertag)
                 {
-                    resultBool = true;
+                    isLocalHost = true;
                 }
             }
 
-            Main.theGame.boolIsServer = resultBool;
+            Main.theGame.boolIsServer = isLocalHost;
             if (Main.theGame.boolIsServer)
             {
                 ServerList.nukeGamerTagQueue.AddLast(e.OldHost.Gamertag);
@@ -235,8 +235,7 @@ namespace MooXna.MooNet
             {
                 try
                 {
-                    SendDataOptions methodSelection = MooMessage.getPriority(channel);
-                    Main.MooConsoleSettings.session.LocalGamers[0].SendData(MooMessage.pWriter, methodSelection, destination);
+                    Main.MooConsoleSettings.session.LocalGamers[0].SendData(MooMessage.pWriter, MooMessage.getPriority(channel), destination);
                 }
                 catch (Exception e)
                 {
@@ -251,7 +250,7 @@ namespace MooXna.MooNet
         /// </summary>
         public bool ReadMessage()
         {
-            bool localChange = false;
+            bool handledRemotePacket = false;
             if (boolOffline == false)
             {
                 foreach (LocalNetworkGamer localGamer in Main.MooConsoleSettings.session.LocalGamers)
@@ -264,7 +263,7 @@ namespace MooXna.MooNet
                         // The sender is null when that gamer has already left the session.
                         if (sender != null && !sender.IsLocal)
                         {
-                            localChange = true;
+                            handledRemotePacket = true;
                             Main.theGame.handlePacket(new MooMessage(sender));
 
                             // This runs after each handled packet, before the next ReceiveData
@@ -274,7 +273,7 @@ namespace MooXna.MooNet
                     }
                 }
             }
-            return localChange;
+            return handledRemotePacket;
 
         }
 

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.GamerServices;
 namespace MooXna.MooNet
 {
     /// <summary>
-    /// Represents an arbitrary object that can be sent from machines over a NetworkSession.
+    /// Only holds the MooChannel enum that senders use to pick a delivery option.
     /// </summary>
     public abstract class NetworkObject
     {

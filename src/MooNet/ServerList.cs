@@ -79,11 +79,11 @@ namespace MooXna.MooNet
             nukeGamerTagQueue.Clear();
         }
 
-        public static void removeAndAnnounce(int tempItem, string tempName)
+        public static void removeAndAnnounce(int playerID, string playerName)
         {
-            MooGame.WriteInGameConsole(MooGame.GameMessage.MessageType.Status, tempName + " Disconnected.");
+            MooGame.WriteInGameConsole(MooGame.GameMessage.MessageType.Status, playerName + " Disconnected.");
 
-            Main.theGame.broadcastPacket(Packets.gameMessageBroadcast.Encode(tempName + " Disconnected.", MooGame.GameMessage.MessageType.Status), NetworkObject.MooChannel.Unreliable);
+            Main.theGame.broadcastPacket(Packets.gameMessageBroadcast.Encode(playerName + " Disconnected.", MooGame.GameMessage.MessageType.Status), NetworkObject.MooChannel.Unreliable);
 
             Main.theGame.broadcastPacket(Packets.serverInfo.Encode(), NetworkObject.MooChannel.Unreliable);
         }
