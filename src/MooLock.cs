@@ -53,11 +53,9 @@ namespace MooXna
                     else
                     {
                         // otherwise we're locked, try a few more times.
-                        DateTime end = DateTime.Now;
-                        TimeSpan elapsedTime = end.Subtract(start);
 
                         // If our milliseconds of "retry calls" are up, leave.
-                        if (elapsedTime.TotalMilliseconds >= ms)
+                        if (DateTime.Now.Subtract(start).TotalMilliseconds >= ms)
                         {
                             // The failure is written through Program.debugMessage, so it also
                             // reaches the console or debug list and the error blaster.

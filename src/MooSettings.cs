@@ -123,15 +123,13 @@ namespace MooXna
             /// Maps an index onto a sprite sheet of 128-pixel cells, 5 per row. For example, index
             /// 7 gives column 2 and row 1, which is the source rectangle (256, 128, 128, 128).
             /// </summary>
-            public static Rectangle getDest(int value)
+            public static Rectangle getSourceCell(int index)
             {
                 int size = 128;
                 int columns = 5;
-                int instanceColumn = value % columns;
-                int instanceRow = (value - instanceColumn) / columns;
-                int destX = instanceColumn * size;
-                int destY = instanceRow * size;
-                return new Rectangle(destX, destY, size, size);
+                int instanceColumn = index % columns;
+                int instanceRow = (index - instanceColumn) / columns;
+                return new Rectangle(instanceColumn * size, instanceRow * size, size, size);
             }
             /// <summary>
             /// Run order matters. MooOption's constructors read Cheevo.pointsEarned, which walks
@@ -199,55 +197,53 @@ namespace MooXna
 
             #region Draw Stuff
             /// <summary>
-            /// timeLeftInDelay is CheevoLength minus Main.delayCheevoPrompt. popCheevo sets the
+            /// timeSincePop is CheevoLength minus Main.delayCheevoPrompt. popCheevo sets the
             /// delay to CheevoLength, so this is 0 at the moment of the pop. While the value is
-            /// between 0 and fadeRate, the box scales up from nothing; text and icon appear only
-            /// after fadeRate. For example, at 0.1 the box is drawn at 0.4 of full size.
+            /// between 0 and growDuration, the box scales up from nothing; text and icon appear only
+            /// after growDuration. For example, at 0.1 the box is drawn at 0.4 of full size.
             /// </summary>
             public static void draw(GameTime gameTime, SpriteBatch graphicsSpriteBatch)
             {
-                double fadeRate = 0.25;
-                double totalTime = CheevoLength;
-                double timeLeftInDelay = totalTime - Main.delayCheevoPrompt;
+                double growDuration = 0.25;
+                double timeSincePop = CheevoLength - Main.delayCheevoPrompt;
                 double multiplier = MooSettings.DisplayMultiplierReverse;
                 int cheevoX;
                 int cheevoY;
-                Viewport viewport = Main.graphicsDeviceManager.GraphicsDevice.Viewport;
 
-                cheevoX = viewport.Width / 2;
+                cheevoX = Main.graphicsDeviceManager.GraphicsDevice.Viewport.Width / 2;
                 cheevoY = Main.graphicsDeviceManager.GraphicsDevice.Viewport.Height * 3 / 4;
 
-                if (timeLeftInDelay < fadeRate && timeLeftInDelay > 0)
+                if (timeSincePop < growDuration && timeSincePop > 0)
                 {
-                    multiplier *= timeLeftInDelay / fadeRate;
+                    multiplier *= timeSincePop / growDuration;
                 }
 
                 int backgroundWidth = 768;
                 int backgroundHeight = 192;
                 int cheevoSize = 128;
 
-                if (timeLeftInDelay > 0)
+                if (timeSincePop > 0)
                 {
                     graphicsSpriteBatch.Draw(
                         Main.textureCheevo,
                         new Rectangle(
-                            (int)(cheevoX - (int)(backgroundWidth * multiplier) / 2),
-                            (int)(cheevoY - (int)(backgroundHeight * multiplier) / 2),
+                            cheevoX - (int)(backgroundWidth * multiplier) / 2,
+                            cheevoY - (int)(backgroundHeight * multiplier) / 2,
                             (int)(backgroundWidth * multiplier),
                             (int)(backgroundHeight * multiplier)),
                         Color.White);
                 }
                 // Each string is drawn twice: first in black offset by one pixel as a shadow, then
                 // in its colour on top. The shadow must come first.
-                if (timeLeftInDelay > fadeRate)
+                if (timeSincePop > growDuration)
                 {
                     string name = string.Format("{0}\n{1} Nerd Points Earned", Cheevo.cheevos[(int)Main.cheevoPromptType].name, Cheevo.cheevos[(int)Main.cheevoPromptType].value);
                     graphicsSpriteBatch.DrawString(
                         Main.fontMediumBold,
                         name,
                         new Vector2(
-                            (int)(cheevoX - (int)(backgroundWidth * multiplier / 2.0 + 1 - backgroundHeight * multiplier)),
-                            (int)(cheevoY - (int)(backgroundHeight * multiplier / 2.0 + 1 - (70 * multiplier)))),
+                            cheevoX - (int)(backgroundWidth * multiplier / 2.0 + 1 - backgroundHeight * multiplier),
+                            cheevoY - (int)(backgroundHeight * multiplier / 2.0 + 1 - (70 * multiplier))),
                         Color.Black, 0, new Vector2(0, 0),
                     MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
 
@@ -255,22 +251,22 @@ namespace MooXna
                         Main.fontMediumBold,
                         name,
                         new Vector2(
-                            (int)(cheevoX - (int)(backgroundWidth * multiplier / 2.0 - backgroundHeight * multiplier)),
-                            (int)(cheevoY - (int)(backgroundHeight * multiplier / 2.0 - (70 * multiplier)))),
+                            cheevoX - (int)(backgroundWidth * multiplier / 2.0 - backgroundHeight * multiplier),
+                            cheevoY - (int)(backgroundHeight * multiplier / 2.0 - (70 * multiplier))),
                         Color.White, 0, new Vector2(0, 0),
                     MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
 
 
-                    // The icon's source cell comes from the same 5-column grid as getDest, indexed
+                    // The icon's source cell comes from the same 5-column grid as getSourceCell, indexed
                     // by the achievement's enum value.
                     graphicsSpriteBatch.Draw(
                         Main.textureCheevos,
                         new Rectangle(
-                            (int)(cheevoX + (int)(backgroundWidth * multiplier / 2.0 - backgroundHeight * multiplier * 0.75)),
-                            (int)(cheevoY - (int)(cheevoSize * multiplier / 2.0)),
-                            (int)(128 * multiplier),
-                            (int)(128 * multiplier)),
-                        MooOption.getDest((int)Main.cheevoPromptType),
+                            cheevoX + (int)(backgroundWidth * multiplier / 2.0 - backgroundHeight * multiplier * 0.75),
+                            cheevoY - (int)(cheevoSize * multiplier / 2.0),
+                            (int)(cheevoSize * multiplier),
+                            (int)(cheevoSize * multiplier)),
+                        MooOption.getSourceCell((int)Main.cheevoPromptType),
                         Color.White);
 
                     string newText = "";
@@ -300,8 +296,8 @@ namespace MooXna
                         Main.fontMediumBold,
                         newText,
                         new Vector2(
-                            (int)(cheevoX - (int)(backgroundWidth * multiplier) / 2 + 1),
-                            (int)(cheevoY + (int)(backgroundHeight * multiplier) / 2 + 1)),
+                            cheevoX - (int)(backgroundWidth * multiplier) / 2 + 1,
+                            cheevoY + (int)(backgroundHeight * multiplier) / 2 + 1),
                         Color.Black, 0, new Vector2(0, 0),
                     MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
 
@@ -309,8 +305,8 @@ namespace MooXna
                             Main.fontMediumBold,
                             newText,
                             new Vector2(
-                                (int)(cheevoX - (int)(backgroundWidth * multiplier) / 2),
-                                (int)(cheevoY + (int)(backgroundHeight * multiplier) / 2)),
+                                cheevoX - (int)(backgroundWidth * multiplier) / 2,
+                                cheevoY + (int)(backgroundHeight * multiplier) / 2),
                             MooSettings.colorHud, 0, new Vector2(0, 0),
                         MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
                     }
@@ -906,14 +902,14 @@ namespace MooXna
             /// </summary>
             public static void draw(SpriteBatch tsb, GameTime gameTime)
             {
-                for (int temp = -4; temp <= 4; temp++)
+                for (int rowOffset = -4; rowOffset <= 4; rowOffset++)
                 {
-                    if (temp + tempSelected >= 0 && temp + tempSelected < MooOption.currentOptions.Length)
+                    if (rowOffset + tempSelected >= 0 && rowOffset + tempSelected < MooOption.currentOptions.Length)
                     {
                         int height = 200;
                         int width = 800;
                         int xStart = 0, yStart = 0;
-                        int id = temp + tempSelected;
+                        int id = rowOffset + tempSelected;
                         float scaleChange = 1;
                         // Unlocking happens here as entries scroll into view, and only outside
                         // trial mode. Achievements are excluded because they unlock only through
@@ -930,26 +926,26 @@ namespace MooXna
                         }
                         byte alphaValue = 0;
                         bool doShadow = false;
-                        if (temp == 0)
+                        if (rowOffset == 0)
                         {
                             alphaValue = 255;
                             xStart = (int)(tsb.GraphicsDevice.Viewport.Width / 2 - scaleChange * width * DisplayMultiplierReverse / 2);
-                            yStart = (int)(tsb.GraphicsDevice.Viewport.Height / 2 - height / 2 * DisplayMultiplierReverse + height * temp);
+                            yStart = (int)(tsb.GraphicsDevice.Viewport.Height / 2 - height / 2 * DisplayMultiplierReverse + height * rowOffset);
                             doShadow = true;
                         }
-                        else if (temp > 0)
+                        else if (rowOffset > 0)
                         {
                             scaleChange = 0.75f;
                             alphaValue = 150;
                             xStart = (int)(tsb.GraphicsDevice.Viewport.Width / 2 - scaleChange * width * DisplayMultiplierReverse / 2);
-                            yStart = (int)(tsb.GraphicsDevice.Viewport.Height / 2 + height / 2 * DisplayMultiplierReverse + height * (temp - 1) * scaleChange * DisplayMultiplierReverse);
+                            yStart = (int)(tsb.GraphicsDevice.Viewport.Height / 2 + height / 2 * DisplayMultiplierReverse + height * (rowOffset - 1) * scaleChange * DisplayMultiplierReverse);
                         }
-                        else if (temp < 0)
+                        else if (rowOffset < 0)
                         {
                             scaleChange = 0.85f;
                             alphaValue = 150;
                             xStart = (int)(tsb.GraphicsDevice.Viewport.Width / 2 - scaleChange * width * DisplayMultiplierReverse / 2);
-                            yStart = (int)(tsb.GraphicsDevice.Viewport.Height / 2 - height / 2 * DisplayMultiplierReverse + height * temp * scaleChange * DisplayMultiplierReverse);
+                            yStart = (int)(tsb.GraphicsDevice.Viewport.Height / 2 - height / 2 * DisplayMultiplierReverse + height * rowOffset * scaleChange * DisplayMultiplierReverse);
                         }
                         Rectangle menuItemDestination = new Rectangle(xStart, yStart, (int)(width * DisplayMultiplierReverse * scaleChange), (int)(height * DisplayMultiplierReverse * scaleChange));
                         #region Background
@@ -1041,7 +1037,7 @@ namespace MooXna
                                     MooOption.currentOptions[id].name,
                                     new Vector2(
                                         1 + headerRectangle.X + (height * DisplayMultiplierReverse) * scaleChange,
-                                        (int)(1 + headerRectangle.Y)),
+                                        1 + headerRectangle.Y),
                                     Color.Black, 0.0f, new Vector2(0, 0),
                                 MooSettings.DisplayMultiplierReverse * scaleChange, SpriteEffects.None, 1);
 
@@ -1068,7 +1064,7 @@ namespace MooXna
                                 MooOption.currentOptions[id].name,
                                 new Vector2(
                                     headerRectangle.X + (height * DisplayMultiplierReverse) * scaleChange,
-                                    (int)(headerRectangle.Y)),
+                                    headerRectangle.Y),
                                     textColor, 0.0f, new Vector2(0, 0),
                                 MooSettings.DisplayMultiplierReverse * scaleChange, SpriteEffects.None, 1);
 
@@ -1083,7 +1079,7 @@ namespace MooXna
                         #endregion
 
                         // Character entries use a fixed 128-pixel cell from each model's own
-                        // texture. Other types use the shared sheet through getDest.
+                        // texture. Other types use the shared sheet through getSourceCell.
                         if (MooOption.tempSelectedType == BonusType.PlayerSkin)
                         {
                             tsb.Draw(
@@ -1102,7 +1098,7 @@ namespace MooXna
                                     headerRectangle.Y,
                                     headerRectangle.Height,
                                     headerRectangle.Height),
-                                MooOption.getDest(
+                                MooOption.getSourceCell(
                                     id),
                                 textColor);
                         }
@@ -1153,7 +1149,7 @@ namespace MooXna
                 #endregion
                 #region maps
                 tempID = 0;
-                selectLevels = new MooOption[5];
+                selectLevels = new MooOption[Level.numberOfMaps];
                 selectLevels[tempID++] = new MooOption("The Barn", "", 0);
                 selectLevels[tempID++] = new MooOption("Mexico", "", 0);
                 selectLevels[tempID++] = new MooOption("Hockey Rink", "", 0);
@@ -1201,7 +1197,7 @@ namespace MooXna
             {
                 Cheevo.boolNewCharacter = false;
                 Cheevo.boolNewPerk = false;
-                int tempPts = Cheevo.pointsEarned;
+                int pointsBefore = Cheevo.pointsEarned;
                 Main.delayCheevoPrompt = MooSettings.CheevoLength;
                 Main.cheevoPromptType = tempType;
                 Cheevo.cheevos[(int)tempType].enabled = true;
@@ -1209,14 +1205,14 @@ namespace MooXna
 
                 foreach (MooOption perk in MooOption.selectPerks)
                 {
-                    if (Cheevo.pointsEarned >= perk.value && tempPts < perk.value)
+                    if (Cheevo.pointsEarned >= perk.value && pointsBefore < perk.value)
                     {
                         Cheevo.boolNewPerk = true;
                     }
                 }
                 foreach (MooOption player in MooOption.selectPlayerModels)
                 {
-                    if (Cheevo.pointsEarned >= player.value && tempPts < player.value)
+                    if (Cheevo.pointsEarned >= player.value && pointsBefore < player.value)
                     {
                         Cheevo.boolNewCharacter = true;
                     }
@@ -1455,8 +1451,7 @@ namespace MooXna
                     catch { }
                     try
                     {
-                        byte veilAlpha = byte.Parse(settingsNode.SelectSingleNode("workcolor").InnerText);
-                        VeilColor = new Color(255, 255, 255, (int)veilAlpha);
+                        VeilColor = new Color(255, 255, 255, (int)byte.Parse(settingsNode.SelectSingleNode("workcolor").InnerText));
                     }
                     catch { }
 
@@ -1503,8 +1498,7 @@ namespace MooXna
             if (Main.MooConsoleSettings.boolStorageConnected && Main.MooConsoleSettings.storageOpen())
             {
                 FileInfo settingsFile = new FileInfo(Path.Combine(Main.MooConsoleSettings.storagePath, "settings.xml"));
-                StreamWriter settingsText = settingsFile.CreateText();
-                XmlTextWriter writer = new XmlTextWriter(settingsText.BaseStream, Encoding.UTF8);
+                XmlTextWriter writer = new XmlTextWriter(settingsFile.CreateText().BaseStream, Encoding.UTF8);
                 writer.WriteStartDocument();
                 writer.WriteStartElement("gameSettings");
                 writer.WriteElementString("username", stringUsername.ToString());
@@ -1608,16 +1602,16 @@ namespace MooXna
         }
 
         /// <summary>
-        /// Returns the word unchanged when tempbool is true. Otherwise only "he", "himself" and
+        /// Returns the word unchanged when isMale is true. Otherwise only "he", "himself" and
         /// "his" have female forms, and any other word gets a fixed placeholder string.
         /// </summary>
-        public static string getHeShe(bool tempbool, string tempstring)
+        public static string getHeShe(bool isMale, string word)
         {
-            if (tempbool)
+            if (isMale)
             {
-                return tempstring;
+                return word;
             }
-            switch (tempstring)
+            switch (word)
             {
                 case "he":
                     return "she";
@@ -1685,7 +1679,8 @@ namespace MooXna
         }
         /// <summary>
         /// The first three modes use the full point table. Every other mode, including Ghost Ride
-        /// and Coop, uses a flat 10 per kill type, while team kills and wins keep their values.
+        /// and Coop, gives a flat 10 per kill type except suicides, which give 0, while team kills
+        /// and wins keep their values.
         /// Every killType has a case in both tables, so -255 is returned only for a value outside
         /// the enum.
         /// </summary>

@@ -19,9 +19,9 @@ namespace MooXna
 
                 lock (debugList)
                 {
-                    foreach (string kv in debugList)
+                    foreach (string line in debugList)
                     {
-                        temp += "\n" + kv;
+                        temp += "\n" + line;
                     }
                 }
                 return temp;
@@ -73,8 +73,8 @@ namespace MooXna
         /// </summary>
         public static object lockLocker = new object(); // Locking a lock object, which is important to prevent multi-lock trying.
         public static object lockReadPackets = new object(); // Reading Packets
-        public static object lockDisplay = new object(); // Locking a texture after "Draw Begin" and until "Draw End" - Must be called in the order listed.
-        public static object lockShadowDict = new object(); // Locking the Shadow Pixel list
+        public static object lockDisplay = new object(); // Held around Draw, MooUpdateLogic and checkResolutions so they never run at the same time.
+        public static object lockShadowDict = new object(); // Locking the shadow player dictionary (MooGame.playerShadowDictionary)
         public static object lockWritePackets = new object(); // Locking a packet to be written and sent out
         public static object lockNetworkObject = new object(); // Locking the Network Object (Disable in normal usage)
         public static object lockCachePacket = new object(); // Locking the cache packets
@@ -87,10 +87,9 @@ namespace MooXna
         {
             debugMessage = "Initialized Application";
 
-            AppDomain currentDomain = AppDomain.CurrentDomain;
             // Hooked before the game is created so crashes during construction or Run are reported
             // too.
-            currentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
 
             using (Main game = new Main())

@@ -82,9 +82,8 @@ namespace MooXna
                     theSpriteBatch.Draw(Main.texturePixel, new Rectangle(Main.CameraPos.Width / 2, 1, (int)(Main.fontMedium.MeasureString(msgstring).X * MooSettings.DisplayMultiplierReverse), (int)(Main.fontMedium.MeasureString(msgstring).Y * MooSettings.DisplayMultiplierReverse)), new Color(150, 150, 150, 150));
                     theSpriteBatch.DrawString(Main.fontMedium, msgstring, new Vector2(Main.CameraPos.Width / 2 + 1, 0), Color.White, 0, new Vector2(0.0f, 0.0f), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1.0f);
                 }
-                string controlString = "Press G to disable\nPress H to hurt\nPress F2 to toggle debug info";
                 theSpriteBatch.DrawString(Main.fontMediumBold, "Snippy", new Vector2(Main.CameraPos.Width / 2 + 1 - 128, 118), Color.Blue, 0, new Vector2(0.0f, 0.0f), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1.0f);
-                theSpriteBatch.DrawString(Main.fontSmall, controlString, new Vector2(Main.CameraPos.Width / 2 + 1 - 128, 148), Color.Blue, 0, new Vector2(0.0f, 0.0f), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1.0f);
+                theSpriteBatch.DrawString(Main.fontSmall, "Press G to disable\nPress H to hurt\nPress F2 to toggle debug info", new Vector2(Main.CameraPos.Width / 2 + 1 - 128, 148), Color.Blue, 0, new Vector2(0.0f, 0.0f), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1.0f);
                 theSpriteBatch.Draw(Main.textureSnippy, new Rectangle(Main.CameraPos.Width / 2 - 128, 0, 128, 128), sprite.Source, statedColor);
             }
         }

@@ -50,24 +50,24 @@ namespace MooXna
 
             // Files are named from the same pair, for example mapdata_GrassyFort.map.txt; a
             // missing file throws.
-            using (System.IO.TextReader tr1 = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.map.txt", palleteName, mapName)))
-            using (System.IO.TextReader tr2 = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.bounds.txt", palleteName, mapName)))
+            using (System.IO.TextReader mapReader = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.map.txt", palleteName, mapName)))
+            using (System.IO.TextReader boundsReader = System.IO.File.OpenText(string.Format("mapdata_{0}{1}.bounds.txt", palleteName, mapName)))
             for (int y = 0; y < map_MapHeight; y++)
             {
                 MapData[y] = new Int16[map_MapWidth];
                 BoundMapData[y] = new Int16[map_MapWidth];
                 // Each text line is one map row of comma-separated values, and both files must
                 // have at least map_MapHeight lines.
-                string[] stringarray1 = tr1.ReadLine().Split(new char[] { ',' });
-                string[] stringarray2 = tr2.ReadLine().Split(new char[] { ',' });
+                string[] mapValues = mapReader.ReadLine().Split(new char[] { ',' });
+                string[] boundsValues = boundsReader.ReadLine().Split(new char[] { ',' });
                 // Each row needs at least map_MapWidth values; extra values are ignored, and any
                 // value outside the Int16 range throws.
                 for (int x = 0; x < map_MapWidth; x++)
                 {
                     Int16 n1;
                     Int16 n2;
-                    n1 = Int16.Parse(stringarray1[x]);
-                    n2 = Int16.Parse(stringarray2[x]);
+                    n1 = Int16.Parse(mapValues[x]);
+                    n2 = Int16.Parse(boundsValues[x]);
                     MapData[y][x] = n1;
                     BoundMapData[y][x] = n2;
 

@@ -89,31 +89,30 @@ namespace MooXna.MooPlatforms
         /// Eight slots but only seven loaded. Unloaded slots stay null, and playSong stops music
         /// for them.
         /// </summary>
-        private Song[] tempSong = new Song[8];
-        object stateobj;
+        private Song[] songs = new Song[8];
+        object storageSelectorTag;
         public MooConsolePrefs()
         {
             MooConsolePrefs.boolTrueXNA = true;
-            LocalConsoleType con = new LocalConsoleType();
+            new LocalConsoleType();
         }
         public override void LoadContent()
         {
             if (MooSettings.boolEnableMusic)
             {
                 // Index order is the song number callers pass to playSong.
-                tempSong[0] = Main.graphicsContentManager.Load<Song>("Sound/HappySong");
-                tempSong[1] = Main.graphicsContentManager.Load<Song>("Sound/Idea-02");
-                tempSong[2] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-Menu");
-                tempSong[3] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-01");
-                tempSong[4] = Main.graphicsContentManager.Load<Song>("Sound/ammo-mexico");
-                tempSong[5] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-Intro");
-                tempSong[6] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-03");
+                songs[0] = Main.graphicsContentManager.Load<Song>("Sound/HappySong");
+                songs[1] = Main.graphicsContentManager.Load<Song>("Sound/Idea-02");
+                songs[2] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-Menu");
+                songs[3] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-01");
+                songs[4] = Main.graphicsContentManager.Load<Song>("Sound/ammo-mexico");
+                songs[5] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-Intro");
+                songs[6] = Main.graphicsContentManager.Load<Song>("Sound/Ammo-03");
             }
             // version.xml must exist with application/version/major and minor, each an integer.
             // Otherwise this throws during content load.
-            FileInfo file = new FileInfo("version.xml");
             XmlDocument manifestDocument = new XmlDocument();
-            using (FileStream reader = file.OpenRead())
+            using (FileStream reader = new FileInfo("version.xml").OpenRead())
             {
                 manifestDocument.Load(reader);
             }
@@ -143,9 +142,9 @@ namespace MooXna.MooPlatforms
         {
             if (Main.boolContentLoaded && MooSettings.boolEnableMusic)
             {
-                if (tempSong[whichsong] != null)
+                if (songs[whichsong] != null)
                 {
-                    MediaPlayer.Play(tempSong[whichsong]);
+                    MediaPlayer.Play(songs[whichsong]);
                     // Settings volume 0 to 10 maps to the player's 0 to 1 range, so 7 becomes 0.7.
                     MediaPlayer.Volume = (float)MooSettings.volumeMusic / 10f;
                     MediaPlayer.IsRepeating = true;
@@ -331,7 +330,7 @@ namespace MooXna.MooPlatforms
                 Program.debugMessage = "SUCCESS@!!!";
                 MooSettings.load();
 
-                bool userSelection = false;
+                bool requesterSignedIn = false;
 
                 // On PC any signed-in gamer counts, so the sign-in prompt is shown only on
                 // console, or when nobody is signed in.
@@ -339,10 +338,10 @@ namespace MooXna.MooPlatforms
                 {
                     if (sig.PlayerIndex == MooGamePad.requestedController || MooConsolePrefs.boolPC)
                     {
-                        userSelection = true;
+                        requesterSignedIn = true;
                     }
                 }
-                if (userSelection == false)
+                if (requesterSignedIn == false)
                 {
                     Main.elapsedKeystrokeMS = 0;
                     if (!Guide.IsVisible)
@@ -466,10 +465,10 @@ namespace MooXna.MooPlatforms
                 {
                     // Reference comparison against the tag passed to the selector. The tag stored
                     // on the next line is a different string.
-                    if (boolStorageConnected == false && stateobj != (object)"GetDevice for Player")
+                    if (boolStorageConnected == false && storageSelectorTag != (object)"GetDevice for Player")
                     {
                         Program.debugMessage = "Popping storage device.";
-                        stateobj = "GetDevice for Player One";
+                        storageSelectorTag = "GetDevice for Player One";
                         if (!Guide.IsVisible)
                         {
                             try

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace AgentMOO.Core
 {
     /// <summary>
-    /// Static fields start null; reading one before assignment throws NullReferenceException.
+    /// Static fields start null; reading one before assignment gives null, and using it throws NullReferenceException.
     /// </summary>
     class LookupTables
     {
