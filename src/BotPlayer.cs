@@ -50,10 +50,10 @@ namespace MooXna
 		private Rectangle hitBoxLeft4Tile;
 		private Rectangle hitBoxLeft2Tile;
 		private Rectangle hitBoxLeft3Tile;
-		private Rectangle hitBoxRight5Tile;
-		private Rectangle hitBoxLeft5Tile;
 		private Rectangle hitBoxRight6Tile;
 		private Rectangle hitBoxLeft6Tile;
+		private Rectangle hitBoxRight8Tile;
+		private Rectangle hitBoxLeft8Tile;
 		public BotPlayer(int playertempid) : base(playertempid)
 		{
 			this.currentDifficulty = BotPlayer.DifficultyTypes.Perfect;
@@ -69,7 +69,7 @@ namespace MooXna
 			this.playerIndex = (PlayerIndex)cloneid;
 			this.name = tname;
 			this.playerModel = (MooSettings.PlayerModels)Main.randomizer.Next(MooSettings.NumPlayerModels);
-			this.perk = (MooSettings.PerkTypes)Main.randomizer.Next(10);
+			this.perk = (MooSettings.PerkTypes)Main.randomizer.Next(MooSettings.numPerks);
 			this.initConstants();
 		}
 		/// <summary>
@@ -108,16 +108,16 @@ namespace MooXna
 		{
 			// Rectangle is a struct, so each field gets its own copy of the hitbox, and the
 			// offsets below move each one independently.
-			this.hitBoxRight3X = (this.hitBoxRight1X = (this.hitBoxRight4Tile = (this.hitBoxRight2Tile = (this.hitBoxLeft3X = (this.hitBoxLeft1X = (this.hitBoxLeft4Tile = (this.hitBoxLeft2Tile = (this.hitBoxRight3Tile = (this.hitBoxLeft3Tile = (this.hitBoxRight5Tile = (this.hitBoxLeft5Tile = (this.hitBoxRight6Tile = (this.hitBoxLeft6Tile = this.sprite.hitBox)))))))))))));
+			this.hitBoxRight3X = (this.hitBoxRight1X = (this.hitBoxRight4Tile = (this.hitBoxRight2Tile = (this.hitBoxLeft3X = (this.hitBoxLeft1X = (this.hitBoxLeft4Tile = (this.hitBoxLeft2Tile = (this.hitBoxRight3Tile = (this.hitBoxLeft3Tile = (this.hitBoxRight6Tile = (this.hitBoxLeft6Tile = (this.hitBoxRight8Tile = (this.hitBoxLeft8Tile = this.sprite.hitBox)))))))))))));
 			// Fixed probes at 128 to 512 px to each side, used to decide whether ground lies
 			// within jumping reach.
-			this.hitBoxRight6Tile.Offset(new Point(512, 0));
-			this.hitBoxRight5Tile.Offset(new Point(384, 0));
+			this.hitBoxRight8Tile.Offset(new Point(512, 0));
+			this.hitBoxRight6Tile.Offset(new Point(384, 0));
 			this.hitBoxRight4Tile.Offset(new Point(256, 0));
 			this.hitBoxRight2Tile.Offset(new Point(128, 0));
 			this.hitBoxRight3Tile.Offset(new Point(192, 0));
-			this.hitBoxLeft6Tile.Offset(new Point(-512, 0));
-			this.hitBoxLeft5Tile.Offset(new Point(-384, 0));
+			this.hitBoxLeft8Tile.Offset(new Point(-512, 0));
+			this.hitBoxLeft6Tile.Offset(new Point(-384, 0));
 			this.hitBoxLeft4Tile.Offset(new Point(-256, 0));
 			this.hitBoxLeft2Tile.Offset(new Point(-128, 0));
 			this.hitBoxLeft3Tile.Offset(new Point(-192, 0));
@@ -131,13 +131,13 @@ namespace MooXna
 		}
 		public void DrawHitboxes(SpriteBatch graphicsSpriteBatch, double elapsed)
 		{
+			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxRight8Tile), Color.Green);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxRight6Tile), Color.Green);
-			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxRight5Tile), Color.Green);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxRight4Tile), Color.Green);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxRight2Tile), Color.Green);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxRight3Tile), Color.Green);
+			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxLeft8Tile), Color.Yellow);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxLeft6Tile), Color.Yellow);
-			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxLeft5Tile), Color.Yellow);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxLeft4Tile), Color.Yellow);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxLeft2Tile), Color.Yellow);
 			graphicsSpriteBatch.Draw(Main.textureTest, Main.CameraRender(this.hitBoxLeft3Tile), Color.Yellow);
@@ -291,8 +291,9 @@ namespace MooXna
 			this.delayBotPlayerLock = 3.0 * this.logicIncrement;
 		}
 		/// <summary>
-		/// Checks run in priority order and only the first matching branch acts. Standing over a
-		/// pit is handled first, then a gap jump, then backing off a ledge, then walls.
+		/// Standing over a pit is checked first, as its own if/else if. A second chain follows in
+		/// priority order: a gap jump, then backing off a ledge, then walls. One branch of each can
+		/// act in the same frame.
 		/// </summary>
 		private void UpdateAIInstincts(double elapsed)
 		{
@@ -311,9 +312,9 @@ namespace MooXna
 				this.delayBotJumping = 0.0;
 				this.requestX = 0f;
 			}
-			// Jump the gap only if a pit is just ahead but ground exists somewhere 2 to 6 tiles
+			// Jump the gap only if a pit is just ahead but ground exists somewhere 2 to 8 tiles
 			// further on. If every far probe is also a pit, the next branches handle it.
-			if (this.sprite.vX > 0.0 && this.sprite.detectPitForMove(this.hitBoxRight3X) && (!this.sprite.detectPitForMove(this.hitBoxRight2Tile) || !this.sprite.detectPitForMove(this.hitBoxRight3Tile) || !this.sprite.detectPitForMove(this.hitBoxRight4Tile) || !this.sprite.detectPitForMove(this.hitBoxRight5Tile) || !this.sprite.detectPitForMove(this.hitBoxRight6Tile)))
+			if (this.sprite.vX > 0.0 && this.sprite.detectPitForMove(this.hitBoxRight3X) && (!this.sprite.detectPitForMove(this.hitBoxRight2Tile) || !this.sprite.detectPitForMove(this.hitBoxRight3Tile) || !this.sprite.detectPitForMove(this.hitBoxRight4Tile) || !this.sprite.detectPitForMove(this.hitBoxRight6Tile) || !this.sprite.detectPitForMove(this.hitBoxRight8Tile)))
 			{
 				this.doMove(1f);
 				this.doJump(this.logicIncrement);
@@ -321,7 +322,7 @@ namespace MooXna
 			}
 			else
 			{
-				if (this.sprite.vX < 0.0 && this.sprite.detectPitForMove(this.hitBoxLeft3X) && (!this.sprite.detectPitForMove(this.hitBoxLeft2Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft3Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft4Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft5Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft6Tile)))
+				if (this.sprite.vX < 0.0 && this.sprite.detectPitForMove(this.hitBoxLeft3X) && (!this.sprite.detectPitForMove(this.hitBoxLeft2Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft3Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft4Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft6Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft8Tile)))
 				{
 					this.doMove(-1f);
 					this.doJump(this.logicIncrement);
@@ -331,14 +332,14 @@ namespace MooXna
 				{
 					// Every probe ahead is a pit but some ground lies behind, so the bot reverses
 					// rather than walking off.
-					if (this.sprite.vX > 0.0 && this.sprite.detectPitForMove(this.hitBoxRight2Tile) && this.sprite.detectPitForMove(this.hitBoxRight3Tile) && this.sprite.detectPitForMove(this.hitBoxRight4Tile) && this.sprite.detectPitForMove(this.hitBoxRight5Tile) && this.sprite.detectPitForMove(this.hitBoxRight6Tile) && (!this.sprite.detectPitForMove(this.hitBoxLeft2Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft3Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft4Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft5Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft6Tile)))
+					if (this.sprite.vX > 0.0 && this.sprite.detectPitForMove(this.hitBoxRight2Tile) && this.sprite.detectPitForMove(this.hitBoxRight3Tile) && this.sprite.detectPitForMove(this.hitBoxRight4Tile) && this.sprite.detectPitForMove(this.hitBoxRight6Tile) && this.sprite.detectPitForMove(this.hitBoxRight8Tile) && (!this.sprite.detectPitForMove(this.hitBoxLeft2Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft3Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft4Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft6Tile) || !this.sprite.detectPitForMove(this.hitBoxLeft8Tile)))
 					{
 						this.status = "NoSafePlatformBackupFromRight";
 						this.doMove(-1f);
 					}
 					else
 					{
-						if (this.sprite.vX < 0.0 && this.sprite.detectPitForMove(this.hitBoxLeft2Tile) && this.sprite.detectPitForMove(this.hitBoxLeft3Tile) && this.sprite.detectPitForMove(this.hitBoxLeft4Tile) && this.sprite.detectPitForMove(this.hitBoxLeft5Tile) && this.sprite.detectPitForMove(this.hitBoxLeft6Tile) && (!this.sprite.detectPitForMove(this.hitBoxRight2Tile) || !this.sprite.detectPitForMove(this.hitBoxRight3Tile) || !this.sprite.detectPitForMove(this.hitBoxRight4Tile) || !this.sprite.detectPitForMove(this.hitBoxRight5Tile) || !this.sprite.detectPitForMove(this.hitBoxRight6Tile)))
+						if (this.sprite.vX < 0.0 && this.sprite.detectPitForMove(this.hitBoxLeft2Tile) && this.sprite.detectPitForMove(this.hitBoxLeft3Tile) && this.sprite.detectPitForMove(this.hitBoxLeft4Tile) && this.sprite.detectPitForMove(this.hitBoxLeft6Tile) && this.sprite.detectPitForMove(this.hitBoxLeft8Tile) && (!this.sprite.detectPitForMove(this.hitBoxRight2Tile) || !this.sprite.detectPitForMove(this.hitBoxRight3Tile) || !this.sprite.detectPitForMove(this.hitBoxRight4Tile) || !this.sprite.detectPitForMove(this.hitBoxRight6Tile) || !this.sprite.detectPitForMove(this.hitBoxRight8Tile)))
 						{
 							this.status = "NoSafePlatformBackupFromLeft";
 							this.doMove(1f);
@@ -347,7 +348,7 @@ namespace MooXna
 						{
 							// A hit at body height with clear space 1.5 heights up means the wall
 							// is low enough to jump.
-							if (this.sprite.detectXCollisionForMove(elapsed, (double)((float)this.sprite.hitBox.Width * this.requestX), 0.0) && !this.sprite.detectXCollisionForMove(elapsed, (double)((float)this.sprite.hitBox.Width * this.requestX), (double)(-(double)this.sprite.hitBox.Height) * 1.5))
+							if (this.sprite.detectXCollisionForMove(elapsed, (double)((float)this.sprite.hitBox.Width * this.requestX), 0.0) && !this.sprite.detectXCollisionForMove(elapsed, (double)((float)this.sprite.hitBox.Width * this.requestX), -(double)this.sprite.hitBox.Height * 1.5))
 							{
 								this.status = "JumpOverWall";
 								this.doJump(this.logicIncrement);
@@ -426,11 +427,11 @@ namespace MooXna
 					{
 						// Team 0 counts as no team, so every other player is a valid target. Dead,
 						// out-of-bounds and invulnerable players are skipped.
-						if (this.delayBotShoot <= 0.0 && this.delayBotThink <= 0.0 && current.Value.playerID != this.playerID && current.Value.currentLife != MooEntity.LifeState.Dead && current.Value.currentLife != MooEntity.LifeState.OutOfBounds && current.Value.currentLife != MooEntity.LifeState.Invulnerable && ((int)this.team == 0 || this.team != current.Value.team))
+						if (this.delayBotShoot <= 0.0 && this.delayBotThink <= 0.0 && current.Value.playerID != this.playerID && current.Value.currentLife != MooEntity.LifeState.Dead && current.Value.currentLife != MooEntity.LifeState.OutOfBounds && current.Value.currentLife != MooEntity.LifeState.Invulnerable && (this.team == MooSettings.Team.None || this.team != current.Value.team))
 						{
 							// Melee range means touching the bot or inside weapon slot 0's melee
 							// box. A target riding a vehicle gets "use" instead of an attack.
-							if (current.Value.sprite.hitBox.Intersects(((WeaponOranges)this.weapons[0]).meleeHitBox) || current.Value.sprite.hitBox.Intersects(this.sprite.hitBox))
+							if (current.Value.sprite.hitBox.Intersects(((WeaponOranges)this.weapons[(int)MooSettings.WeaponTypes.Orange]).meleeHitBox) || current.Value.sprite.hitBox.Intersects(this.sprite.hitBox))
 							{
 								if (current.Value.currentLife == MooEntity.LifeState.ridingVehicle)
 								{
@@ -438,7 +439,7 @@ namespace MooXna
 								}
 								else
 								{
-									this.currentWeapon = 0;
+									this.currentWeapon = (int)MooSettings.WeaponTypes.Orange;
 									this.doShoot(this.logicIncrement);
 									this.lockOnPlayer(current.Value.playerID);
 									if (this.delayBotXMove <= 0.0)

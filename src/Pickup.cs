@@ -219,7 +219,7 @@ namespace MooXna
                     {
                         // Only players in these three states can collect; dead or other states are
                         // skipped.
-                        if (kvp.Value.currentLife == LifeState.Active || kvp.Value.currentLife == LifeState.OnFire || kvp.Value.currentLife == LifeState.TakingDamage)//Only active players
+                        if (kvp.Value.currentLife == LifeState.Active || kvp.Value.currentLife == LifeState.OnFire || kvp.Value.currentLife == LifeState.TakingDamage)
                         {
                             //Check this pickup against each player
                             if(kvp.Value.sprite.hitBox.Intersects(this.sprite.hitBox))
@@ -260,47 +260,47 @@ namespace MooXna
                     }
                     break;
                 case pickupType.ammoFreezer:
-                    message = tempPlayer.weapons[3].name;
-                    tempPlayer.weapons[3].ammo += tempPlayer.weapons[3].pickupAmmo;
-                    tempPlayer.currentWeapon = 3;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.Freezer].name;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.Freezer].ammo += tempPlayer.weapons[(int)MooSettings.WeaponTypes.Freezer].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.Freezer;
                     break;
                 case pickupType.ammoRocket:
-                    message = tempPlayer.weapons[4].name;
-                    tempPlayer.weapons[4].ammo += tempPlayer.weapons[4].pickupAmmo;
-                    tempPlayer.currentWeapon = 4;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.Rocket].name;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.Rocket].ammo += tempPlayer.weapons[(int)MooSettings.WeaponTypes.Rocket].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.Rocket;
                     break;
                 case pickupType.ammoGrenade:
-                    message = tempPlayer.weapons[5].name;
-                    tempPlayer.weapons[5].ammo += tempPlayer.weapons[5].pickupAmmo;
-                    tempPlayer.currentWeapon = 5;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.Grenade].name;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.Grenade].ammo += tempPlayer.weapons[(int)MooSettings.WeaponTypes.Grenade].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.Grenade;
                     break;
                 case pickupType.ammoMine:
-                    message = tempPlayer.weapons[6].name;
-                    tempPlayer.weapons[6].ammo += tempPlayer.weapons[6].pickupAmmo;
-                    tempPlayer.currentWeapon = 6;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.Mine].name;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.Mine].ammo += tempPlayer.weapons[(int)MooSettings.WeaponTypes.Mine].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.Mine;
                     break;
                 case pickupType.ammoUZI:
-                    message = tempPlayer.weapons[2].name;
-                    tempPlayer.weapons[2].ammo += tempPlayer.weapons[2].pickupAmmo;
-                    tempPlayer.currentWeapon = 2;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.UZI].name;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.UZI].ammo += tempPlayer.weapons[(int)MooSettings.WeaponTypes.UZI].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.UZI;
                     break;
                 case pickupType.ammoTranq:
-                    message = tempPlayer.weapons[7].name;
-                    tempPlayer.weapons[7].ammo += tempPlayer.weapons[7].pickupAmmo;
-                    tempPlayer.currentWeapon = 7;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.Tranquillaizer].name;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.Tranquillaizer].ammo += tempPlayer.weapons[(int)MooSettings.WeaponTypes.Tranquillaizer].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.Tranquillaizer;
                     break;
                 case pickupType.ammoMooHole:
-                    message = tempPlayer.weapons[10].name;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.MooHole].name;
                     // Unlike the other ammo types, this sets ammo to the pickup amount instead of
                     // adding to it, so collecting twice does not stack.
-                    tempPlayer.weapons[10].ammo = tempPlayer.weapons[10].pickupAmmo;
-                    tempPlayer.currentWeapon = 10;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.MooHole].ammo = tempPlayer.weapons[(int)MooSettings.WeaponTypes.MooHole].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.MooHole;
                     break;
                 case pickupType.ammoFire:
-                    message = tempPlayer.weapons[11].name;
+                    message = tempPlayer.weapons[(int)MooSettings.WeaponTypes.Fire].name;
                     // Ammo is set rather than added, as with the slot above.
-                    tempPlayer.weapons[11].ammo = tempPlayer.weapons[11].pickupAmmo;
-                    tempPlayer.currentWeapon = 11;
+                    tempPlayer.weapons[(int)MooSettings.WeaponTypes.Fire].ammo = tempPlayer.weapons[(int)MooSettings.WeaponTypes.Fire].pickupAmmo;
+                    tempPlayer.currentWeapon = (int)MooSettings.WeaponTypes.Fire;
                     break;
             }
 

@@ -85,7 +85,7 @@ namespace MooXna
 
             //SPRITES
             playerID = playertempid;
-            sprite = new Sprite(new Rectangle(0, 0, Convert.ToInt16(64), Convert.ToInt16(128)), new Rectangle(0, 0, constPlayerWidth, constPlayerHeight), texturePlayer.Width, texturePlayer.Height, 0.125,0.125,0.75,0.75);
+            sprite = new Sprite(new Rectangle(0, 0, 64, 128), new Rectangle(0, 0, constPlayerWidth, constPlayerHeight), texturePlayer.Width, texturePlayer.Height, 0.125,0.125,0.75,0.75);
             spriteChatBubble = new Sprite(new Rectangle(0, 0, 64, 64), new Rectangle(0, 0, 64, 64), Main.textureProjectiles.Width, Main.textureProjectiles.Height);
             spriteChatBubble.currentAnimation = Sprite.Animations.glyphTalk;
             sprite.Visible = true;
@@ -187,8 +187,7 @@ namespace MooXna
             }
             else
             {
-                string loadString = this.name;
-                Texture2D tempTexture = Main.MooConsoleSettings.gamerImage(loadString);
+                Texture2D tempTexture = Main.MooConsoleSettings.gamerImage(this.name);
                 if (tempTexture.Width > 1)
                 {
                     this.gamerPicture = tempTexture;
@@ -593,8 +592,7 @@ namespace MooXna
         {
             get
             {
-                int tempRand = Main.randomizer.Next(10);
-                switch (tempRand)
+                switch (Main.randomizer.Next(10))
                 {
                     case 0:
                         return name + " died doing what " + MooSettings.getHeShe(gender, "he") + " loved.";
@@ -628,8 +626,7 @@ namespace MooXna
         {
             get
             {
-                int tempRand = Main.randomizer.Next(7);
-                switch (tempRand)
+                switch (Main.randomizer.Next(7))
                 {
                     case 0:
                         return "I AM TOTALLY TRIPPING BALLS RIGHT NOW";
@@ -655,8 +652,7 @@ namespace MooXna
         /// </summary>
         public string notePusher(int pusherid)
         {
-            int tempRand = Main.randomizer.Next(4);
-            switch (tempRand)
+            switch (Main.randomizer.Next(4))
             {
                 case 0:
                     return String.Format("{0} was pushed by {1}!", this.name, MooGame.playerDictionary[pusherid].name);
@@ -678,8 +674,7 @@ namespace MooXna
         {
             if (pusherid != this.playerID)
             {
-                int tempRand = Main.randomizer.Next(2);
-                switch (tempRand)
+                switch (Main.randomizer.Next(2))
                 {
                     case 0:
                         return String.Format("{0} was sent MOO Hole Trippin' by  {1}!", this.name, MooGame.playerDictionary[pusherid].name);
@@ -696,8 +691,7 @@ namespace MooXna
         }
         public string noteDrugger(int pusherid)
         {
-            int tempRand = Main.randomizer.Next(2);
-            switch (tempRand)
+            switch (Main.randomizer.Next(2))
             {
                 case 0: 
                     return String.Format("{1} left {0} in bat country!", this.name, MooGame.playerDictionary[pusherid].name);
@@ -709,8 +703,7 @@ namespace MooXna
         }
         public string noteStomp(int pusherid)
         {
-            int tempRand = Main.randomizer.Next(2);
-            switch (tempRand)
+            switch (Main.randomizer.Next(2))
             {
                 case 0:
                     return String.Format("{1} head stomped {0}!", this.name, MooGame.playerDictionary[pusherid].name);
@@ -722,8 +715,7 @@ namespace MooXna
         }
         public string noteTeamKill(int pusherid)
         {
-            int tempRand = Main.randomizer.Next(3);
-            switch (tempRand)
+            switch (Main.randomizer.Next(3))
             {
                 case 0:
                     return String.Format("{1} betrayed {0}!", this.name, MooGame.playerDictionary[pusherid].name);
@@ -747,8 +739,7 @@ namespace MooXna
             }
             else
             {
-                int tempRand = Main.randomizer.Next(3);
-                switch (tempRand)
+                switch (Main.randomizer.Next(3))
                 {
                     case 0:
                         return String.Format("{1} burned {0}!", this.name, MooGame.playerDictionary[pusherid].name);
@@ -1153,8 +1144,7 @@ namespace MooXna
                     {
                         if (tempPlayer.currentLife == LifeState.Active)
                         {
-                            Rectangle tempRect = tempPlayer.sprite.hitBox;
-                            if (tempRect.Intersects(this.sprite.hitBox) && (tempPlayer.perk != MooSettings.PerkTypes.Immunity))
+                            if (tempPlayer.sprite.hitBox.Intersects(this.sprite.hitBox) && (tempPlayer.perk != MooSettings.PerkTypes.Immunity))
                             {
                                 tempPlayer.currentLife = LifeState.OnFire;
                                 tempPlayer.tapFire.Tap(this.playerID);
@@ -1182,14 +1172,14 @@ namespace MooXna
             {
                 // Spin speed grows with the per-frame movement: the angle changes by half of
                 // (|dX|+|dY|)·π per second, in the direction the player is moving sideways.
-                double tempDir = Math.Abs(sprite.dX) + Math.Abs(sprite.dY);
+                double spinSpeed = Math.Abs(sprite.dX) + Math.Abs(sprite.dY);
                 if (sprite.dX > 0)
                 {
-                    sprite.angle += (float)(tempDir * (Math.PI) * elapsed * 0.5f);
+                    sprite.angle += (float)(spinSpeed * (Math.PI) * elapsed * 0.5f);
                 }
                 else
                 {
-                    sprite.angle -= (float)(tempDir * (Math.PI) * elapsed * 0.5f);
+                    sprite.angle -= (float)(spinSpeed * (Math.PI) * elapsed * 0.5f);
                 }
             }
 
@@ -1509,18 +1499,18 @@ namespace MooXna
                 if (boolExplode)
                 {
                     currentLife = LifeState.Invisible;
-                    MooEffect.AddSynchronized((int)sprite.Position.X + (int)(sprite.Width / 2), (int)sprite.Position.Y + (int)(sprite.Height / 2), MooEffect.Types.GoryExplosion, "", Color.White, (float)(sprite.vX), (float)(sprite.vY), playerID);
+                    MooEffect.AddSynchronized((int)sprite.Position.X + sprite.Width / 2, (int)sprite.Position.Y + sprite.Height / 2, MooEffect.Types.GoryExplosion, "", Color.White, (float)(sprite.vX), (float)(sprite.vY), playerID);
                 }
                 else if (tempLifeHolder == LifeState.OnFire)
                 {
                     currentLife = LifeState.Invisible;
-                    MooEffect.AddSynchronized((int)sprite.Position.X + (int)(sprite.Width / 2), (int)sprite.Position.Y + (int)(sprite.Height / 2), MooEffect.Types.PlayerBurntCorpse, "", Color.White, (float)(sprite.vX), (float)(sprite.vY), playerID);
+                    MooEffect.AddSynchronized((int)sprite.Position.X + sprite.Width / 2, (int)sprite.Position.Y + sprite.Height / 2, MooEffect.Types.PlayerBurntCorpse, "", Color.White, (float)(sprite.vX), (float)(sprite.vY), playerID);
                 
                 }
                 else
                 {
                     currentLife = LifeState.Invisible;
-                    MooEffect.AddSynchronized((int)sprite.Position.X + (int)(sprite.Width / 2), (int)sprite.Position.Y + (int)(sprite.Height / 2), MooEffect.Types.PlayerCorpse, "", Color.White, (float)(sprite.vX), (float)(sprite.vY), playerID);
+                    MooEffect.AddSynchronized((int)sprite.Position.X + sprite.Width / 2, (int)sprite.Position.Y + sprite.Height / 2, MooEffect.Types.PlayerCorpse, "", Color.White, (float)(sprite.vX), (float)(sprite.vY), playerID);
                 }
 
                 Main.theGame.broadcastPacket(Packets.playerVibrate.Encode(playerID, 3, 0.5f));
@@ -1550,7 +1540,8 @@ namespace MooXna
                 Main.theGame.boolIsServer)
             {
                 // The last attacker is recorded by damage type so a later pit death can be
-                // credited; each type clears the taps of the other types.
+                // credited; each branch resets whichever of tapMooHole, tapTranq and tapAir it
+                // does not set, but tapFire is never reset here.
                 if (((tempState == LifeState.TakingDamage) || (tempState == LifeState.TakingFakeDamage)))
                 {
                     tapMooHole.Reset();
