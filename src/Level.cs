@@ -20,7 +20,7 @@ namespace MooXna
 
         private double delayTile = 0;
         public static Color tranqColor = Color.White;
-        int tempRandTile1;
+        int randomTileIndex;
         public string pallete;
         private Texture2D levelTexture;
 
@@ -79,26 +79,26 @@ namespace MooXna
                     {
                         lock (MooGame.vehicles)
                         { 
-                            MooGame.vehicles.Add(new vehiclePinkCar(j * 64, i * 64));
+                            MooGame.vehicles.Add(new vehiclePinkCar(j * tileWidth, i * tileHeight));
                         }
                     }
                     else if (iTerrClass == 11)
                     {
                         lock (MooGame.vehicles)
                         {
-                            MooGame.vehicles.Add(new vehiclePimplePig(j * 64, i * 64));
+                            MooGame.vehicles.Add(new vehiclePimplePig(j * tileWidth, i * tileHeight));
                         }
                     }
                     else if (iTerrClass == 12)
                     {
                         lock (MooGame.vehicles)
                         {
-                            MooGame.vehicles.Add(new vehicleChopper(j * 64, i * 64));
+                            MooGame.vehicles.Add(new vehicleChopper(j * tileWidth, i * tileHeight));
                         }
                     }
                     else if (iTerrClass == 20)
                     {
-                        Pickup.add(new Vector2(j * 64, i * 64));
+                        Pickup.add(new Vector2(j * tileWidth, i * tileHeight));
                     }
                    
                 }
@@ -125,9 +125,7 @@ namespace MooXna
             {
                 throw (new ArgumentOutOfRangeException("input", "input must be less than Int32.MaxValue"));
             }
-            Rectangle tempDest = new Rectangle((x * tileWidth), (y * tileHeight), tileWidth, tileHeight);
-
-            return Main.CameraRender(tempDest);
+            return Main.CameraRender(new Rectangle((x * tileWidth), (y * tileHeight), tileWidth, tileHeight));
 
 
         }
@@ -213,7 +211,7 @@ namespace MooXna
             {
                 delayTile = 0.05;
                 tranqColor = new Color((byte)Main.randomizer.Next(255), (byte)Main.randomizer.Next(255), (byte)Main.randomizer.Next(255));
-                tempRandTile1 = Main.randomizer.Next(100) + 1;
+                randomTileIndex = Main.randomizer.Next(100) + 1;
             }
 
 
@@ -227,7 +225,7 @@ namespace MooXna
 
                     if (boolMessedUp)
                     {
-                        theSpriteBatch.Draw(levelTexture, getTileDest(tileColumnX, tileRowY), getTileSource(tempRandTile1), Color.White);
+                        theSpriteBatch.Draw(levelTexture, getTileDest(tileColumnX, tileRowY), getTileSource(randomTileIndex), Color.White);
                         if (BoundMapData[tileRowY][tileColumnX] > 0 &&MooSettings.boolDebugBoxes)
                         {
 
@@ -258,11 +256,11 @@ namespace MooXna
            
         }
 
-        public void DrawMiniMap(SpriteBatch theSpriteBatch, Player localPlayer, bool boolMessedUp,float tempMulti)
+        public void DrawMiniMap(SpriteBatch theSpriteBatch, Player localPlayer, bool boolMessedUp,float scale)
         {
             //map is 500 wide and 200, so the tiles are 500/col and 200/row
-            double tileWidthMini = 500f*tempMulti/ (MapData[0].Length);
-            double tileHeightMini = 200f *tempMulti/ (MapData.Length);
+            double tileWidthMini = 500f*scale/ (MapData[0].Length);
+            double tileHeightMini = 200f *scale/ (MapData.Length);
             int miniX = (int)(Main.viewTitleSafeAreaLocal.Right - (MapData[0].Length) * tileWidthMini);
             int miniY = (int)(Main.viewTitleSafeAreaLocal.Bottom - (MapData.Length) * tileHeightMini);
 
@@ -454,14 +452,13 @@ namespace MooXna
 
                     if (iTerrClass == (int)Main.TerrainClassType.ClassSpawn)
                     {
-                        tempspawn.Add(new Vector2(j * 64, i * 64));
+                        tempspawn.Add(new Vector2(j * tileWidth, i * tileHeight));
 
                     }
 
                 }
             }
-            int spawnindex = Main.randomizer.Next(0, tempspawn.Count);
-            return (Vector2)tempspawn[spawnindex];
+            return (Vector2)tempspawn[Main.randomizer.Next(0, tempspawn.Count)];
 
         }
 

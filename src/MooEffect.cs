@@ -631,7 +631,7 @@ namespace MooXna
             if (boolGravity)
             {
                 // gravity here, so they keep moving.
-                sprite.vY += (float)(elapsed * 1200);
+                sprite.vY += (float)(elapsed * MooEntity.constGravity);
 
                 // A bounce reported by the sprite ends the effect by zeroing its lifetime, so it
                 // is removed next update.
@@ -669,7 +669,7 @@ namespace MooXna
                 {
                     if (MooGame.playerDictionary.ContainsKey(playerPositionID) 
                         && MooGame.playerDictionary[playerPositionID].playerType == MooSettings.PlayerTypes.LocalHuman
-                        && MooGame.playerDictionary[playerPositionID].currentLife == 0)
+                        && MooGame.playerDictionary[playerPositionID].currentLife == MooEntity.LifeState.Invisible)
                     {
                         boolInvokedYet = true;
                         MooGame.playerDictionary[playerPositionID].sprite.Position.X = this.sprite.Position.X;

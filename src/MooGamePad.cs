@@ -30,9 +30,7 @@ namespace MooXna
             // and L1 are always Released for a real pad.
             tempstate.Buttons.R1 = ButtonState.Released;
             tempstate.Buttons.L1 = ButtonState.Released;
-            GamePadTriggers gamecontrol1;
-            gamecontrol1 = temppadstate.Triggers;
-            tempstate.leftTrigger = gamecontrol1.Left;
+            tempstate.leftTrigger = temppadstate.Triggers.Left;
             tempstate.rightTrigger = temppadstate.Triggers.Right;
             tempstate.Buttons.Select = temppadstate.Buttons.Back;
             tempstate.Buttons.Start = temppadstate.Buttons.Start;

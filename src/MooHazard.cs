@@ -119,15 +119,15 @@ namespace MooXna
                 hazards.Add(tempID, new MooHazard(tempID, tempV, tempType, ownerID,tempDir));
             }
         }
-        public static bool exists(int tempv)
+        public static bool exists(int id)
         {
-            return hazards.ContainsKey(tempv);
+            return hazards.ContainsKey(id);
         }
         public static MooHazard tileCovered(Microsoft.Xna.Framework.Vector2 tempV, hazardType tempType)
         {
             // Tile coordinates are scaled by the 64-pixel tile size to compare with sprite
             // positions.
-            Microsoft.Xna.Framework.Vector2 thatPoint = new Vector2(tempV.X * 64, tempV.Y * 64);
+            Microsoft.Xna.Framework.Vector2 thatPoint = new Vector2(tempV.X * Level.tileWidth, tempV.Y * Level.tileHeight);
 
             foreach (KeyValuePair<int, MooHazard> kvp in hazards)
             {
@@ -174,7 +174,7 @@ namespace MooXna
             pCurrentLife = LifeState.Active;
             elapsedRespawnTime = 0;
             // Position is in tiles; the destination rectangle is 64x64 pixels at tile*64.
-            sprite = new Sprite(new Microsoft.Xna.Framework.Rectangle((int)tempVector.X * 64, (int)tempVector.Y * 64, 64, 64), new Rectangle(0, 0, 128, 128),512,256);
+            sprite = new Sprite(new Microsoft.Xna.Framework.Rectangle((int)tempVector.X * Level.tileWidth, (int)tempVector.Y * Level.tileHeight, 64, 64), new Rectangle(0, 0, 128, 128),512,256);
 
             sprite.Direction = tempDir;
             type = tempType;
@@ -202,8 +202,7 @@ namespace MooXna
                     }
                 }
                 pCurrentLife = value;
-                // Every life change set on the server is broadcast, including the one in the
-                // constructor.
+                // Every life change set on the server is broadcast.
                 if (Main.theGame.boolIsServer)
                 {
                     Main.theGame.broadcastPacket(Packets.hazardPosition.Encode(this), MooNet.NetworkObject.MooChannel.Unreliable);

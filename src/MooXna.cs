@@ -165,7 +165,8 @@ namespace MooXna
 
 			// pointBGLastPosition still holds last frame's sprite position, so this leaves (last -
 			// current) here. Example: last X 100, now 110, zoomIndex 1 gives a delta of -10 and
-			// moves pointBG.X by -5. It must run before line 164 overwrites the stored position.
+			// moves pointBG.X by -5. It must run before the assignment below overwrites the stored
+			// position.
 			pointBGLastPosition.X -= sprite.Position.X;
 			pointBGLastPosition.Y -= sprite.Position.Y;
 			if (!skyLockX)
@@ -214,18 +215,18 @@ namespace MooXna
 			float movement_x = 0.0f;
 			float movement_y = 0.0f;
 
-			bool ref_press_jump = false;
-			bool ref_press_duck = false;
-			bool ref_press_shoot = false;
-			bool ref_press_chat = false;
-			bool ref_press_use = false;
-			bool ref_press_next_weapon = false;
-			bool ref_press_prev_weapon = false;
+			bool pressJump = false;
+			bool pressDuck = false;
+			bool pressShoot = false;
+			bool pressChat = false;
+			bool pressUse = false;
+			bool pressNextWeapon = false;
+			bool pressPrevWeapon = false;
 
 			// Don't pay attention to any input while in the pause menu.
 			if (Main.boolPauseMenu || (Main.MooMenu.keyboardWaitingState != Main.MooMenu.KeyboardWaitingStates.none))
 			{
-				ref_press_chat = true;
+				pressChat = true;
 
 				inputKeyboard = new KeyboardState();
 				inputGamepad = new MooGamePad.MooGamePadState();
@@ -271,32 +272,32 @@ namespace MooXna
 			if ((inputGamepad.Buttons.LeftShoulder == ButtonState.Pressed)
 				|| (inputKeyboard.IsKeyDown(keyPrevWeapon)))
 			{
-				ref_press_prev_weapon = true;
+				pressPrevWeapon = true;
 			}
 			else if ((inputGamepad.Buttons.RightShoulder == ButtonState.Pressed)
 				|| (inputKeyboard.IsKeyDown(keyNextWeapon)))
 			{
-				ref_press_next_weapon = true;
+				pressNextWeapon = true;
 			}
 
 			if ((inputGamepad.Buttons.A == ButtonState.Pressed)
 				|| (inputKeyboard.IsKeyDown(keyJump)))
 			{
-				ref_press_jump = true;
+				pressJump = true;
 			}
 			else
 			{
-				ref_press_jump = false;
+				pressJump = false;
 			}
 
 			if ((inputGamepad.Buttons.Y == ButtonState.Pressed)
 				|| (inputKeyboard.IsKeyDown(keyDuck)))
 			{
-				ref_press_duck = true;
+				pressDuck = true;
 			}
 			else
 			{
-				ref_press_duck = false;
+				pressDuck = false;
 			}
 
 			if (inputKeyboard.IsKeyDown(Keys.F1)
@@ -321,13 +322,13 @@ namespace MooXna
 				|| (inputGamepad.Buttons.L1 == ButtonState.Pressed)
 				|| (inputKeyboard.IsKeyDown(keyShoot)))
 			{
-				ref_press_shoot = true;
+				pressShoot = true;
 			}
 
 			if ((inputGamepad.Buttons.B == ButtonState.Pressed)
 				|| (inputKeyboard.IsKeyDown(keyUse)))
 			{
-				ref_press_use = true;
+				pressUse = true;
 			}
 
 			// The stick needs more than 0.2 on X to count. Keyboard and D-pad give a full -1 or 1,
@@ -409,39 +410,39 @@ namespace MooXna
 			// then is boolControlsChangedSinceUpdate raised for the network packet.
 			if (requestX != movement_x
 				|| previousRequestY != movement_y
-				|| previousRequestJump != ref_press_jump
-				|| previousRequestDuck != ref_press_duck
-				|| previousRequestShoot != ref_press_shoot
-				|| previousRequestNextWeapon != ref_press_next_weapon
-				|| previousRequestPrevWeapon != ref_press_prev_weapon
-				|| previousRequestUse != ref_press_use
-				|| previousRequestTalk != ref_press_chat
+				|| previousRequestJump != pressJump
+				|| previousRequestDuck != pressDuck
+				|| previousRequestShoot != pressShoot
+				|| previousRequestNextWeapon != pressNextWeapon
+				|| previousRequestPrevWeapon != pressPrevWeapon
+				|| previousRequestUse != pressUse
+				|| previousRequestTalk != pressChat
 				|| prevRequestPrevWeapon != requestPrevWeapon
 				|| prevRequestNextWeapon != requestNextWeapon )
 			{
 				previousRequestX = movement_x;
 				previousRequestY = movement_y;
-				previousRequestJump = ref_press_jump;
-				previousRequestDuck = ref_press_duck;
-				previousRequestShoot = ref_press_shoot;
-				previousRequestUse = ref_press_use;
-				previousRequestNextWeapon = ref_press_next_weapon;
-				previousRequestPrevWeapon = ref_press_prev_weapon;
-				previousRequestTalk = ref_press_chat;
+				previousRequestJump = pressJump;
+				previousRequestDuck = pressDuck;
+				previousRequestShoot = pressShoot;
+				previousRequestUse = pressUse;
+				previousRequestNextWeapon = pressNextWeapon;
+				previousRequestPrevWeapon = pressPrevWeapon;
+				previousRequestTalk = pressChat;
 				prevRequestPrevWeapon = requestPrevWeapon;
 				prevRequestNextWeapon = requestNextWeapon;
 
 				requestX = movement_x;
 				requestY = movement_y;
-				requestJump = ref_press_jump;
-				requestDuck = ref_press_duck;
-				requestShoot = ref_press_shoot;
-				requestUse = ref_press_use;
-				requestNextWeapon = ref_press_next_weapon;
-				requestPrevWeapon = ref_press_prev_weapon;
+				requestJump = pressJump;
+				requestDuck = pressDuck;
+				requestShoot = pressShoot;
+				requestUse = pressUse;
+				requestNextWeapon = pressNextWeapon;
+				requestPrevWeapon = pressPrevWeapon;
 				// requestTalk is only updated when boolTrueXNA is false.
 				if (!MooBaseConsolePrefs.boolTrueXNA)
-					requestTalk = ref_press_chat;
+					requestTalk = pressChat;
 			// The changed flag is set inside the block, so it stays untouched on frames with
 			// identical input.
 			boolControlsChangedSinceUpdate = true;
@@ -559,7 +560,7 @@ namespace MooXna
 						// fraction.
 						graphicsSpriteBatch.Draw(Main.textureHealthBottom, 
 							new Rectangle(
-								(int)((double)Main.viewTitleSafeAreaLocal.Left + (int)((double)450 * (lifeMeter / (double)100) * hudScaleAdjustment) + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
+								(int)((double)Main.viewTitleSafeAreaLocal.Left + (int)((double)450 * (lifeMeter / (double)100) * hudScaleAdjustment) + (hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
 								(int)((double)Main.viewTitleSafeAreaLocal.Top - ((float)15 * hudScaleAdjustment)),
 								(int)((double)(450 - (int)((double)450 * (lifeMeter / 100))) * hudScaleAdjustment),
 								(int)((double)125 * hudScaleAdjustment)),
@@ -569,7 +570,7 @@ namespace MooXna
 						// Lifebar top, scaled up for 1080p
 						graphicsSpriteBatch.Draw(Main.textureHealthTop,
 							new Rectangle(
-								(int)((double)Main.viewTitleSafeAreaLocal.Left + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
+								(int)((double)Main.viewTitleSafeAreaLocal.Left + (hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment)),
 								(int)((double)Main.viewTitleSafeAreaLocal.Top - ((float)15 * hudScaleAdjustment)),
 								(int)((double)450 * (lifeMeter / (double)100) * hudScaleAdjustment),
 								(int)((double)125 * hudScaleAdjustment)),
@@ -597,7 +598,7 @@ namespace MooXna
 							tempstr += " Press A to continue!";
 
 						// Shadow first, scaled up for 1080p.
-						int pozX = (int)((double)Main.viewTitleSafeAreaLocal.Left + ((float)hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment));
+						int pozX = (int)((double)Main.viewTitleSafeAreaLocal.Left + (hudFontLarge.MeasureString(scoreText).X * xnaUIAdjustment));
 						int pozY = Main.viewTitleSafeAreaLocal.Top;
 						graphicsSpriteBatch.DrawString(hudFontLarge, tempstr,
 							new Vector2(pozX + 1, pozY + 1),
@@ -614,7 +615,7 @@ namespace MooXna
 						if (boolShowMiniMap)
 						{
 							// This minimap uses the HUD scale, which is halved in split screen,
-							// unlike the one at line 576.
+							// unlike the one drawn further down for a living player.
 							Main.theGame.currentLevel.DrawMiniMap(graphicsSpriteBatch, this, (currentLife == MooEntity.LifeState.trippingBalls), hudScaleAdjustment);
 						}
 						return;
@@ -642,7 +643,7 @@ namespace MooXna
 							// Every icon sits on the same baseline, lifted above the weapon name's
 							// line height.
 							Rectangle r = new Rectangle(
-								(int)offset_right,
+								offset_right,
 								Main.viewTitleSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (100 * hudScaleAdjustment)),
 								(int)(100 * hudScaleAdjustment),
 								(int)(100 * hudScaleAdjustment));
@@ -650,7 +651,7 @@ namespace MooXna
 							// The cell at column 3, row 2 of the 128-pixel weapon sheet is drawn
 							// first at alpha 200 as the icon's backing.
 							graphicsSpriteBatch.Draw(Main.textureWeapons, r,
-								new Rectangle(128 * 3, 128 * 2, (int)(128), (int)(128)),
+								new Rectangle(128 * 3, 128 * 2, 128, 128),
 								new Color((byte)255, (byte)255, (byte)255, (byte)200));
 
 							graphicsSpriteBatch.Draw(Main.textureWeapons, r,
@@ -673,13 +674,13 @@ namespace MooXna
 				}
 
 				// Draw weapon icon, scaled up for 1080p
-				Rectangle rectW = new Rectangle((int)offset_right,
+				Rectangle rectW = new Rectangle(offset_right,
 					Main.viewTitleSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (200 * hudScaleAdjustment)),
 					(int)(200 * hudScaleAdjustment),
 					(int)(200 * hudScaleAdjustment));
 
 				graphicsSpriteBatch.Draw(Main.textureWeapons,
-						rectW,new Rectangle(128 * 3, 128 * 2, (int)(128), (int)(128)),
+						rectW,new Rectangle(128 * 3, 128 * 2, 128, 128),
 						new Color((byte)255, (byte)255, (byte)255, (byte)200)
 					);
 
@@ -709,13 +710,13 @@ namespace MooXna
 							|| (weapons[a].ammo > 0))
 						{
 							Rectangle r = new Rectangle(
-								(int)offset_right,
+								offset_right,
 								Main.viewTitleSafeAreaLocal.Bottom - (int)((hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + (100 * hudScaleAdjustment)),
 								(int)(100 * hudScaleAdjustment),
 								(int)(100 * hudScaleAdjustment));
 
 							graphicsSpriteBatch.Draw(Main.textureWeapons, r,
-								new Rectangle(128 * 3, 128 * 2, (int)(128), (int)(128)), 
+								new Rectangle(128 * 3, 128 * 2, 128, 128), 
 								new Color((byte)255, (byte)255, (byte)255, (byte)200));
 
 							graphicsSpriteBatch.Draw(Main.textureWeapons, r,
@@ -736,7 +737,7 @@ namespace MooXna
 					}
 				}
 
-				string tempstr2 = weapons[currentWeapon].name;
+				string weaponName = weapons[currentWeapon].name;
 
 				if (pCurrentLife == MooEntity.LifeState.trippingBalls)
 				{
@@ -749,13 +750,13 @@ namespace MooXna
 				}
 
 				// Draw weapon/perk name with shadow.
-				graphicsSpriteBatch.DrawString(hudFontLarge, tempstr2,
+				graphicsSpriteBatch.DrawString(hudFontLarge, weaponName,
 					new Vector2(
 						(float)Main.viewTitleSafeAreaLocal.Left + 1f,
 						(float)(Main.viewTitleSafeAreaLocal.Bottom - (int)(hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment) + 1)),
 					Color.Black, 0f, new Vector2(0f, 0f), xnaUIAdjustment, SpriteEffects.None, 1f);
 			
-				graphicsSpriteBatch.DrawString(hudFontLarge, tempstr2,
+				graphicsSpriteBatch.DrawString(hudFontLarge, weaponName,
 					new Vector2(
 						(float)Main.viewTitleSafeAreaLocal.Left,
 						(float)(Main.viewTitleSafeAreaLocal.Bottom - (int)(hudFontLarge.MeasureString(weapons[currentWeapon].name).Y * xnaUIAdjustment))),

@@ -54,7 +54,7 @@ namespace MooXna
         public int defaultAmmo = -1;
         public double rateOfMomentum = 1;
         /// <summary>
-        /// Ammo granted on pickup. Set by the UZI (50) and the freezer (25); -1 elsewhere.
+        /// Ammo granted on pickup, set by each weapon that has ammo; -1 elsewhere.
         /// </summary>
         public int pickupAmmo = -1;
 
@@ -314,8 +314,7 @@ namespace MooXna
             {
                 // Sends the pre-offset position so receivers can apply the same offsets in
                 // newBullet.
-                MooNet.MooMessage messageBullet = Packets.bulletBroadcast.Encode(ownerID, gunID, xPos, yPos, tempAngle, tempDir);
-                Main.theGame.broadcastPacket(messageBullet, MooXna.MooNet.NetworkObject.MooChannel.Unreliable);
+                Main.theGame.broadcastPacket(Packets.bulletBroadcast.Encode(ownerID, gunID, xPos, yPos, tempAngle, tempDir), MooXna.MooNet.NetworkObject.MooChannel.Unreliable);
             }
 
         }
@@ -377,7 +376,7 @@ namespace MooXna
                     // A dropped object on the floor loses horizontal speed by rateOfMomentum each
                     // frame. In the air it gains 1200 px/s² of gravity.
                     if (boolFloor) spriteBullet.vX *= rateOfMomentum;
-                    else spriteBullet.vY += 1200 * elapsed;
+                    else spriteBullet.vY += MooEntity.constGravity * elapsed;
                 }
 
                 if (spriteBullet.Visible)
@@ -431,10 +430,9 @@ namespace MooXna
                     {
                         if (kvp.Value.playerID != ownerID)
                         {
-                            Rectangle sprOpponentHitBox = kvp.Value.sprite.hitBox;
-                            // Players who are dead, riding a vehicle, invulnerable or in life
-                            // state 0 are skipped.
-                            if (sprOpponentHitBox.Intersects(spriteBullet.hitBox) && kvp.Value.currentLife != MooEntity.LifeState.Dead && (int)kvp.Value.currentLife != 0 && kvp.Value.currentLife != MooEntity.LifeState.ridingVehicle && kvp.Value.currentLife != MooEntity.LifeState.Invulnerable)
+                            // Players who are dead, riding a vehicle, invulnerable or invisible
+                            // are skipped.
+                            if (kvp.Value.sprite.hitBox.Intersects(spriteBullet.hitBox) && kvp.Value.currentLife != MooEntity.LifeState.Dead && kvp.Value.currentLife != MooEntity.LifeState.Invisible && kvp.Value.currentLife != MooEntity.LifeState.ridingVehicle && kvp.Value.currentLife != MooEntity.LifeState.Invulnerable)
                             {
 
                                 // A bullet stays visible while damageDirectHit is 0 or below, so
@@ -453,8 +451,7 @@ namespace MooXna
                     {
                         if (tempVehicle.occupierPlayerID != ownerID)
                         {
-                            Rectangle sprVehicleHitBox = tempVehicle.sprite.hitBox;
-                            if (sprVehicleHitBox.Intersects(spriteBullet.hitBox) && tempVehicle.currentLife != MooEntity.LifeState.Dead && (int)tempVehicle.currentLife != 0 && tempVehicle.currentLife != MooEntity.LifeState.Invulnerable)
+                            if (tempVehicle.sprite.hitBox.Intersects(spriteBullet.hitBox) && tempVehicle.currentLife != MooEntity.LifeState.Dead && tempVehicle.currentLife != MooEntity.LifeState.Invisible && tempVehicle.currentLife != MooEntity.LifeState.Invulnerable)
                             {
 
                                 if (damageDirectHit > 0)
@@ -488,7 +485,7 @@ namespace MooXna
                         Rectangle rectExplosion = new Rectangle((int)spriteBullet.Center.X - explosionRadius, (int)spriteBullet.Center.Y - explosionRadius, explosionRadius * 2, explosionRadius * 2);
                         foreach (KeyValuePair<int, Player> kvp in MooGame.playerDictionary)
                         {
-                            if (kvp.Value.sprite.hitBox.Intersects(rectExplosion) && kvp.Value.currentLife != MooEntity.LifeState.Dead && (int)kvp.Value.currentLife != 0 && kvp.Value.currentLife != MooEntity.LifeState.ridingVehicle && kvp.Value.currentLife != MooEntity.LifeState.Invulnerable)
+                            if (kvp.Value.sprite.hitBox.Intersects(rectExplosion) && kvp.Value.currentLife != MooEntity.LifeState.Dead && kvp.Value.currentLife != MooEntity.LifeState.Invisible && kvp.Value.currentLife != MooEntity.LifeState.ridingVehicle && kvp.Value.currentLife != MooEntity.LifeState.Invulnerable)
                             {
                                 double dY = spriteBullet.Center.Y - kvp.Value.sprite.hitBoxCenter.Y;
                                 double dX = spriteBullet.Center.X - kvp.Value.sprite.hitBoxCenter.X;

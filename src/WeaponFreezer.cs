@@ -23,8 +23,7 @@ namespace MooXna
         {
             if (!MooGame.playerDictionary.ContainsKey(victim)) return "";
             // Next(2) gives 0 or 1. The default case is unused.
-            int tempType = Main.randomizer.Next(2);
-            switch (tempType)
+            switch (Main.randomizer.Next(2))
             {
                 case 0: return MooGame.playerDictionary[victim].name + " got iced by " + MooGame.playerDictionary[killer].name + "!";
                 case 1: return MooGame.playerDictionary[killer].name + " froze " + MooGame.playerDictionary[victim].name + " like " + MooSettings.getHeShe(MooGame.playerDictionary[victim].gender, "he") + " was Han Solo.";

@@ -51,7 +51,7 @@ namespace MooXna
                 float tempRampUpMaxScalar = 1.5f;
                 float tempRampDownMaxScalar = 0.5f;
                 float tempAngle = -1f;
-                float rateOfFireElapsed = (float)((float)rateOfFire - delayShootTime);
+                float rateOfFireElapsed = (float)(rateOfFire - delayShootTime);
                 // The > 0 check excludes the idle state, where delayShootTime is 0 and the elapsed
                 // time equals rateOfFire rather than 0.
                 if (rateOfFireElapsed <= tempRampTime * rateOfFire && rateOfFireElapsed > 0f)
@@ -68,11 +68,11 @@ namespace MooXna
                 if (MooGame.playerDictionary[ownerID].sprite.Direction == Sprite.Directions.Left)
                 {
 
-                    return (float)(tempAngle * (0.5f) * 3.14f);
+                    return tempAngle * 0.5f * 3.14f;
                 }
                 else
                 {
-                    return (float)(-tempAngle * (0.5f) * 3.14f);
+                    return -tempAngle * 0.5f * 3.14f;
                 }
 
 
@@ -139,10 +139,9 @@ namespace MooXna
                     if (kvp.Value.playerID != ownerID)
                     {
 
-                        Rectangle sprOpponentHitBox = kvp.Value.sprite.hitBox;
                         // Targets already taking damage are skipped, so one swing does not hit the
                         // same target every frame.
-                        if (sprOpponentHitBox.Intersects(this.meleeHitBox) && kvp.Value.currentLife != MooEntity.LifeState.Dead && (int)kvp.Value.currentLife != 0 && kvp.Value.currentLife != MooEntity.LifeState.TakingDamage && kvp.Value.currentLife != MooEntity.LifeState.TakingFakeDamage && kvp.Value.currentLife != MooEntity.LifeState.ridingVehicle && kvp.Value.currentLife != MooEntity.LifeState.Invulnerable)
+                        if (kvp.Value.sprite.hitBox.Intersects(this.meleeHitBox) && kvp.Value.currentLife != MooEntity.LifeState.Dead && kvp.Value.currentLife != MooEntity.LifeState.Invisible && kvp.Value.currentLife != MooEntity.LifeState.TakingDamage && kvp.Value.currentLife != MooEntity.LifeState.TakingFakeDamage && kvp.Value.currentLife != MooEntity.LifeState.ridingVehicle && kvp.Value.currentLife != MooEntity.LifeState.Invulnerable)
                         {
 
                             if (damageDirectHit > 0)
@@ -183,10 +182,9 @@ namespace MooXna
                 {
                     if (tempVehicle.occupierPlayerID != ownerID)
                     {
-                        Rectangle sprVehicleHitBox = tempVehicle.sprite.hitBox;
                         // Unlike bullets, the melee check skips vehicles that are already taking
                         // damage.
-                        if (sprVehicleHitBox.Intersects(this.meleeHitBox) && tempVehicle.currentLife != MooEntity.LifeState.Dead && tempVehicle.currentLife != MooEntity.LifeState.TakingDamage && tempVehicle.currentLife != MooEntity.LifeState.TakingFakeDamage && (int)tempVehicle.currentLife != 0 && tempVehicle.currentLife != MooEntity.LifeState.Invulnerable)
+                        if (tempVehicle.sprite.hitBox.Intersects(this.meleeHitBox) && tempVehicle.currentLife != MooEntity.LifeState.Dead && tempVehicle.currentLife != MooEntity.LifeState.TakingDamage && tempVehicle.currentLife != MooEntity.LifeState.TakingFakeDamage && tempVehicle.currentLife != MooEntity.LifeState.Invisible && tempVehicle.currentLife != MooEntity.LifeState.Invulnerable)
                         {
 
                             if (damageDirectHit > 0)
