@@ -156,7 +156,7 @@ namespace MooXna
         public abstract void Update(double elapsed);
         public abstract void Draw(SpriteBatch theSpriteBatch, double elapsed);
         public abstract void Reset();
-        public abstract void doHurt(double damageAmount, int playerTempID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType);
+        public abstract void doHurt(double damageAmount, int attackerID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType);
 
         public virtual bool boolPositionChangedSinceUpdate()
         {

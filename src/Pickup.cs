@@ -318,7 +318,7 @@ namespace MooXna
             }
         }
 
-        public override void doHurt(double damageAmount, int playerTempID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType)
+        public override void doHurt(double damageAmount, int attackerID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType)
         {
             throw new Exception("The method or operation is not implemented.");
         }

@@ -670,16 +670,16 @@ namespace MooXna
         /// When the player's own ID is passed in, the message is about falling into the hole
         /// without an attacker, so no dictionary lookup is done.
         /// </summary>
-        public string noteMooHole(int pusherid)
+        public string noteMooHole(int attackerID)
         {
-            if (pusherid != this.playerID)
+            if (attackerID != this.playerID)
             {
                 switch (Main.randomizer.Next(2))
                 {
                     case 0:
-                        return String.Format("{0} was sent MOO Hole Trippin' by  {1}!", this.name, MooGame.playerDictionary[pusherid].name);
+                        return String.Format("{0} was sent MOO Hole Trippin' by  {1}!", this.name, MooGame.playerDictionary[attackerID].name);
                     case 1:
-                        return String.Format("{1} gave {0} a piece of delicious cake.", this.name, MooGame.playerDictionary[pusherid].name);
+                        return String.Format("{1} gave {0} a piece of delicious cake.", this.name, MooGame.playerDictionary[attackerID].name);
                     default:
                         return "SHIT";
                 }
@@ -689,40 +689,40 @@ namespace MooXna
                 return String.Format("{0} fell into a moo hole.", this.name);
             }
         }
-        public string noteDrugger(int pusherid)
+        public string noteDrugger(int attackerID)
         {
             switch (Main.randomizer.Next(2))
             {
                 case 0: 
-                    return String.Format("{1} left {0} in bat country!", this.name, MooGame.playerDictionary[pusherid].name);
+                    return String.Format("{1} left {0} in bat country!", this.name, MooGame.playerDictionary[attackerID].name);
                 case 1:
-                    return String.Format("{1} took {0} for a long walk off a short pier.", this.name, MooGame.playerDictionary[pusherid].name);
+                    return String.Format("{1} took {0} for a long walk off a short pier.", this.name, MooGame.playerDictionary[attackerID].name);
                 default:
                     return "SHIT";
             }
         }
-        public string noteStomp(int pusherid)
+        public string noteStomp(int attackerID)
         {
             switch (Main.randomizer.Next(2))
             {
                 case 0:
-                    return String.Format("{1} head stomped {0}!", this.name, MooGame.playerDictionary[pusherid].name);
+                    return String.Format("{1} head stomped {0}!", this.name, MooGame.playerDictionary[attackerID].name);
                 case 1:
-                    return String.Format("{1} hopped on {0}.", this.name, MooGame.playerDictionary[pusherid].name);
+                    return String.Format("{1} hopped on {0}.", this.name, MooGame.playerDictionary[attackerID].name);
                 default:
                     return "SHIT";
             }
         }
-        public string noteTeamKill(int pusherid)
+        public string noteTeamKill(int attackerID)
         {
             switch (Main.randomizer.Next(3))
             {
                 case 0:
-                    return String.Format("{1} betrayed {0}!", this.name, MooGame.playerDictionary[pusherid].name);
+                    return String.Format("{1} betrayed {0}!", this.name, MooGame.playerDictionary[attackerID].name);
                 case 1:
-                    return String.Format("{1} teamkilled {0}.", this.name, MooGame.playerDictionary[pusherid].name);
+                    return String.Format("{1} teamkilled {0}.", this.name, MooGame.playerDictionary[attackerID].name);
                 case 2:
-                    return String.Format("{1} is a jerk and just killed {0}.", this.name, MooGame.playerDictionary[pusherid].name);
+                    return String.Format("{1} is a jerk and just killed {0}.", this.name, MooGame.playerDictionary[attackerID].name);
                 default:
                     return "SHIT";
             }
@@ -731,9 +731,9 @@ namespace MooXna
         /// Treats self, -1 or an unknown ID as a death with no attacker, so a burner who has left
         /// the game doesn't cause a lookup failure.
         /// </summary>
-        public string noteFire(int pusherid)
+        public string noteFire(int attackerID)
         {
-            if ((pusherid == this.playerID) || (pusherid == -1) || !MooGame.playerDictionary.ContainsKey(pusherid))
+            if ((attackerID == this.playerID) || (attackerID == -1) || !MooGame.playerDictionary.ContainsKey(attackerID))
             {
                 return String.Format("{0} died a fiery embarassing death.", this.name);
             }
@@ -742,11 +742,11 @@ namespace MooXna
                 switch (Main.randomizer.Next(3))
                 {
                     case 0:
-                        return String.Format("{1} burned {0}!", this.name, MooGame.playerDictionary[pusherid].name);
+                        return String.Format("{1} burned {0}!", this.name, MooGame.playerDictionary[attackerID].name);
                     case 1:
-                        return String.Format("{0} got torched by {1}.", this.name, MooGame.playerDictionary[pusherid].name);
+                        return String.Format("{0} got torched by {1}.", this.name, MooGame.playerDictionary[attackerID].name);
                     case 2:
-                        return String.Format("{1} IS THE GOD OF HELLFIRE AND BRINGS DEATH TO {0}.", this.name.ToUpper(), MooGame.playerDictionary[pusherid].name.ToUpper());
+                        return String.Format("{1} IS THE GOD OF HELLFIRE AND BRINGS DEATH TO {0}.", this.name.ToUpper(), MooGame.playerDictionary[attackerID].name.ToUpper());
                     default:
                         return "SHIT";
                 }
@@ -1526,7 +1526,7 @@ namespace MooXna
         /// turns any effect into plain damage and shows a non-hit effect instead of blood. With
         /// friendly fire off, a teammate's hit in team modes only causes a fake hurt flash.
         /// </summary>
-        public override void doHurt(double damageAmount, int playerTempID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType)
+        public override void doHurt(double damageAmount, int attackerID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType)
         {
             
             MooEntity.LifeState tempRealState = tempState;
@@ -1546,28 +1546,28 @@ namespace MooXna
                 {
                     tapMooHole.Reset();
                     tapTranq.Reset();
-                    tapAir.Tap(playerTempID);
+                    tapAir.Tap(attackerID);
                 }
                 else if ((tempState == LifeState.trippingBalls))
                 {
                     tapMooHole.Reset();
                     tapAir.Reset();
-                    tapTranq.Tap(playerTempID);
+                    tapTranq.Tap(attackerID);
                 }
                 else if ((tempState == LifeState.OnFire))
                 {
                     tapTranq.Reset();
                     tapMooHole.Reset();
                     tapAir.Reset();
-                    tapFire.Tap(playerTempID);
+                    tapFire.Tap(attackerID);
                 }
 
 
 
                 MooSettings.Team tempEnemyTeam = MooSettings.Team.None;
-                if (MooGame.playerDictionary.ContainsKey(playerTempID))
+                if (MooGame.playerDictionary.ContainsKey(attackerID))
                 {
-                    tempEnemyTeam = MooGame.playerDictionary[playerTempID].team;
+                    tempEnemyTeam = MooGame.playerDictionary[attackerID].team;
                 }
 
                 if (MooSettings.boolFriendlyFire ||
@@ -1592,11 +1592,11 @@ namespace MooXna
                     // example, 20 health hit for 50 ends at -30 and explodes.
                     if (lifeMeter <= -25)
                     {
-                        kill(messageIfDead, playerTempID, tempKillType, true);
+                        kill(messageIfDead, attackerID, tempKillType, true);
                     }
                     else if (lifeMeter <= 0)
                     {
-                        kill(messageIfDead, playerTempID, tempKillType, false);
+                        kill(messageIfDead, attackerID, tempKillType, false);
                     }
                     else
                     {
@@ -1614,7 +1614,7 @@ namespace MooXna
         /// hurtSound when the player survives. No sound plays for an explosion or a blocked team
         /// hit.
         /// </summary>
-        public void doHurt(double damageAmount, int playerTempID, string messageIfDead, LifeState tempState, string deathSound, string hurtSound, MooSettings.killType tempKillType)
+        public void doHurt(double damageAmount, int attackerID, string messageIfDead, LifeState tempState, string deathSound, string hurtSound, MooSettings.killType tempKillType)
         {
 
             MooEntity.LifeState tempRealState = tempState;
@@ -1631,28 +1631,28 @@ namespace MooXna
                 {
                     tapMooHole.Reset();
                     tapTranq.Reset();
-                    tapAir.Tap(playerTempID);
+                    tapAir.Tap(attackerID);
                 }
                 else if ((tempState == LifeState.trippingBalls))
                 {
                     tapMooHole.Reset();
                     tapAir.Reset();
-                    tapTranq.Tap(playerTempID);
+                    tapTranq.Tap(attackerID);
                 }
                 else if ((tempState == LifeState.OnFire))
                 {
                     tapTranq.Reset();
                     tapMooHole.Reset();
                     tapAir.Reset();
-                    tapFire.Tap(playerTempID);
+                    tapFire.Tap(attackerID);
                 }
 
 
 
                 MooSettings.Team tempEnemyTeam = MooSettings.Team.None;
-                if (MooGame.playerDictionary.ContainsKey(playerTempID))
+                if (MooGame.playerDictionary.ContainsKey(attackerID))
                 {
-                    tempEnemyTeam = MooGame.playerDictionary[playerTempID].team;
+                    tempEnemyTeam = MooGame.playerDictionary[attackerID].team;
                 }
 
                 if (MooSettings.boolFriendlyFire ||
@@ -1676,12 +1676,12 @@ namespace MooXna
 
                     if (lifeMeter <= -25)
                     {
-                        kill(messageIfDead, playerTempID, tempKillType, true);
+                        kill(messageIfDead, attackerID, tempKillType, true);
                     }
                     else if (lifeMeter <= 0)
                     {
                         MooEffect.AddSynchronized((int)sprite.Position.X, (int)sprite.Position.Y, MooEffect.Types.sound, deathSound, Color.White);
-                        kill(messageIfDead, playerTempID, tempKillType, false);
+                        kill(messageIfDead, attackerID, tempKillType, false);
                     }
                     else
                     {

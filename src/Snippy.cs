@@ -91,7 +91,7 @@ namespace MooXna
             // Reset is unsupported and throws, so callers must not reset this entity.
             throw new System.Exception("The method or operation is not implemented.");
         }
-        public override void doHurt(double damageAmount, int playerTempID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType)
+        public override void doHurt(double damageAmount, int attackerID, string messageIfDead, LifeState tempState, MooSettings.killType tempKillType)
         {
             // The debug overlay and the message are cleared on every hit, even when the hit is
             // ignored.

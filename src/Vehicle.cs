@@ -852,11 +852,11 @@ namespace MooXna
         /// later burns out. A lethal hit explodes the vehicle and kills the rider with the
         /// attacker's kill message.
         /// </summary>
-        public override void doHurt(double damageAmount, int playerTempID, string messageIfDead, MooEntity.LifeState tempState, MooSettings.killType tempKillType)
+        public override void doHurt(double damageAmount, int attackerID, string messageIfDead, MooEntity.LifeState tempState, MooSettings.killType tempKillType)
         {
             if (this.currentLife != MooEntity.LifeState.Dead && this.currentLife != MooEntity.LifeState.Invisible && Main.theGame.boolIsServer)
             {
-                this.tapExplode.Tap(playerTempID);
+                this.tapExplode.Tap(attackerID);
                 this.lifeMeter -= damageAmount;
                 if (this.lifeMeter <= 0)
                 {
@@ -869,7 +869,7 @@ namespace MooXna
                     }
                     if (MooGame.playerDictionary.ContainsKey(occupierPlayerID))
                     {
-                        MooGame.playerDictionary[this.occupierPlayerID].kill(messageIfDead, playerTempID, tempKillType, true);
+                        MooGame.playerDictionary[this.occupierPlayerID].kill(messageIfDead, attackerID, tempKillType, true);
                     }
                     this.Eject();
                 }
@@ -877,7 +877,7 @@ namespace MooXna
                 {
                     if (this.lifeMeter <= 50) 
                     {
-                        this.tapFire.Tap(playerTempID);
+                        this.tapFire.Tap(attackerID);
                     }
                     this.currentLife = tempState;
                 }
