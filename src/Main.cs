@@ -2084,13 +2084,13 @@ namespace MooXna
                 string theString = stringMooTip;
                 SpriteFont fontA = Main.fontSmall;
                 SpriteFont fontB = Main.fontMediumBold;
-                Rectangle tempError = new Rectangle(Main.viewTitleSafeArea.Right - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X), Main.viewTitleSafeArea.Top + (int)(128 * MooSettings.DisplayMultiplierReverse), 
+                Rectangle tipBox = new Rectangle(Main.viewTitleSafeArea.Right - (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X), Main.viewTitleSafeArea.Top + (int)(128 * MooSettings.DisplayMultiplierReverse), 
                     (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).X), (int)(MooSettings.DisplayMultiplierReverse * fontA.MeasureString(theString).Y));
                 Color tempColor = colorHighlight;
                 Color tempColorAlt = colorHighlightShadow;            
-                tsb.Draw(Main.texturePixel, new Rectangle(tempError.X - 11, tempError.Y - 11, tempError.Width + 22, tempError.Height + 22), Color.White);
-                tsb.Draw(Main.texturePixel, new Rectangle(tempError.X - 10, tempError.Y - 10, tempError.Width + 20, tempError.Height + 20), Color.Black);
-                tsb.DrawString(fontA, theString, new Vector2(tempError.X, tempError.Y), Color.White, 0, new Vector2(), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
+                tsb.Draw(Main.texturePixel, new Rectangle(tipBox.X - 11, tipBox.Y - 11, tipBox.Width + 22, tipBox.Height + 22), Color.White);
+                tsb.Draw(Main.texturePixel, new Rectangle(tipBox.X - 10, tipBox.Y - 10, tipBox.Width + 20, tipBox.Height + 20), Color.Black);
+                tsb.DrawString(fontA, theString, new Vector2(tipBox.X, tipBox.Y), Color.White, 0, new Vector2(), MooSettings.DisplayMultiplierReverse, SpriteEffects.None, 1);
             }
             /// <summary>
             /// Draws the menu: the background, the scroll position that keeps the selection
@@ -2150,7 +2150,7 @@ namespace MooXna
                 int normalSpacing = (int)(fontA.MeasureString(buildheader).Y * 1.25 * MooSettings.DisplayMultiplierReverse);
                 int spacing = (int)(fontA.MeasureString("X").Y * 1.25 * MooSettings.DisplayMultiplierReverse);
                 tempY = Main.viewTitleSafeArea.Top;
-                int chosenY = 0;            
+                int chosenRow = 0;            
                 lock (optionsMain)
                 {
                     foreach (KeyValuePair<string, string> entry in optionsMain)
@@ -2160,11 +2160,11 @@ namespace MooXna
                             options++;
                             if (entry.Key == selectedOption)
                             {
-                                chosenY = options;                            
+                                chosenRow = options;                            
                                 // The list scrolls up one row at a time until the selected row and
                                 // the one after it fit above the safe bottom. The header row is
                                 // included in the count.
-                                while (tempY + (normalSpacing) + ((chosenY + 1) * spacing) > Main.viewTitleSafeArea.Bottom)
+                                while (tempY + (normalSpacing) + ((chosenRow + 1) * spacing) > Main.viewTitleSafeArea.Bottom)
                                 {
                                     tempY -= spacing;
                                 }
